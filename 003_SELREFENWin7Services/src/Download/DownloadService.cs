@@ -1,0 +1,258 @@
+namespace SELREFEN.Win7.Services.Download
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Linq;
+    using System.Threading.Tasks;
+    using System.Xml.Serialization;
+
+    using SELREFEN.Win7.Services.Messaging;
+
+    /// <summary>
+    /// Keeps a queue of downloads with at most MaxSpeed transfers in flight; the queue is saved to
+    /// isolated storage on Stop and after each finished transfer, so pending items survive a
+    /// restart.
+    /// </summary>
+    public class DownloadService : AbstractDataProvider, IAppService
+    {
+        private const string QFile = "DownloadInfo.json";
+
+        private const int MaxSpeed = 4;
+
+        private Queue<DownloadInfo> fileQue;
+
+        /// <summary>
+        /// Count of transfers in flight; raised before a transfer starts and lowered once in every
+        /// outcome, including a throwing start.
+        /// </summary>
+        private int speed;
+
+        #region IAppService
+
+        public void Start()
+        {
+            // Retrieve queue from disk
+            fileQue = new Queue<DownloadInfo>();
+            // Restored items lose their Status callback (it is not serialized), so they run
+            // without reporting progress.
+            List<DownloadInfo> dlque = IsolatedStorageHelper.GetFromStorage<List<DownloadInfo>>(DownloadService.QFile);
+
+            foreach (DownloadInfo info in dlque)
+            {
+                this.fileQue.Enqueue(info);
+            }
+            this.StartDownloads();
+        }
+
+        public void Stop()
+        {
+            this.PersistQueueToDisk();
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Counts results for this batch only and calls completed once, when every file has been
+        /// processed: FileCompleted if all succeeded, Error if any failed. With three files and one
+        /// error, completed gets Error after the third result.
+        /// </summary>
+        public async Task DownloadFile(string batchId, BatchFileCollection batchFiles, Action<DownloadStatus> completed)
+        {
+            int processedCount = 0;
+            int downloadedCount = 0;
+            int totalrequestCount = batchFiles.Count;
+
+            // Both DownloadFile overloads feed the same callback, so results from other batches
+            // are filtered out by BatchId.
+            Action<DownloadService.DownloadStatus> onCompleted = o =>
+                {
+                    if (o.State == DownloadState.FileCompleted && o.Info.BatchId == batchId)
+                    {
+                        processedCount++;
+                        downloadedCount++;
+                    }
+
+                    if (o.State == DownloadState.Error && o.Info.BatchId == batchId)
+                    {
+                        processedCount++;
+                    }
+
+                    // An empty batch never reaches this check with processedCount equal to zero,
+                    // because no callback fires, so completed is never called.
+                    if (totalrequestCount == processedCount)
+                    {
+                        if (totalrequestCount == downloadedCount)
+                        {
+                            completed(new DownloadStatus() { State = DownloadState.FileCompleted });
+                        }
+                        else
+                        {
+                            completed(new DownloadStatus() { State = DownloadState.Error });
+                        }
+                    }
+                };
+
+            foreach (var batchFile in batchFiles)
+            {
+                // Not awaited, so every file is queued before any result comes back.
+                this.DownloadFile(batchId, batchFile.SourceUrl, batchFile.TargetPath, onCompleted);
+            }
+        }
+
+        public async Task DownloadFile(string batchId, string source, string destination, Action<DownloadStatus> status)
+        {
+            DownloadInfo downloadInfo = new DownloadInfo(status);
+            downloadInfo.SourcePath = source;
+            downloadInfo.DestinationPath = destination;
+            downloadInfo.BatchId = batchId;
+
+            this.fileQue.Enqueue(downloadInfo);
+            await this.StartDownloads().ConfigureAwait(false);
+        }
+
+        /// <summary>
+        /// Starts one queued item and then calls itself again, so slots keep filling until the
+        /// queue is empty or MaxSpeed transfers are running.
+        /// </summary>
+        private async Task StartDownloads()
+        {
+            // Guard that limits concurrency; the recursive calls below depend on it to stop.
+            if (this.fileQue.Count == 0 || this.speed >= MaxSpeed)
+            {
+                return;
+            }
+
+            // Starting download:
+            DownloadInfo dnl = this.fileQue.Dequeue();
+            if (dnl.Status != null)
+            {
+                dnl.Status(new DownloadStatus { Info = dnl, State = DownloadState.Started });
+            }
+            try
+            {
+                this.speed++;
+
+                await
+                    DownloadFile(new Uri(dnl.SourcePath), dnl.DestinationPath).ContinueWith(
+                        completed =>
+                            {
+                                // Reading Result rethrows if the transfer task faulted, so then
+                                // neither branch runs and the slot is not released here.
+                                if (!completed.Result)
+                                {
+                                    this.speed--;
+
+                                    if (dnl.Status != null)
+                                    {
+                                        dnl.Status(
+                                            new DownloadStatus { Info = dnl, State = DownloadState.Error });
+                                    }
+                                }
+                                else
+                                {
+                                    this.speed--;
+
+                                    if (dnl.Status != null)
+                                    {
+                                        dnl.Status(
+                                            new DownloadStatus
+                                                {
+                                                    Info = dnl,
+                                                    State = DownloadState.FileCompleted
+                                                });
+                                    }
+                                }
+
+                                // Chains the next queued item when this one finishes; the guard in
+                                // StartDownloads decides whether it actually starts.
+                                if (this.speed <= MaxSpeed)
+                                {
+                                    this.StartDownloads();
+                                }
+
+                                lock (this.fileQue)
+                                {
+                                    // Saves only what is still waiting; in-flight items were
+                                    // already dequeued and are not written.
+                                    this.PersistQueueToDisk();
+                                }
+                            });
+
+                // Runs only after the awaited transfer and its continuation have finished.
+                if (this.speed <= MaxSpeed)
+                {
+                    this.StartDownloads();
+                }
+            }
+            catch
+            {
+                // Releases the slot taken above when starting or awaiting the transfer throws.
+                this.speed--;
+                if (dnl.Status != null)
+                {
+                    dnl.Status(new DownloadStatus { Info = dnl, State = DownloadState.Error });
+                }
+            }
+        }
+
+        private void PersistQueueToDisk()
+        {
+            if (fileQue == null)
+            {
+                return;
+            }
+
+            List<DownloadInfo> updatedQue = this.fileQue.ToList();
+            IsolatedStorageHelper.SaveToStorage(DownloadService.QFile, updatedQue);
+        }
+
+        public enum DownloadState
+        {
+            Error,
+            Started,
+            FileCompleted,
+        }
+
+        public class DownloadInfo
+        {
+            public DownloadInfo()
+            {
+            }
+
+            public DownloadInfo(Action<DownloadStatus> status)
+            {
+                this.Status = status;
+            }
+
+            public string BatchId { get; set; }
+
+            public string SourcePath { get; set; }
+
+            public string DestinationPath { get; set; }
+
+            /// <summary>
+            /// Callbacks cannot be serialized, so they are left out of the saved queue.
+            /// </summary>
+            [XmlIgnore]
+            public Action<DownloadStatus> Status { get; private set; }
+        }
+
+        public class DownloadStatus
+        {
+            public DownloadInfo Info { get; set; }
+
+            public DownloadState State { get; set; }
+        }
+
+        public class BatchFileCollection : Collection<BatchFile>
+        {
+        }
+
+        public class BatchFile
+        {
+            public string SourceUrl { get; set; }
+            public string TargetPath { get; set; }
+        }
+    }
+}

@@ -1,0 +1,37 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace SELREFEN.Win7.Services.Extensions
+{
+    public static class Enumerables
+    {        
+        /// <summary>
+        /// Removes the first equal occurrence of each item to delete, one per entry, so duplicates
+        /// in the delete list remove that many copies.
+        /// </summary>
+        public static void DeleteItems<T>(this List<T> sourceList, IEnumerable<T> itemsToDelete)
+        {
+            var toDelete = itemsToDelete.ToList();
+            
+            if (!toDelete.Any())
+            {
+                return;
+            }
+            
+            sourceList.Remove(toDelete[0]);   
+            toDelete.RemoveAt(0);            
+            // Recurses once per item, so a very long delete list can overflow the stack.
+            DeleteItems(sourceList, toDelete);
+        }
+
+        /// <summary>
+        /// Works on a copy of the sequence, so the caller's sequence is never changed.
+        /// </summary>
+        public static void DeleteItems<T>(this IEnumerable<T> sourceList, IEnumerable<T> itemsToDelete)
+        {
+            var dList = sourceList.ToList();
+            dList.DeleteItems(itemsToDelete);
+        }
+    }
+}

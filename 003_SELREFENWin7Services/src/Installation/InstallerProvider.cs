@@ -1,0 +1,35 @@
+using System;
+using System.IO;
+using System.Xml;
+using System.Xml.Serialization;
+using SELREFEN.Win7.Models.Installation;
+using System.Threading.Tasks;
+using Microsoft.Runtime.CompilerServices;
+
+namespace SELREFEN.Win7.Services.Installation
+{
+    public class InstallerProvider : AbstractDataProvider
+    {
+        public async Task<UpgradeManifest> GetUpgradeManifest()
+        {
+            try
+            {
+                string url = string.Format("{0}?cacheBuster={1}", AppServices.Settings.ServerSettings.UpgradeManifestUrl, Guid.NewGuid());
+                var json = await DownloadString(new Uri(url)).ConfigureAwait(false);
+                var serializer = new XmlSerializer(typeof(UpgradeManifest));
+                string jsonString = json;
+
+                using (var reader = new StringReader(jsonString))
+                using (var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
+                {
+                    var result = (UpgradeManifest)serializer.Deserialize(xmlReader);
+                    return result;
+                }
+            }
+            catch
+            {
+                return null;
+            }
+        }
+    }
+}

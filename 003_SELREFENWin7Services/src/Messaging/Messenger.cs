@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Threading;
+
+using SELREFEN.Win7.Models.Messages;
+
+namespace SELREFEN.Win7.Services.Messaging
+{
+	///<summary>
+	/// Handles the messaging between different parts of the system with strongly typed messages and actions.
+	///</summary>
+	public class Messenger
+	{
+		
+		#region Fields
+		private static readonly Dictionary<Type, List<Object>> Messages;
+		#endregion
+
+		#region Constructors
+
+		static Messenger()
+		{
+			Messages = new Dictionary<Type, List<object>>();
+		}
+
+		#endregion
+
+		#region Methods
+
+		public static void Register<T>(Action<T> callback) where T : MessageBase
+		{
+			if (Messages.ContainsKey(typeof(T)))
+			{
+                // Adding to an existing list takes no lock, and Send may be enumerating the same
+                // list on a pool thread.
+                var messages = Messages[typeof(T)];
+                messages.Add(callback);
+                return;
+			}
+
+			var list = new List<Object>();
+			list.Add(callback);
+            lock (Messages)
+            {
+                Messages.Add(typeof(T), list);
+            }
+		}
+
+		public async static void UnRegister<T>(Action<T> callback) where T : MessageBase
+		{
+			// Removal runs later on a pool thread, so a Send issued right after UnRegister can
+			// still reach the callback.
+			await TaskEx.Run(()=>
+					{
+						try
+						{
+							if (Messages.ContainsKey(typeof(T)))
+							{
+								var messages = Messages[typeof(T)];
+								messages.Remove(callback);
+								lock (Messages)
+								{
+									if (messages.Count == 0)
+										Messages.Remove(typeof(T));
+								}
+							}
+						}
+						catch { }
+					});
+		}
+
+		public async static void Send<T>(T msg) where T : MessageBase
+		{
+			await TaskEx.Run(() =>
+			   {
+				   if (!Messages.ContainsKey(typeof(T)))
+					   return;
+
+				   // The list is looked up by the runtime type but cast to Action<T> for the
+				   // static T. A message subtype sent through a base-typed T therefore finds a
+				   // different key than the one checked just above.
+				   var calls = Messages[msg.GetType()];
+				   foreach (var call in calls)
+				   {
+					   if (call == null)
+						   continue;
+
+					   var callback = (Action<T>)call;
+					   // Each callback is posted separately to the UI dispatcher at Send priority.
+					   // Senders never wait for handlers.
+					   DispatcherHelper.InvokeAsync(() =>
+					   {
+						   callback(msg);
+					   }, DispatcherPriority.Send);
+				   }
+			   });
+		}
+
+		#endregion
+
+	}
+}

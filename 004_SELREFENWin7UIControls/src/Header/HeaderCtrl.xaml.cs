@@ -1,0 +1,39 @@
+using System.Windows;
+using System.Windows.Controls;
+using SELREFEN.Win7.Models.Location;
+using SELREFEN.Win7.Services;
+using SELREFEN.Win7.Models.Weather;
+using SELREFEN.Win7.Models.Messages;
+using SELREFEN.Win7.Services.Messaging;
+using SELREFEN.Win7.UI.Behaviors;
+namespace SELREFEN.Win7.UI.Controls.Header
+{
+    /// <summary>
+    /// Interaction logic for HeaderCtrl.xaml
+    /// </summary>
+	public partial class HeaderCtrl : BaseUserControl
+    {
+		public HeaderCtrl()
+        {
+            InitializeComponent();
+        }
+
+		/// <summary>
+		/// Each click moves to the next saved location and then asks for a new banner ad.
+		/// </summary>
+		private void RightNavClicked(object sender, RoutedEventArgs e)
+		{
+			Messenger.Send(new NextLocation());
+			Messenger.Send(new RefreshBannerAd());
+		}
+
+		/// <summary>
+		/// Mirrors RightNavClicked but moves to the previous location.
+		/// </summary>
+		private void LeftNavClicked(object sender, RoutedEventArgs e)
+		{
+			Messenger.Send(new PreviousLocation());
+			Messenger.Send(new RefreshBannerAd());
+		}	
+    }
+}

@@ -1,0 +1,31 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using SELREFEN.Win7.Models.Backgrounds;
+
+namespace SELREFEN.Win7.UI.Controls.LaunchWizard.UserProfile
+{
+    public partial class ThemesCollection
+    {
+        /// <summary>
+        /// Code-behind only initializes the XAML content and hooks Loaded to fill in the preview
+        /// image.
+        /// </summary>
+        public ThemesCollection()
+        {
+            InitializeComponent();
+            Loaded += OnLoaded;
+        }
+        
+        /// <summary>
+        /// Expects DataContext to be a BkgTheme with at least one image; only the first image is
+        /// previewed.
+        /// </summary>
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            var themes = DataContext as BkgTheme;
+            var bmpImg = new BitmapImage(new System.Uri(themes.Images[0].Url,System.UriKind.RelativeOrAbsolute));
+            Theme.Source = bmpImg;
+        }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows.Controls;
+using SELREFEN.Win7.Models.Promos;
+
+namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
+{
+    public partial class BreakingNewsPromo : UserControl
+    {
+        /// <summary>
+        /// Holds no logic beyond loading its XAML.
+        /// </summary>
+        public BreakingNewsPromo()
+        {
+            InitializeComponent();
+        }
+    }
+}

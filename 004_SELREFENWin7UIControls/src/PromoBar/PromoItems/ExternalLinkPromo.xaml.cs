@@ -1,0 +1,33 @@
+using System;
+using System.Diagnostics;
+using System.Windows;
+using System.Windows.Controls;
+using SELREFEN.Win7.Models.Promos;
+
+namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
+{
+    /// <summary>
+    /// Interaction logic for ExternalLinkPromo.xaml
+    /// </summary>
+    public partial class ExternalLinkPromo : UserControl
+    {
+        public ExternalLinkPromo()
+        {
+            InitializeComponent();
+        }
+
+        private void PromoClicked(object sender, RoutedEventArgs e)
+        {
+            // Only absolute http or https URLs are handed to the browser process. Anything else is
+            // ignored.
+            var q = this.DataContext as SELREFEN.Win7.Models.Promos.ExternalLinkPromo;
+            if (q == null)
+                return;
+            Uri target;
+            if (!Uri.TryCreate(q.NavigateToUrl, UriKind.Absolute, out target)
+                || (target.Scheme != Uri.UriSchemeHttp && target.Scheme != Uri.UriSchemeHttps))
+                return;
+            Process.Start("iexplore.exe", target.AbsoluteUri);
+        }
+    }
+}
