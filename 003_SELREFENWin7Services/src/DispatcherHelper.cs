@@ -55,7 +55,7 @@ namespace SELREFEN.Win7.Services
             }
             if (uiDispatcher != null)
             {
-                uiDispatcher.Invoke(callback);
+                uiDispatcher.Invoke(DispatcherPriority.Send, callback);
             }
         }
 
@@ -70,7 +70,7 @@ namespace SELREFEN.Win7.Services
             }
             if (uiDispatcher != null)
             {
-                uiDispatcher.Invoke(func);
+                uiDispatcher.Invoke(DispatcherPriority.Send, func);
             }
         }
 
@@ -98,7 +98,7 @@ namespace SELREFEN.Win7.Services
             if (uiDispatcher != null)
             {
                 // BeginInvoke queues the callback and returns without waiting for it.
-                uiDispatcher.BeginInvoke(callback);
+                uiDispatcher.BeginInvoke(DispatcherPriority.Normal, callback);
             }
         }
 
@@ -110,7 +110,7 @@ namespace SELREFEN.Win7.Services
             }
             if (uiDispatcher != null)
             {
-                uiDispatcher.BeginInvoke(callback, priority);
+                uiDispatcher.BeginInvoke(priority, callback);
             }
         }
 
@@ -123,7 +123,7 @@ namespace SELREFEN.Win7.Services
             if (uiDispatcher != null)
             {
                 // The value returned by func is discarded, and the call does not wait for it.
-                uiDispatcher.BeginInvoke(func);
+                uiDispatcher.BeginInvoke(DispatcherPriority.Normal, func);
             }
         }
 

@@ -10,7 +10,8 @@ namespace SELREFEN.Win7.Models.Backgrounds
         Timer = 2,
         PageChanged = 3,
         Weather = 4,
-        All = 5
+        All = 5,
+        InitOnly
     }
    
 }

@@ -16,6 +16,8 @@ namespace SELREFEN.Win7.Models.Backgrounds
         Hanukkah,
         Ski,
         ThanksGiving,
-        Weather
+        Weather,
+        Classic,
+        AbstractSmoke
     }
 }

@@ -1,11 +1,34 @@
 namespace SELREFEN.Win7.Models.Maps
 {
     /// <summary>
-    /// FlattenedMap is 0 and so the default for MapImage.Type; RadarMask is 1.
+    /// Map layers; None is zero, and each Future layer has a matching current layer.
     /// </summary>
     public enum MapLayerType
     {
-        FlattenedMap = 0,
-        RadarMask
+        None,
+        Clouds,
+        Dewpoint,
+        Eurorad,
+        FeelsLike,
+        Radar,
+        Rain,
+        Sat,
+        SatRad,
+        Snow,
+        Temp,
+        Traffic,
+        UV,
+        WindSpeed,
+        FutureRadar,
+        FutureTemp,
+        FutureClouds,
+        FutureDewpoint,
+        FutureFeelsLike,
+        FutureRain,
+        FutureSatRad,
+        FutureSnow,
+        FutureUV,
+        FutureWindSpeed,
+        FutureSat
     }
 }

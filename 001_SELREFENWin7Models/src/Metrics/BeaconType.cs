@@ -37,6 +37,7 @@ namespace SELREFEN.Win7.Models.Metrics
         PollenDateChange,
         CurrCondMoreFavorite,
         EulaAgree,
-        MapLayer
+        MapLayer,
+        ApplicationExit
     }
 }

@@ -8,6 +8,7 @@ namespace SELREFEN.Win7.Models.Promos
         Hourly,
         Daily,
         Seasonal,
-        Now
+        Now,
+        Map
     }
 }

@@ -4,7 +4,6 @@ using System.Xml;
 using System.Xml.Serialization;
 using SELREFEN.Win7.Models.Installation;
 using System.Threading.Tasks;
-using Microsoft.Runtime.CompilerServices;
 
 namespace SELREFEN.Win7.Services.Installation
 {

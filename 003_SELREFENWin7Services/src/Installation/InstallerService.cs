@@ -13,7 +13,6 @@ using SELREFEN.Win7.Models.Installation;
 using SELREFEN.Win7.Models.Offers;
 using SELREFEN.Win7.Models.Metrics;
 using System.Threading.Tasks;
-using Microsoft.Runtime.CompilerServices;
 
 namespace SELREFEN.Win7.Services.Installation
 {
@@ -41,7 +40,7 @@ namespace SELREFEN.Win7.Services.Installation
         {
             if (AppServices.Settings.LocalSettings.IsUpgrading)
             {
-                AppServices.Metrics.SendBeacon(BeaconType.ApplicationUpgrade);
+                AppServices.Metrics.SendBeacon(BeaconType.LaunchAfterUpgrade);
 
                 AppServices.Settings.LocalSettings.IsUpgrading = false;
                 AppServices.Settings.SaveLocalSettings();

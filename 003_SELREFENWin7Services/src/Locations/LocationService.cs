@@ -81,6 +81,7 @@ namespace SELREFEN.Win7.Services.Locations
 			Messenger.Register<PreviousLocation>(OnPreviousLocation);
 			Messenger.Register<NextLocation>(OnNextLocation);
 			Messenger.Register<ViewLocationUpdated>(OnViewLocationUpdated);
+			Messenger.Register<UpdateAlertLocations>(OnUpdateAlertLocations);
 		}
 
 
@@ -90,6 +91,7 @@ namespace SELREFEN.Win7.Services.Locations
 			Messenger.UnRegister<PreviousLocation>(OnPreviousLocation);
 			Messenger.UnRegister<NextLocation>(OnNextLocation);
 			Messenger.UnRegister<ViewLocationUpdated>(OnViewLocationUpdated);
+			Messenger.UnRegister<UpdateAlertLocations>(OnUpdateAlertLocations);
 
 			if (geolocator != null)
 			{
@@ -101,6 +103,28 @@ namespace SELREFEN.Win7.Services.Locations
 		{
 			 LocationProvider provider = new LocationProvider();
 			 provider.StoreViewingLocation(this.CurrentViewLocation);
+		}
+
+		/// <summary>
+		/// Switches the alerts of the listed locations on or off, matching saved alert locations by
+		/// FormattedName without case, and saves the settings.
+		/// </summary>
+		private void OnUpdateAlertLocations(UpdateAlertLocations msg)
+		{
+			SetActiveAlert(msg.AddLocations, true);
+			SetActiveAlert(msg.RemoveLocations, false);
+			AppServices.Settings.SaveLocalSettings();
+		}
+
+		private static void SetActiveAlert(IEnumerable<Location> locations, bool isActive)
+		{
+			foreach (var loc in locations)
+			{
+				foreach (var item in AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToLower()))
+				{
+					item.IsActiveAlert = isActive;
+				}
+			}
 		}
 
 		private void OnNextLocation(NextLocation msg)

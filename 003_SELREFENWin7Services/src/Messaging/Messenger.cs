@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Windows.Threading;
 
 using SELREFEN.Win7.Models.Messages;
@@ -46,32 +47,25 @@ namespace SELREFEN.Win7.Services.Messaging
             }
 		}
 
-		public async static void UnRegister<T>(Action<T> callback) where T : MessageBase
+		public static void UnRegister<T>(Action<T> callback) where T : MessageBase
 		{
-			// Removal runs later on a pool thread, so a Send issued right after UnRegister can
-			// still reach the callback.
-			await TaskEx.Run(()=>
-					{
-						try
-						{
-							if (Messages.ContainsKey(typeof(T)))
-							{
-								var messages = Messages[typeof(T)];
-								messages.Remove(callback);
-								lock (Messages)
-								{
-									if (messages.Count == 0)
-										Messages.Remove(typeof(T));
-								}
-							}
-						}
-						catch { }
-					});
+			// Removal happens at once under the lock, so a Register of the same callback right
+			// after UnRegister is kept.
+			lock (Messages)
+			{
+				List<Object> messages;
+				if (Messages.TryGetValue(typeof(T), out messages))
+				{
+					messages.Remove(callback);
+					if (messages.Count == 0)
+						Messages.Remove(typeof(T));
+				}
+			}
 		}
 
 		public async static void Send<T>(T msg) where T : MessageBase
 		{
-			await TaskEx.Run(() =>
+			await Task.Run(() =>
 			   {
 				   if (!Messages.ContainsKey(typeof(T)))
 					   return;

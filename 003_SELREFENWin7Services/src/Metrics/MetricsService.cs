@@ -65,7 +65,7 @@ namespace SELREFEN.Win7.Services.Metrics
             Config = await provider.GetConfig(AppServices.Settings.LocalSettings.IsProductionMode).ConfigureAwait(false);
             
             // We only do the SessionBegin beacon
-            SendBeacon(BeaconType.SessionBegin);
+            SendBeacon(BeaconType.AppLaunch);
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace SELREFEN.Win7.Services.Metrics
             newUrl = newUrl.Replace("%%OMNITURE_LAST_PAGE%%", lastBeacon.ToString());
             newUrl = newUrl.Replace("%%AD_ENABLED%%", "yes");
             newUrl = newUrl.Replace("%%VIDEO_START%%", videoStarts.ToString());
-            newUrl = newUrl.Replace("%%UNITSELECTED%%", AppServices.Settings.LocalSettings.Units == UnitSystem.Imperial ? "F" : "C");
+            newUrl = newUrl.Replace("%%UNITSELECTED%%", AppServices.Settings.LocalSettings.Units == UnitSystem.English ? "F" : "C");
             newUrl = newUrl.Replace("%%THEMESELECTED%%", AppServices.Settings.LocalSettings.BkgThemeType.ToString());
             newUrl = newUrl.Replace("%%VIDEO_COMPLETE%%", videoCompleted.ToString());
             newUrl = newUrl.Replace("%%TIME_ZONE%%", TimeZone.CurrentTimeZone.StandardName);

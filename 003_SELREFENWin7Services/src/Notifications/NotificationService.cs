@@ -152,7 +152,7 @@ namespace SELREFEN.Win7.Services.Notifications
     {
       // Rain entries for this location are dropped before any early return, so a location that is
       // no longer in the alert list, or whose forecast has no rain, keeps no outdated rain entry.
-      var hourlyRainForecasts = this.NotificationItems.Where(o => o.Loc.Key == msg.Location.Key && o.Type == NotificationType.PrecipMsg);
+      var hourlyRainForecasts = this.NotificationItems.Where(o => o.Loc.Key == msg.Location.Key && o.Type == NotificationType.Precip);
       this.PurgeNotificationItems(hourlyRainForecasts);
       
       if (AppServices.Settings.LocalSettings.AlertLocations.All(o => o.Location.Key != msg.Location.Key))
@@ -238,7 +238,7 @@ namespace SELREFEN.Win7.Services.Notifications
 
     private void OnSevereUpdated(SevereWxUpdated msg)
     {
-      var severeWxAlerts = this.NotificationItems.Where(o => o.Loc.Key == msg.Location.Key && (o.Type == NotificationType.SevereInLocation || o.Type == NotificationType.NonSevereInLocation));
+      var severeWxAlerts = this.NotificationItems.Where(o => o.Loc.Key == msg.Location.Key && (o.Type == NotificationType.Severe || o.Type == NotificationType.NonSevere));
       this.PurgeNotificationItems(severeWxAlerts);
       if (AppServices.Settings.LocalSettings.AlertLocations.All(o => o.Location.Key != msg.Location.Key))
       {
@@ -291,7 +291,7 @@ namespace SELREFEN.Win7.Services.Notifications
           Text = "Click to see the new features and upgrade your Weather app.",
           Title = "A NEW upgrade is available",
           Loc = null,
-          Type = NotificationType.UpgradeAvailable,
+          Type = NotificationType.Upgrade,
           OnNotifyClicked = onClick
         };
 
@@ -324,7 +324,7 @@ namespace SELREFEN.Win7.Services.Notifications
 
     private void DispatchNonSevereAlerts(Location loc, SevereWeather svr)
     {
-      var alert = new Notification() { IconPath = "/SELREFEN.Win7.UI;component/Assets/SplashLogo.png", IsAlertMode = true, Text = svr.FormattedText ?? svr.Description, Title = "Non Severe Alert", Severity = svr.Severity ?? 1, Description = svr.Description, Loc = loc, Severe = svr, Type = NotificationType.NonSevereInLocation };
+      var alert = new Notification() { IconPath = "/SELREFEN.Win7.UI;component/Assets/SplashLogo.png", IsAlertMode = true, Text = svr.FormattedText ?? svr.Description, Title = "Non Severe Alert", Severity = svr.Severity ?? 1, Description = svr.Description, Loc = loc, Severe = svr, Type = NotificationType.NonSevere };
 
       // Duplicates are filtered by NotificationItems.Contains, so listeners are told only when an
       // entry was actually added.
@@ -347,7 +347,7 @@ namespace SELREFEN.Win7.Services.Notifications
         Severity = svr.Severity ?? 1,
         Loc = loc, 
         Severe = svr,
-        Type = NotificationType.SevereInLocation 
+        Type = NotificationType.Severe 
       };
 
       if (!this.NotificationItems.Contains(alert))
@@ -377,7 +377,7 @@ namespace SELREFEN.Win7.Services.Notifications
           Text = text, 
           Title = title, 
           Loc = loc,
-          Type = NotificationType.PrecipMsg
+          Type = NotificationType.Precip
         };
 
       if (!this.NotificationItems.Contains(alert))

@@ -1,4 +1,3 @@
-using SELREFEN.Win7.Services.AppServices;
 
 namespace SELREFEN.Win7.Services.Profile
 {

@@ -2,6 +2,7 @@ using System;
 using System.IO.Pipes;
 using System.Net.NetworkInformation;
 using System.Threading;
+using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;
 
@@ -26,7 +27,7 @@ namespace SELREFEN.Win7.Services.Sockets
                 return;
 
             // The accept loop blocks on WaitForConnection, so it runs off the calling thread.
-            TaskEx.Run(() =>
+            Task.Run(() =>
             {
                 try
                 {

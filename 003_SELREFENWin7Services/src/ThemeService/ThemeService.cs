@@ -6,9 +6,7 @@ using System.Threading;
 using System.Windows;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using Microsoft.Threading.Tasks;
 using SELREFEN.Win7.Models.Backgrounds;
-using SELREFEN.Win7.Models.Common;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services.Download;
@@ -243,7 +241,7 @@ namespace SELREFEN.Win7.Services.ThemeService
 
             // None needs no files (IsThemeDownloaded returns true for it), so it goes straight to
             // the default image.
-            if (theme.Type == ThemeType.None)
+            if (theme.Type == ThemeType.Default)
             {
                 ShowDefaultTheme();
                 return;
@@ -253,12 +251,12 @@ namespace SELREFEN.Win7.Services.ThemeService
             // twice.
             switch (theme.TriggerType)
             {
-                case ThemeTrigger.ChangedLocation:
+                case ThemeTrigger.LocationChanged:
                     GetNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     break;
 
-                case ThemeTrigger.ChangedPage:
+                case ThemeTrigger.PageChanged:
                     GetNextImage();
                     Messenger.Register<ChangeMainWindow>(OnPageChanged);
                     break;
@@ -268,13 +266,13 @@ namespace SELREFEN.Win7.Services.ThemeService
                     timer.Start();
                     break;
 
-                case ThemeTrigger.ViewLocationObsRefresh:
+                case ThemeTrigger.Weather:
                     GetNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     Messenger.Register<ObsUpdated>(OnObsUpdated);
                     break;
 
-                case ThemeTrigger.ViewLocationObsRefreshPageChanges:
+                case ThemeTrigger.All:
                     GetNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     Messenger.Register<ObsUpdated>(OnObsUpdated);
@@ -352,7 +350,7 @@ namespace SELREFEN.Win7.Services.ThemeService
             }
 
             // If weather icon replacement mode.. Do one thing
-            if (theme.Type == ThemeType.WeatherIcon)
+            if (theme.Type == ThemeType.Weather)
             {
                 GetNextWeatherImage();
                 return;
@@ -486,7 +484,7 @@ namespace SELREFEN.Win7.Services.ThemeService
                             });
                         }
 
-                        if (o.State == DownloadService.DownloadState.Failed)
+                        if (o.State == DownloadService.DownloadState.Error)
                         {
                             Messenger.Send(new BackgrndDownloadStatus(batchId)
                             {
@@ -538,7 +536,7 @@ namespace SELREFEN.Win7.Services.ThemeService
         private bool IsThemeDownloaded(BkgTheme theme)
         {
             // None has no files, so it counts as downloaded and never triggers a download.
-            if (theme.Type == ThemeType.None)
+            if (theme.Type == ThemeType.Default)
             {
                 return true;
             }

@@ -20,7 +20,7 @@ namespace SELREFEN.Win7.Services.Weather
 		/// Calls the appropriate api endpoing given a Location object to retrieve
 		/// a 15 day forecast.
 		/// </summary>
-		public async Task<DailyForecastCollection> GetDailyForecast(Location.Location location, int days, UnitSystem units)
+		public async Task<DailyForecastCollection> GetDailyForecast(Location location, int days, UnitSystem units)
 		{
 			//Get indices for days
 			string dayIndices = null;
@@ -100,7 +100,7 @@ namespace SELREFEN.Win7.Services.Weather
 		/// <summary>
 		/// Builds a collection of PastDaily given a Location object form the location service.
 		/// </summary>
-		public async Task<PastDailyCollection> GetPastDaily(Location.Location location, int daysPast, UnitSystem units)
+		public async Task<PastDailyCollection> GetPastDaily(Location location, int daysPast, UnitSystem units)
 		{
 			// Past observations end yesterday and start daysPast days ago, formatted with the
 			// invariant culture so the month/day/two-digit-year order holds on every system
@@ -126,7 +126,7 @@ namespace SELREFEN.Win7.Services.Weather
 		/// <summary>
 		/// Builds a collection of DailyClimo given a Location object from the location service.
 		/// </summary>
-		public async Task<DailyClimoCollection> GetDailyClimo(Location.Location location, int pastDays, int forecastDays, UnitSystem units)
+		public async Task<DailyClimoCollection> GetDailyClimo(Location location, int pastDays, int forecastDays, UnitSystem units)
 		{
 			// Climatology range runs from pastDays back to the last forecast day; for example,
 			// pastDays 5 and forecastDays 15 cover today minus 5 through today plus 14, 20 dates
@@ -159,7 +159,7 @@ namespace SELREFEN.Win7.Services.Weather
 		/// Builds a collection of DailyClimo given a Location object from the location service. This method exists to support
 		/// a passthrough of a specific time range.
 		/// </summary>
-		public async Task<DailyClimoCollection> GetDailyClimo(Location.Location location, DateTime start, DateTime end, UnitSystem units)
+		public async Task<DailyClimoCollection> GetDailyClimo(Location location, DateTime start, DateTime end, UnitSystem units)
 		{
 			// Both bounds are sent as whole seconds since the Unix epoch, taken from the date part
 			// after conversion to universal time, so the local offset shifts the value away from
@@ -219,7 +219,7 @@ namespace SELREFEN.Win7.Services.Weather
 		/// <summary>
 		/// Builds a full or partial NarrativeForecast collection.
 		/// </summary>
-		public async Task<NarrativeForecastCollection> GetNarrativeForecast(Location.Location location, int days)
+		public async Task<NarrativeForecastCollection> GetNarrativeForecast(Location location, int days)
 		{
 			//Get indices for days
 			string dayIndices = null;

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Xml.Linq;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Weather;
-using SELREFEN.Win7.Models.Placemarks;
 using System.Device.Location;
-using Microsoft.Runtime.CompilerServices;
 using System.Threading.Tasks;
 namespace SELREFEN.Win7.Services.Weather
 {

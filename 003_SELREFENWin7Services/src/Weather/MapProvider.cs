@@ -174,7 +174,7 @@ namespace SELREFEN.Win7.Services.Weather
         {
             // Radar outside the Americas is requested as the EuroRad layer.
             if (type == MapLayerType.Radar && !loc.InAmericanContinents())
-                type = MapLayerType.EuroRad;
+                type = MapLayerType.Eurorad;
 
             // The layer parameter is the lower-cased enum name of the possibly replaced type.
             var url = string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=false&baseLogo=false",
@@ -201,20 +201,20 @@ namespace SELREFEN.Win7.Services.Weather
                 case MapLayerType.FutureClouds: return string.Format("{0}/{1}", Configuration.MapLegendUrl, "Clouds.png");
                 case MapLayerType.FeelsLike:
                 // Non-imperial units use the legend file with a "C" suffix.
-                case MapLayerType.FutureFeelsLike: return (AppServices.Settings.LocalSettings.Units == UnitSystem.Imperial) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Feels.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "FeelsC.png");
+                case MapLayerType.FutureFeelsLike: return (AppServices.Settings.LocalSettings.Units == UnitSystem.English) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Feels.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "FeelsC.png");
                 case MapLayerType.Rain:
-                case MapLayerType.FutureRain: return (AppServices.Settings.LocalSettings.Units == UnitSystem.Imperial) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Precip.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "PrecipC.png");
+                case MapLayerType.FutureRain: return (AppServices.Settings.LocalSettings.Units == UnitSystem.English) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Precip.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "PrecipC.png");
                 case MapLayerType.Snow:
-                case MapLayerType.FutureSnow: return (AppServices.Settings.LocalSettings.Units == UnitSystem.Imperial) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Snow.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "SnowC.png");
+                case MapLayerType.FutureSnow: return (AppServices.Settings.LocalSettings.Units == UnitSystem.English) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Snow.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "SnowC.png");
                 case MapLayerType.Temp:
-                case MapLayerType.FutureTemp: return (AppServices.Settings.LocalSettings.Units == UnitSystem.Imperial) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Temperature.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "TemperatureC.png");
+                case MapLayerType.FutureTemp: return (AppServices.Settings.LocalSettings.Units == UnitSystem.English) ? string.Format("{0}/{1}", Configuration.MapLegendUrl, "Temperature.png") : string.Format("{0}/{1}", Configuration.MapLegendUrl, "TemperatureC.png");
                 case MapLayerType.UV:
                 case MapLayerType.FutureUV: return string.Format("{0}/{1}", Configuration.MapLegendUrl, "Uv.png");
                 case MapLayerType.WindSpeed:
                 case MapLayerType.FutureWindSpeed: return string.Format("{0}/{1}", Configuration.MapLegendUrl, "Windspeed.png");
-                case MapLayerType.Satellite:
+                case MapLayerType.Sat:
                 case MapLayerType.FutureSatRad: return string.Format("{0}/{1}", Configuration.MapLegendUrl, "Windspeed.png");
-                case MapLayerType.SatelliteRadar:
+                case MapLayerType.SatRad:
                 case MapLayerType.FutureSat: return string.Format("{0}/{1}", Configuration.MapLegendUrl, "Windspeed.png");
                 // Layer types not listed here have no legend and give an empty string.
                 default: return string.Empty;

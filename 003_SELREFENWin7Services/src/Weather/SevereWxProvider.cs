@@ -153,7 +153,7 @@ namespace SELREFEN.Win7.Services.Weather
                           Date = ParseDateTime(xml.Element("date")),
                           Time = ParseDateTime(xml.Element("time")),
                           Synopsis = ParseString(xml.Element("synopsis")),
-                          WxClass = WeatherClass.TropicalUpdateSummary,
+                          WxClass = WeatherClass.TropicalSummary,
                           Paras = from para in xml.Descendants("para")
                                   select para.Value + Environment.NewLine,
                           ImageUrl = TropicalSummaryImgUrl,
@@ -170,7 +170,7 @@ namespace SELREFEN.Win7.Services.Weather
                           Date = ParseDateTime(xml.Element("date")),
                           Time = ParseDateTime(xml.Element("time")),
                           Synopsis = ParseString(xml.Element("synopsis")),
-                          WxClass = WeatherClass.StormWatch,
+                          WxClass = WeatherClass.StormWatchSummary,
                           Paras = from para in xml.Descendants("para")
                                   select para.Value,
                           ImageUrl = StormWatchSummaryImgUrl,
