@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Ads;
@@ -25,6 +26,27 @@ namespace SELREFEN.Win7.Services.Ads
         {
             Messenger.UnRegister<SettingsInitialized>(OnSettingsInit);
             Messenger.UnRegister<SettingsUpdated>(OnSettingsUpdated);
+        }
+
+        /// <summary>
+        /// The banner page for a slot: the config's ad URL with the ad unit (prefix and the slot's
+        /// suffix) and the slot's parameters; null without a config or a slot of that name.
+        /// </summary>
+        public string GetBannerAdUrl(AdSlotTypes slotType)
+        {
+            var config = Config;
+            var slot = config == null ? null : config.AdSlots.FirstOrDefault(o => string.Equals(o.SlotName, slotType.ToString(), StringComparison.OrdinalIgnoreCase));
+            if (slot == null)
+            {
+                return null;
+            }
+
+            var url = string.Format("{0}?adunit={1}", config.AdParams, Uri.EscapeDataString(config.AdUnitPrefix + slot.AdUnitSuffix));
+            foreach (var p in slot.Parameters)
+            {
+                url += string.Format("&{0}={1}", Uri.EscapeDataString(p.Name), Uri.EscapeDataString(p.Value ?? string.Empty));
+            }
+            return url;
         }
 
         private async void OnSettingsUpdated(SettingsUpdated msg)

@@ -38,37 +38,36 @@ namespace SELREFEN.Win7.UI.Controls.Browser
         protected AdSlotTypes GetCurrentSlotType()
         {
             // Maps the page shown in MainWindow to an ad slot. The Now and video pages share
-            // NowTravConLeft. The seasonal page follows its tab: SeasonalTravLeft for the Seasonal
-            // tab and SeasonalTravRight for any other.
+            // TodayDT300. The seasonal page follows its tab: ColdandFlu, Allergy or Beauty.
             var currPage = MainWindow.GetCurrentPageType();
 
             //Now
             if (currPage == typeof(NowCtrl))
-                return AdSlotTypes.NowTravConLeft;
+                return AdSlotTypes.TodayDT300;
 
             //VideoHome
             if (currPage == typeof(VideoMain))
-                return AdSlotTypes.NowTravConLeft;
+                return AdSlotTypes.TodayDT300;
 
             //Maps
             if (currPage == typeof(MapsMain))
-                return AdSlotTypes.MapTravCon;
+                return AdSlotTypes.Maps;
 
             //Hourly
             if (currPage == typeof(HourlyMain))
-                return AdSlotTypes.HourlyTravConLeft;
+                return AdSlotTypes.Hourly;
 
             //Seasonal
             if (currPage == typeof(SeasonalMain))
-                return SeasonalViewModel.CurrentTab == SeasonalAllergy.Seasonal ? 
-                    AdSlotTypes.SeasonalTravLeft : AdSlotTypes.SeasonalTravRight;
+                return SeasonalViewModel.CurrentTab == SeasonalAllergy.ColdFlu ? AdSlotTypes.ColdandFlu :
+                    SeasonalViewModel.CurrentTab == SeasonalAllergy.Pollen ? AdSlotTypes.Allergy : AdSlotTypes.Beauty;
 
             //Daily
             if (currPage == typeof(DailyMain))
-                return AdSlotTypes.DailyTravCon;
+                return AdSlotTypes.FiveDay;
 
             // Any page not listed above falls back to the Now slot.
-            return AdSlotTypes.NowTravConLeft;
+            return AdSlotTypes.TodayDT300;
         }
     }
 }
