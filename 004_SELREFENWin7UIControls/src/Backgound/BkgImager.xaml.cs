@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Services.AppServices;
+using static SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Services.Messaging;
 
 namespace SELREFEN.Win7.UI.Controls.Backgound

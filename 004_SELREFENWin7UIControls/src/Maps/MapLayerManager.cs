@@ -14,7 +14,7 @@ using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Maps;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Services.Weather;
-using SELREFEN.Win7.Services.AppServices;
+using SELREFEN.Win7.Services;
 using System.Windows.Input;
 
 namespace SELREFEN.Win7.UI.Controls.Maps
@@ -244,7 +244,7 @@ namespace SELREFEN.Win7.UI.Controls.Maps
                     break;
 
                 
-                case MapLayerType.SatelliteRadar:
+                case MapLayerType.SatRad:
                     if (this.mapLayers.SatelliteRadar.Count == 0)
                         return;
                     
@@ -328,7 +328,7 @@ namespace SELREFEN.Win7.UI.Controls.Maps
             }
 
             //put back the pushpin
-            this.AddPushPin(new Location(Locations.CurrentViewLocation.Latitude, Locations.CurrentViewLocation.Longitude));
+            this.AddPushPin(new Location(AppServices.Locations.CurrentViewLocation.Latitude, AppServices.Locations.CurrentViewLocation.Longitude));
         }
 
         public void AnimateMap()
@@ -369,7 +369,7 @@ namespace SELREFEN.Win7.UI.Controls.Maps
                     return this.mapLayers.FutureRadar;
                 case MapLayerType.Clouds:
                     return this.mapLayers.Clouds;
-                case MapLayerType.SatelliteRadar:
+                case MapLayerType.SatRad:
                     return this.mapLayers.SatelliteRadar;
                 case MapLayerType.Temp:
                     return this.mapLayers.Temp;
@@ -383,6 +383,8 @@ namespace SELREFEN.Win7.UI.Controls.Maps
                     return this.mapLayers.Snow;
                 case MapLayerType.WindSpeed:
                     return this.mapLayers.WindSpeed;
+                case MapLayerType.Dewpoint:
+                    return this.mapLayers.DewPoint;
                 default:
                     return null;
             }

@@ -85,7 +85,7 @@ namespace SELREFEN.Win7.UI.Controls.Video
             Messenger.Register<VideoComplete>(this.OnVideoComplete);
             Messenger.Register<ViewLocationUpdated>(this.OnViewLocationUpdated);
 
-            AppServices.Metrics.SendBeacon(BeaconType.Video);
+            AppServices.Metrics.SendBeacon(BeaconType.VideoNews);
         }
 
         public override void UnLoad()
@@ -101,7 +101,7 @@ namespace SELREFEN.Win7.UI.Controls.Video
         {
             // Only forecast clips depend on the view location, so other categories keep their
             // list.
-            if (this.videoType == VideoType.LocalForecast)
+            if (this.videoType == VideoType.Forecast)
             {
                 this.ReloadVideos(this.videoType, null);
             }
@@ -228,16 +228,16 @@ namespace SELREFEN.Win7.UI.Controls.Video
             switch (cat.ToString())
             {
                 case "Forecast":
-                    this.videoType = VideoType.LocalForecast;
-                    AppServices.Metrics.SendBeacon(BeaconType.Forecast);
+                    this.videoType = VideoType.Forecast;
+                    AppServices.Metrics.SendBeacon(BeaconType.VideoForecasts);
                     break;
                 case "OnTV":
                     this.videoType = VideoType.OnTV;
-                    AppServices.Metrics.SendBeacon(BeaconType.OnTV);
+                    AppServices.Metrics.SendBeacon(BeaconType.VideoOnTV);
                     break;
                 case "News":
                     this.videoType = VideoType.News;
-                    AppServices.Metrics.SendBeacon(BeaconType.Video);
+                    AppServices.Metrics.SendBeacon(BeaconType.VideoNews);
                     break;
                 // An unknown category leaves videoType unchanged, and the current category is
                 // still reloaded below.
@@ -254,7 +254,7 @@ namespace SELREFEN.Win7.UI.Controls.Video
 
             switch (typ)
             {
-                case VideoType.LocalForecast:
+                case VideoType.Forecast:
                     VideoCollection forecast = new VideoCollection();
 
                     VideoCollection new1 = await prov.GetRegionalForecast(AppServices.Locations.CurrentViewLocation);
@@ -267,17 +267,17 @@ namespace SELREFEN.Win7.UI.Controls.Video
                     // clips.
                     forecast.Add(f1);
                     forecast.AddRange(new1);
-                    forecast.AddRange(new2);
+                    forecast.AddRange(new2 ?? new VideoCollection());
 
                     this.VideoList = forecast;
                     break;
 
                 case VideoType.OnTV:
-                    this.VideoList = await prov.GetOnTVVideos();
+                    this.VideoList = await prov.GetOnTVVideos() ?? new VideoCollection();
                     break;
 
                 case VideoType.News:
-                    this.VideoList = await prov.GetNewsVideos();
+                    this.VideoList = await prov.GetNewsVideos() ?? new VideoCollection();
                     break;
 
                 default:

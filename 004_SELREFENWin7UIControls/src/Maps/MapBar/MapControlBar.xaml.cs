@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using SELREFEN.Win7.UI.Controls.Maps.MapBar.ViewModel;
 
 namespace SELREFEN.Win7.UI.Controls.Maps.MapBar
 {

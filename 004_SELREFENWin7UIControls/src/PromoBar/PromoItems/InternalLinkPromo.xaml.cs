@@ -7,7 +7,7 @@ using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.UI.Controls.Daily;
 using SELREFEN.Win7.UI.Controls.Hourly;
 using SELREFEN.Win7.UI.Controls.Maps;
-using SELREFEN.Win7.UI.Controls.Navigation;
+using SELREFEN.Win7.UI.Controls.Buttons;
 using SELREFEN.Win7.UI.Controls.Now;
 using SELREFEN.Win7.UI.Controls.Seasonal;
 using SELREFEN.Win7.UI.Controls.Video;
@@ -46,7 +46,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                                                                                  ShowHeader = false,
                                                                                  ShowFooter = false
                                                                              });
-                    NavTextButton.ChangeSelection("DAILY", "NAVBAR");
+                    SilverToggleButton.ChangeSelection("DAILY", "NAVBAR");
                     break;
                 case Models.Promos.InternalLinks.Hourly:
                     Messenger.Send<ChangeMainWindow>(new ChangeMainWindow()
@@ -57,7 +57,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                                                                                  ShowHeader = false,
                                                                                  ShowFooter = false
                                                                              });
-                    NavTextButton.ChangeSelection("HOURLY", "NAVBAR");
+                    SilverToggleButton.ChangeSelection("HOURLY", "NAVBAR");
                     break;
                 // The Map link opens NowCtrl and selects NOW, not the maps view.
                 case Models.Promos.InternalLinks.Map:
@@ -69,7 +69,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                                                                                      ShowHeader = false,
                                                                                      ShowFooter = false
                                                                                  });
-                    NavTextButton.ChangeSelection("NOW", "NAVBAR");
+                    SilverToggleButton.ChangeSelection("NOW", "NAVBAR");
                     break;
                 // Seasonal is the only target that keeps the header, body and footer and does not
                 // go full screen.
@@ -82,7 +82,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                                                                                  ShowHeader = true,
                                                                                  ShowFooter = true
                                                                              });
-                    NavTextButton.ChangeSelection("SEASONAL", "NAVBAR");
+                    SilverToggleButton.ChangeSelection("SEASONAL", "NAVBAR");
                     break;
             }
             // Sent after every click so the banner ad refreshes along with the new view.

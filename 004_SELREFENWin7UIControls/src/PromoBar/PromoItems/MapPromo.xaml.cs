@@ -12,7 +12,7 @@ using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Services.Weather;
 using SELREFEN.Win7.UI.Controls.Maps;
-using SELREFEN.Win7.UI.Controls.Navigation;
+using SELREFEN.Win7.UI.Controls.Buttons;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
 {
@@ -122,7 +122,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                                             ShowFooter = false,
                                             ShowAd = false
                                         });
-            NavTextButton.ChangeSelection("MAPS", "NAVBAR");
+            SilverToggleButton.ChangeSelection("MAPS", "NAVBAR");
             Messenger.Send<RefreshBannerAd>(new RefreshBannerAd());
         }
     }

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Controls.Navigation;
+using SELREFEN.Win7.UI.Controls.Buttons;
 using SELREFEN.Win7.UI.Controls.Video;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
@@ -60,7 +60,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                                                                              ShowFooter = false,
                                                                              ShowAd = false
                                                                          });
-            NavTextButton.ChangeSelection("VIDEO", "NAVBAR");
+            SilverToggleButton.ChangeSelection("VIDEO", "NAVBAR");
         }
 
     }

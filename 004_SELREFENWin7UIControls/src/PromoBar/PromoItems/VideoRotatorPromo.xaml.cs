@@ -10,7 +10,7 @@ using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Models.Video;
 using System.Windows.Threading;
-using SELREFEN.Win7.UI.Controls.Navigation;
+using SELREFEN.Win7.UI.Controls.Buttons;
 using SELREFEN.Win7.UI.Controls.Video;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
@@ -126,7 +126,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
             });
 
             // Keeps the navigation bar's VIDEO entry selected to match the opened view.
-            NavTextButton.ChangeSelection("VIDEO", "NAVBAR");
+            SilverToggleButton.ChangeSelection("VIDEO", "NAVBAR");
         }
     }
 }

@@ -1,0 +1,80 @@
+using System.Linq;
+using SELREFEN.Win7.Models.Messages;
+using SELREFEN.Win7.Models.Video;
+using SELREFEN.Win7.Services.Messaging;
+using SELREFEN.Win7.UI.Controls.Video;
+using Xunit;
+
+namespace SELREFEN.Win7.Tests
+{
+    /// <summary>
+    /// The video page's view model: the news list from VideoProvider, what plays, and the next clip.
+    /// </summary>
+    public class VideoTests
+    {
+        private const string NewsUrl = "http://media.example/multimedia/syndication/news/MRSSAdaptive.xml";
+
+        private static string Feed(params string[] titles)
+        {
+            return "<videos>" + string.Concat(titles.Select(t => string.Format(
+                "<video><clipid>1</clipid><title>{0}</title><thumbnailURL>http://img.example/{0}_122.jpg</thumbnailURL>" +
+                "<videoURLs><win8NoAdURL>http://video.example/{0}.mp4</win8NoAdURL></videoURLs></video>", t))) + "</videos>";
+        }
+
+        private static VideoMainViewModel Load(object dataParameter, out VideoPlay first)
+        {
+            MapTests.LoadSettings();
+            var vm = new VideoMainViewModel { DataParameter = dataParameter };
+            first = TestHost.WaitFor<VideoPlay>(() => TestHost.OnUi(vm.Load));
+            return vm;
+        }
+
+        [Fact]
+        public void TheNewsClipsPlayInTurnAsEachOneCompletes()
+        {
+            TestHost.Serve(NewsUrl, Feed("One", "Two", "Three"));
+            VideoPlay first;
+            var vm = Load(null, out first);
+            try
+            {
+                Assert.Equal(new[] { "One", "Two", "Three" }, vm.VideoList.Select(v => v.Title));
+                Assert.Equal("One", first.VideoToPlay.Title);
+
+                var next = TestHost.WaitFor<VideoPlay>(() => Messenger.Send(new VideoComplete()));
+                Assert.Equal("Two", next.VideoToPlay.Title);
+                Assert.True(vm.VideoList[1].IsPlaying);
+                Assert.False(vm.VideoList[0].IsPlaying);
+            }
+            finally
+            {
+                TestHost.OnUi(vm.UnLoad);
+            }
+        }
+
+        [Fact]
+        public void AClipOpenedFromAPromoPlaysFirstAndIsListedOnce()
+        {
+            TestHost.Serve(NewsUrl, Feed("One", "Two", "Three"));
+            VideoPlay first;
+            var vm = Load(new Video { Title = "Three", VideoUrl = "http://video.example/Three.mp4" }, out first);
+            TestHost.OnUi(vm.UnLoad);
+
+            Assert.Equal("Three", first.VideoToPlay.Title);
+            Assert.Equal(new[] { "Three", "One", "Two" }, vm.VideoList.Select(v => v.Title));
+        }
+
+        [Fact]
+        public void AFailedFeedGivesAnEmptyList()
+        {
+            MapTests.LoadSettings();
+            TestHost.Serve(NewsUrl, "not a feed");
+            var vm = new VideoMainViewModel();
+            TestHost.OnUi(vm.Load);
+            TestHost.OnUi(vm.UnLoad);
+
+            Assert.NotNull(vm.VideoList);
+            Assert.Empty(vm.VideoList);
+            Assert.Null(vm.NowPlaying);
+        }
+    }
+}
