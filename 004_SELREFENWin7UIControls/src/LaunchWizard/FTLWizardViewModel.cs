@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using SELREFEN.Win7.Infrastructure.Analytics;
 using SELREFEN.Win7.Models.Backgrounds;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Offers;
@@ -196,6 +195,10 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard
                     AppServices.Settings.LocalSettings.BkgThemeType = ThemeType.AbstractSmoke;
                     AppServices.Settings.SaveLocalSettings();
                 }
+
+                // The wizard records that it finished, as SummaryViewModel.NextPage does.
+                AppServices.Settings.LocalSettings.IsFTLWizardCompleted = true;
+                AppServices.Settings.SaveLocalSettings();
 
                 // The main window is switched to NowCtrl before AppInitialized is sent.
                 Messenger.Send(new ChangeMainWindow

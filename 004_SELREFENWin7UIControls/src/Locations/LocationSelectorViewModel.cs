@@ -7,7 +7,6 @@ using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.UI.Windows.Main;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.Models.Advertising;
 using SELREFEN.Win7.UI.Controls.Maps;
 using SELREFEN.Win7.UI.Controls.Video;
 

@@ -138,14 +138,14 @@ namespace SELREFEN.Win7.UI.Controls.Settings
         /// </summary>
         private void ShowHelp()
         {
-            AppServices.Metrics.SendBeacon(BeaconType.HelpContentViewed);
+            AppServices.Metrics.SendBeacon(BeaconType.Help);
 
             Process.Start("iexplore.exe", "http://feedback.example/knowledgebase/topics/4177-desktop-apps");
         }
 
         private void ShowFeedback()
         {
-            AppServices.Metrics.SendBeacon(BeaconType.FeedbackClicked);
+            AppServices.Metrics.SendBeacon(BeaconType.Feedback);
 
             Process.Start("iexplore.exe", "http://feedback.example/forums/131831-desktop-apps");
             
@@ -160,12 +160,12 @@ namespace SELREFEN.Win7.UI.Controls.Settings
         
         /// <summary>
         /// Both toggles come from one stored value, so at most one is checked. A unit system other
-        /// than Metric or Imperial leaves both unchecked.
+        /// than Metric or English leaves both unchecked.
         /// </summary>
         private void Init()
         {
             Celsius.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.Metric;
-            Farenheit.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.Imperial;
+            Farenheit.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.English;
         }
 
         private void CelsiusClick(object sender, RoutedEventArgs e)
@@ -182,7 +182,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings
 
             Messenger.Send(new UnitSystemUpdated());
 
-            AppServices.Metrics.SendBeacon(BeaconType.UnitSelected, new Dictionary<string, string>{{"UnitSelected", "Celcius"}});
+            AppServices.Metrics.SendBeacon(BeaconType.UnitsConversion, new Dictionary<string, string>{{"UnitSelected", "Celcius"}});
         }
 
         private void FarenheitClick(object sender, RoutedEventArgs e)
@@ -192,12 +192,12 @@ namespace SELREFEN.Win7.UI.Controls.Settings
             Farenheit.IsChecked = true;
 
             // Saved before the message for the same reason as in CelsiusClick.
-            AppServices.Settings.LocalSettings.Units = UnitSystem.Imperial;
+            AppServices.Settings.LocalSettings.Units = UnitSystem.English;
             AppServices.Settings.SaveLocalSettings();
 
             Messenger.Send(new UnitSystemUpdated());
 
-            AppServices.Metrics.SendBeacon(BeaconType.UnitSelected, new Dictionary<string, string>{{"UnitSelected", "Farenheit"}});
+            AppServices.Metrics.SendBeacon(BeaconType.UnitsConversion, new Dictionary<string, string>{{"UnitSelected", "Farenheit"}});
         }
         #endregion Methods 
     }

@@ -27,6 +27,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.EULA
             // An empty policy leaves the existing text in place.
             if (!string.IsNullOrEmpty(policyString))
             {
+                EULAPolicy.SelectAll();
                 EULAPolicy.Selection.Text = policyString;
             }
         }

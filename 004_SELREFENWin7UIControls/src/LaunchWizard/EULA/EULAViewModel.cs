@@ -60,7 +60,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.EULA
             // The beacon is sent only on acceptance.
             if (IsEULAAccepted)
             {
-                AppServices.Metrics.SendBeacon(BeaconType.AcceptEULA);
+                AppServices.Metrics.SendBeacon(BeaconType.EulaAgree);
             }
         }
     }

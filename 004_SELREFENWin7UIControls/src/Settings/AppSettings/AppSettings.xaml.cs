@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Controls.Settings.ColdFluAlert;
 
 namespace SELREFEN.Win7.UI.Controls.Settings.AppSettings
 {

@@ -102,7 +102,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.AppSettings
         /// </summary>
         private void AutoStartApp(object selectedSwitch)
         {
-            AppServices.Metrics.SendBeacon(BeaconType.AutoStartSettings);
+            AppServices.Metrics.SendBeacon(BeaconType.AutoStartApp);
 
             // Case is ignored, so "on" and "ON" both match. Any other text changes nothing, and a
             // null parameter throws on ToString.
@@ -170,7 +170,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.AppSettings
                     break;
             }
 
-            AppServices.Metrics.SendBeacon(BeaconType.MinimizedSettings);
+            AppServices.Metrics.SendBeacon(BeaconType.StartMinimized);
         }
 
         /// <summary>

@@ -9,6 +9,7 @@ using SELREFEN.Win7.Services;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.UI.Controls.Settings.LocationAlerts;
+using SELREFEN.Win7.UI.Helpers;
 
 namespace SELREFEN.Win7.UI.Controls.Settings.Theme
 {
@@ -41,7 +42,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.Theme
             //if the selected theme is already the same as whats currently selected, no need to do anything
             if (AppServices.Settings.LocalSettings.BkgThemeType == vm.SelectedTheme.Type) return;
 
-            AppServices.Metrics.SendBeacon(Models.Metrics.BeaconType.ThemeSelected, new Dictionary<string, string> { { "ThemeSelected", vm.SelectedTheme.Type.ToString() } });
+            AppServices.Metrics.SendBeacon(Models.Metrics.BeaconType.SelectedTheme, new Dictionary<string, string> { { "ThemeSelected", vm.SelectedTheme.Type.ToString() } });
 
             vm.SelectedTheme = newTheme;
 
