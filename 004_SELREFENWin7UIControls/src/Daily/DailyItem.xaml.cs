@@ -107,7 +107,7 @@ namespace SELREFEN.Win7.UI.Controls.Daily
 
         void ShowDetail()
         {
-            AppServices.Metrics.SendBeacon(BeaconType.BeaconDailyDetail);
+            AppServices.Metrics.SendBeacon(BeaconType.DailyDetails);
             // Subscribe before Begin so the completion is not missed. The handler unsubscribes
             // itself, so each expand refreshes the ad once.
             ExpandDetail.Storyboard.Completed += ExpandDetailCompleted;

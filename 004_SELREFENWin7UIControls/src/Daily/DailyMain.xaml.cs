@@ -1,5 +1,4 @@
 using System.Windows;
-using SELREFEN.Win7.UI.Infrastructure;
 
 namespace SELREFEN.Win7.UI.Controls.Daily
 {

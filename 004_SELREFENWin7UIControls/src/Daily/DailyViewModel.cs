@@ -41,7 +41,7 @@ namespace SELREFEN.Win7.UI.Controls.Daily
 			Messenger.Register<ViewLocationUpdated>(OnViewLocUpdated);
 			Messenger.Register<DailyUpdated>(OnDailyUpdated);
 
-			AppServices.Metrics.SendBeacon(BeaconType.OnDaily);
+			AppServices.Metrics.SendBeacon(BeaconType.WeatherFiveDay);
 
 			Init(loc);
 

@@ -3,7 +3,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using SELREFEN.Win7.Models.Location;
-using SELREFEN.Win7.Models.MediaCatalog;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;

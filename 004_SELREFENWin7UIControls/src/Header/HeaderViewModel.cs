@@ -8,7 +8,6 @@ using SELREFEN.Win7.Services.Weather;
 using SELREFEN.Win7.UI.Controls;
 using SELREFEN.Win7.UI.Controls.Hourly;
 using SELREFEN.Win7.UI.Controls.Maps;
-using SELREFEN.Win7.UI.Controls.Radar;
 
 namespace SELREFEN.Win7.UI.Controls.Header
 {

@@ -32,7 +32,7 @@ namespace SELREFEN.Win7.UI.Controls.Hourly
             Location loc = AppServices.Locations.CurrentViewLocation;
             Messenger.Register<ViewLocationUpdated>(OnViewLocUpdated);
             Messenger.Register<HourlyUpdated>(OnHourlyUpdated);
-            AppServices.Metrics.SendBeacon(BeaconType.HourlyTileClick);
+            AppServices.Metrics.SendBeacon(BeaconType.WeatherHourly);
             Init(loc);
             base.Load();
         }        

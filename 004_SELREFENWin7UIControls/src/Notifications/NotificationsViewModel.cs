@@ -12,7 +12,7 @@ using SELREFEN.Win7.Services.Messaging;
 namespace SELREFEN.Win7.UI.Controls.Notifications
 {
     /// <summary>
-    /// Banner state for severe alerts (Extreme and Watch) at the viewed place. Rain messages are
+    /// Banner state for severe alerts (Severe and NonSevere) at the viewed place. Rain messages are
     /// not counted here; the conditions panel shows them.
     /// </summary>
     public class NotificationsViewModel : BaseViewModel
@@ -109,8 +109,8 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
         {
             //Get the count for all notifications that arent rain
             Count = AppServices.Notifications.NotificationItems
-                        .Count(o => (o.Type == NotificationType.Extreme ||
-                                     o.Type == NotificationType.Watch) &&
+                        .Count(o => (o.Type == NotificationType.Severe ||
+                                     o.Type == NotificationType.NonSevere) &&
                                      o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key);
             IsAlertVisible = Count > 0 ? Visibility.Visible : Visibility.Collapsed;
 
@@ -122,8 +122,8 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
             // A lower Severity is more severe. Alerts of severity 3 and 1 give topsort 1 and a
             // crimson banner. Min would throw on an empty sequence, but the Count check above
             // rules that out.
-            int topsort = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Extreme ||
-                                                                                  o.Type == NotificationType.Watch) &&
+            int topsort = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Severe ||
+                                                                                  o.Type == NotificationType.NonSevere) &&
                                                                                   o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key)
                                                                                   .Min(o => o.Severity);
 
@@ -131,21 +131,21 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
 
             // TopSevere and Alerts use the same ascending order, so TopSevere is the first entry
             // in Alerts. Alerts with equal severity keep their source order.
-            TopSevere = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Extreme ||
-                                                                                o.Type == NotificationType.Watch) &&
+            TopSevere = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Severe ||
+                                                                                o.Type == NotificationType.NonSevere) &&
                                                                                 o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key)
                                                                                 .OrderBy(o => o.Severity).FirstOrDefault();
 
-            var tem = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Extreme ||
-                                                                              o.Type == NotificationType.Watch) &&
+            var tem = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Severe ||
+                                                                              o.Type == NotificationType.NonSevere) &&
                                                                               o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key).OrderBy(x => x.Severity);
 
 
             Alerts = new NotificationCollection(tem);
 
             // Exactly one alert shows its own description. Two or more show the fixed text.
-            if (AppServices.Notifications.NotificationItems.Count(o => (o.Type == NotificationType.Extreme ||
-                                                                        o.Type == NotificationType.Watch) &&
+            if (AppServices.Notifications.NotificationItems.Count(o => (o.Type == NotificationType.Severe ||
+                                                                        o.Type == NotificationType.NonSevere) &&
                                                                         o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key) == 1)
             {
                 if (TopSevere != null)

@@ -27,7 +27,7 @@ namespace SELREFEN.Win7.UI.Controls.Now
             //Refresh to display banner ad
             Messenger.Send(new RefreshBannerAd());
 
-            AppServices.Metrics.SendBeacon(BeaconType.LocationChange);
+            AppServices.Metrics.SendBeacon(BeaconType.CurrCondMoreFavorite);
         }
 
         private void LeftNavClicked(object sender, RoutedEventArgs e)
@@ -37,7 +37,7 @@ namespace SELREFEN.Win7.UI.Controls.Now
             //Refresh to display banner ad
             Messenger.Send(new RefreshBannerAd());
 
-            AppServices.Metrics.SendBeacon(BeaconType.LocationChange);
+            AppServices.Metrics.SendBeacon(BeaconType.CurrCondMoreFavorite);
         }
         #endregion
     }

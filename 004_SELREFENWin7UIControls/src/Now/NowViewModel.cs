@@ -186,7 +186,7 @@ namespace SELREFEN.Win7.UI.Controls.Now
             if (DesignMode)
                 return;
 
-            AppServices.Metrics.SendBeacon(BeaconType.View);
+            AppServices.Metrics.SendBeacon(BeaconType.WeatherNow);
             //Register the home screen messages
 
             Messenger.Register<ObsUpdated>(OnObsUpdated);
@@ -306,8 +306,8 @@ namespace SELREFEN.Win7.UI.Controls.Now
                 if (phases != null)
                     MoonPhase = phases.Count >= 1 ? string.Format("{0}", phases[0].Phrase) : "n/a";
 
-                // The alert toggle reflects whether loc is already among the alert locations.
-                WxNotifications = AppServices.Settings.LocalSettings.AlertLocations.Any(o => o.Location.Key == loc.Key);
+                // The alert toggle reflects whether loc is an active alert location.
+                WxNotifications = AppServices.Settings.LocalSettings.AlertLocations.Any(o => o.Location.Key == loc.Key && o.IsActiveAlert);
                 ShowInTaskBar = AppServices.Settings.LocalSettings.TaskBarLocation.Key == loc.Key;
 
                 UpdateRainNotification();
@@ -317,7 +317,7 @@ namespace SELREFEN.Win7.UI.Controls.Now
         private void UpdateRainNotification()
         {
             // Only the first rain notification for the viewed place is shown.
-            var rain = AppServices.Notifications.NotificationItems.Where(o => o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key && o.Type == NotificationType.Rain);
+            var rain = AppServices.Notifications.NotificationItems.Where(o => o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key && o.Type == NotificationType.Precip);
             var temp = rain.FirstOrDefault();
 
             if (temp != null)

@@ -1,0 +1,34 @@
+using System;
+using System.Linq;
+using SELREFEN.Win7.UI.Controls.Daily;
+using Xunit;
+
+namespace SELREFEN.Win7.Tests
+{
+    public class DailyTests
+    {
+        [Fact]
+        public void TheDailyPageShowsTenDaysFromTodayOnTwoPagesOfFive()
+        {
+            var loc = Forecasts.Place("daily");
+            // Noon of each day from today on, as epoch seconds of the place (offset 0).
+            var noon = (int)(DateTime.Now.Date.AddHours(12) - new DateTime(1970, 1, 1)).TotalSeconds;
+            var days = string.Concat(Enumerable.Range(0, 12).Select(i =>
+                "<forecast><validDate>" + (noon + i * 86400) + "</validDate><maxTemp>" + (70 + i) + "</maxTemp>" +
+                "<day><icon>32</icon><phrase>Sunny</phrase></day></forecast>"));
+            TestHost.Serve(Forecasts.Url("df", loc, "&day=0,1,2,3,4,5,6,7,8,9&locale=" + Forecasts.Locale), "<df>" + days + "</df>");
+            Forecasts.View(loc);
+
+            var vm = new DailyViewModel();
+            TestHost.OnUi(vm.Load);
+            Forecasts.WaitUntil(() => vm.PageTwoItems.Count == 5);
+            TestHost.OnUi(vm.UnLoad);
+
+            Assert.Equal(new[] { "Today", "70°", "Today", "Tonight" },
+                         new[] { vm.PageOneItems[0].Title, vm.PageOneItems[0].HighTemp, vm.PageOneItems[0].Day.Title, vm.PageOneItems[0].Night.Title });
+            Assert.Equal(5, vm.PageOneItems.Count);
+            Assert.Equal(new[] { 5, 9 }, new[] { vm.PageTwoItems[0].Position, vm.PageTwoItems[4].Position });
+            Assert.Equal("79°", vm.PageTwoItems[4].HighTemp);
+        }
+    }
+}
