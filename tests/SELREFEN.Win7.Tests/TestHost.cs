@@ -29,6 +29,8 @@ namespace SELREFEN.Win7.Tests
             var thread = new Thread(() =>
             {
                 dispatcher = Dispatcher.CurrentDispatcher;
+                // As under WPF, awaits started on the UI thread continue on it.
+                SynchronizationContext.SetSynchronizationContext(new UiContext());
                 DispatcherHelper.Init();
                 ready.Set();
                 Dispatcher.Run();
@@ -38,6 +40,8 @@ namespace SELREFEN.Win7.Tests
             thread.Start();
             ready.WaitOne();
             Dispatcher = dispatcher;
+            // Settings saved by an earlier run beside the test host are not this run's.
+            IsolatedStorageHelper.DeleteStore();
         }
 
         /// <summary>
@@ -57,6 +61,25 @@ namespace SELREFEN.Win7.Tests
             Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)), "the UI thread did not run the action");
             if (error != null)
                 throw new Exception("On the UI thread: " + error.Message, error);
+        }
+
+        /// <summary>
+        /// Mono's DispatcherSynchronizationContext hangs here, so posts go through BeginInvoke.
+        /// </summary>
+        private class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => d(state)));
+            }
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (Dispatcher.CheckAccess())
+                    d(state);
+                else
+                    OnUi(() => d(state));
+            }
         }
 
         /// <summary>

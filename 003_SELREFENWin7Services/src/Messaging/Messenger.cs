@@ -30,19 +30,17 @@ namespace SELREFEN.Win7.Services.Messaging
 
 		public static void Register<T>(Action<T> callback) where T : MessageBase
 		{
-			if (Messages.ContainsKey(typeof(T)))
-			{
-                // Adding to an existing list takes no lock, and Send may be enumerating the same
-                // list on a pool thread.
-                var messages = Messages[typeof(T)];
-                messages.Add(callback);
-                return;
-			}
-
-			var list = new List<Object>();
-			list.Add(callback);
+            // The lists change under the lock, and Send enumerates a copy taken under it.
             lock (Messages)
             {
+                if (Messages.ContainsKey(typeof(T)))
+                {
+                    Messages[typeof(T)].Add(callback);
+                    return;
+                }
+
+                var list = new List<Object>();
+                list.Add(callback);
                 Messages.Add(typeof(T), list);
             }
 		}
@@ -67,13 +65,17 @@ namespace SELREFEN.Win7.Services.Messaging
 		{
 			await Task.Run(() =>
 			   {
-				   if (!Messages.ContainsKey(typeof(T)))
-					   return;
+				   List<Object> calls;
+				   lock (Messages)
+				   {
+					   if (!Messages.ContainsKey(typeof(T)))
+						   return;
 
-				   // The list is looked up by the runtime type but cast to Action<T> for the
-				   // static T. A message subtype sent through a base-typed T therefore finds a
-				   // different key than the one checked just above.
-				   var calls = Messages[msg.GetType()];
+					   // The list is looked up by the runtime type but cast to Action<T> for the
+					   // static T. A message subtype sent through a base-typed T therefore finds a
+					   // different key than the one checked just above.
+					   calls = new List<Object>(Messages[msg.GetType()]);
+				   }
 				   foreach (var call in calls)
 				   {
 					   if (call == null)
