@@ -7,7 +7,6 @@ using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu;
 using SELREFEN.Win7.UI.Controls.Seasonal.Pollen;
-using SELREFEN.Win7.UI.Controls.Settings.ColdFluAlert;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal
 {
@@ -96,7 +95,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal
         {
             SeasonalAllergy allergy = (SeasonalAllergy) Enum.Parse(typeof (SeasonalAllergy), season.ToString());
             this.IsBeauty = allergy == SeasonalAllergy.Beauty;
-            this.IsColdFlu = allergy == SeasonalAllergy.Cold_Flu;
+            this.IsColdFlu = allergy == SeasonalAllergy.ColdFlu;
             this.IsPollen = allergy == SeasonalAllergy.Pollen;
             Messenger.Send(new RefreshBannerAd());
             this.SetSeasonalPage(allergy);
@@ -105,12 +104,12 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal
         private void SetSeasonalPage(SeasonalAllergy seasonalAllergy)
         {
             // Any selection other than cold/flu, including Beauty, is recorded as Pollen.
-            CurrentTab = (this.IsColdFlu == true)? SeasonalAllergy.Cold_Flu : SeasonalAllergy.Pollen;
+            CurrentTab = (this.IsColdFlu == true)? SeasonalAllergy.ColdFlu : SeasonalAllergy.Pollen;
 
             // Beauty sends no page message, so the host keeps the page it already shows.
             switch (seasonalAllergy)
             {
-                case SeasonalAllergy.Cold_Flu:
+                case SeasonalAllergy.ColdFlu:
                     Messenger.Send(new SeasonalPage { ControlType = typeof(ColdFlu.ColdFlu) });
                     break;
 

@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using SELREFEN.Win7.Models;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Models.Weather;
-using SELREFEN.Win7.UI.Common;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {

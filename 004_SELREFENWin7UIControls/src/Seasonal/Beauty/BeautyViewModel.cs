@@ -8,9 +8,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
     using SELREFEN.Win7.Models.Location;
     using SELREFEN.Win7.Models.Weather;
     using SELREFEN.Win7.Services;
-    using SELREFEN.Win7.Services.Placemark;
     using SELREFEN.Win7.Services.Weather;
-    using SELREFEN.Win7.UI.Common;
 
     /// <summary>
     /// Describes Beauty ViewModel calclulates and holdes beauty data
@@ -416,7 +414,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
             var today = DailyForecastColl.FirstOrDefault(o => o.ValidDate.Value.Date == DateTime.Now.Date);                   
             
                 // Day gives DayWx, and any other DayPart gives NightWx.
-                if (day.DayPart == global::DayPart.Day)
+                if (day.DayPart == DayPart.Day)
                 {
                     CurrentForeCast = today.DayWx;
                 }

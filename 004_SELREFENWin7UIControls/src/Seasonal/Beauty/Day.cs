@@ -1,4 +1,5 @@
 using System;
+using SELREFEN.Win7.Models.Weather;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {

@@ -24,7 +24,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         {
             // The beacon goes out before the browser starts, so the click is counted even if
             // Process.Start throws.
-            AppServices.Metrics.SendBeacon(BeaconType.PreventionTreatmentClicked);
+            AppServices.Metrics.SendBeacon(BeaconType.FluPreventLink);
             // This always launches Internet Explorer, whatever the default browser is.
             System.Diagnostics.Process.Start("iexplore.exe", "http://www.healthportal.example/activities/health/coldandflu/");
         }

@@ -1,13 +1,9 @@
 using System;
 using System.Linq;
 using SELREFEN.Win7.Models.Weather;
-using SELREFEN.Win7.UI.Controls.Seasonal.Allergy;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Weather;
 using SELREFEN.Win7;
-using SELREFEN.Win7.Models.LifeStyles;
-using SELREFEN.Win7.Services.LifeStyles;
-using SELREFEN.Win7.Services.Logging;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Models.Messages;
@@ -84,7 +80,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
             // fetch first yields, before data arrives.
             Init();
             Messenger.Register<ViewLocationUpdated>(OnViewLocationUpdated);
-            AppServices.Metrics.SendBeacon(BeaconType.ColdNFluActivityEntered);
+            AppServices.Metrics.SendBeacon(BeaconType.ColdFlu);
         }
 
         /// <summary>
@@ -186,8 +182,14 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         /// </summary>
         async void Init()
         {
-            // A reload, such as after a location change, always restarts at the first page.
+            // A reload, such as after a location change, always restarts at the first page and
+            // drops the previous location's reports, text and paging.
             currentIndex = 0;
+            maxSplitIndex = 0;
+            FluActivityDisplay = new FluActivityCollection();
+            NoDataText = string.Empty;
+            IsUpNavVisible = false;
+            IsDownNavVisible = false;
             FluReportText = "Flu Report for " + AppServices.Locations.CurrentViewLocation.State;
             SeasonalProvider seasonProvider = new SeasonalProvider();
 
@@ -211,8 +213,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
             }
             else
             {
-                // With no reports, only this text is set and the paging properties are left as
-                // they were.
+                // With no reports, only this text is set; the paging stays as reset above.
                 NoDataText = "No Data Available";
             }
         }

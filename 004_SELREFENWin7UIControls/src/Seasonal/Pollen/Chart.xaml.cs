@@ -1,6 +1,5 @@
 using System.Windows;
 using SELREFEN.Win7.Models.Weather;
-using SELREFEN.Win7.Services.Logging;
 using System;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
@@ -61,13 +60,13 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
             // Any other index type leaves the label as it was before.
             switch (pollenChart.Pollen.IndexType)
             {
-                case WxIndexType.Tree:
+                case WxIndexType.TreePollen:
                     pollenChart.Allergy.Text = "Tree Pollen";
                     break;
-                case WxIndexType.Grass:
+                case WxIndexType.GrassPollen:
                     pollenChart.Allergy.Text = "Grass Pollen";
                     break;
-                case WxIndexType.Weed:
+                case WxIndexType.WeedPollen:
                     pollenChart.Allergy.Text = "Weed Pollen";
                     break;
             }

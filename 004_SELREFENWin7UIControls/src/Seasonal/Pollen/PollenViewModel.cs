@@ -10,7 +10,6 @@ using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Services.Weather;
-using SELREFEN.Win7.UI.Controls.Alerts;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
 {
@@ -163,7 +162,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
         public override void Load()
         {
             base.Load();
-            AppServices.Metrics.SendBeacon(BeaconType.ViewSeasonal);
+            AppServices.Metrics.SendBeacon(BeaconType.Pollen);
 
             //Register
             Messenger.Register<ViewLocationUpdated>(this.OnViewLocationUpdated);
@@ -216,9 +215,9 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
         private async void Init(int index)
         {
             var svc = new SeasonalProvider();
-            this.GrassPollenCollection = await svc.GetIndexCollection(AppServices.Locations.CurrentViewLocation, WxIndexType.Grass_Pollen);
-            this.WeedPollenCollection = await svc.GetIndexCollection(AppServices.Locations.CurrentViewLocation, WxIndexType.Weed_Pollen);
-            this.TreePollenCollection = await svc.GetIndexCollection(AppServices.Locations.CurrentViewLocation, WxIndexType.Tree_Pollen);            
+            this.GrassPollenCollection = await svc.GetIndexCollection(AppServices.Locations.CurrentViewLocation, WxIndexType.GrassPollen);
+            this.WeedPollenCollection = await svc.GetIndexCollection(AppServices.Locations.CurrentViewLocation, WxIndexType.WeedPollen);
+            this.TreePollenCollection = await svc.GetIndexCollection(AppServices.Locations.CurrentViewLocation, WxIndexType.TreePollen);            
             // Headers are set only after all three fetches, so they reflect the collections just
             // loaded.
             this.SetDayHeader(this.GrassPollenCollection, this.WeedPollenCollection, this.TreePollenCollection);   
@@ -236,7 +235,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
 
         private void ShowNav(object navigation)
         {
-            Services.AppServices.Metrics.SendBeacon(Models.Metrics.BeaconType.ViewSeasonalPollenTab);
+            Services.AppServices.Metrics.SendBeacon(Models.Metrics.BeaconType.PollenDateChange);
             // The match ignores case through ToUpper, and unrecognised values change nothing
             // beyond the beacon. A null parameter throws on ToString.
             switch (navigation.ToString().ToUpper())
@@ -312,7 +311,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
             // counts as today.
             if (idx.DateAndTime != null && idx.DateAndTime.Value.Date == DateTime.Now.Date)
             {
-                return (idx.DayPart == DayPart.N) ? "Tonight" : "Today";
+                return (idx.DayPart == DayPart.Night) ? "Tonight" : "Today";
             }
             else if (idx.DateAndTime != null && idx.DateAndTime.Value.Date == DateTime.Now.Date.AddDays(1))
             {
