@@ -6,6 +6,7 @@ using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.UI.Behaviors;
+using SELREFEN.Win7.UI.Controls.Locations;
 namespace SELREFEN.Win7.UI.Controls.Header
 {
     /// <summary>
@@ -35,5 +36,13 @@ namespace SELREFEN.Win7.UI.Controls.Header
 			Messenger.Send(new PreviousLocation());
 			Messenger.Send(new RefreshBannerAd());
 		}	
+
+		/// <summary>
+		/// Opens the location selector over the page.
+		/// </summary>
+		private void LocationsClicked(object sender, RoutedEventArgs e)
+		{
+			Messenger.Send(new ChangeMainWindow { ControlType = typeof(LocationSelector), IsOverlay = true });
+		}
     }
 }

@@ -4,6 +4,7 @@ using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
+using SELREFEN.Win7.UI.Controls.Locations;
 
 namespace SELREFEN.Win7.UI.Controls.Now
 {
@@ -38,6 +39,14 @@ namespace SELREFEN.Win7.UI.Controls.Now
             Messenger.Send(new RefreshBannerAd());
 
             AppServices.Metrics.SendBeacon(BeaconType.CurrCondMoreFavorite);
+        }
+
+        /// <summary>
+        /// Opens the location selector over the page.
+        /// </summary>
+        private void LocationsClicked(object sender, RoutedEventArgs e)
+        {
+            Messenger.Send(new ChangeMainWindow { ControlType = typeof(LocationSelector), IsOverlay = true });
         }
         #endregion
     }
