@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Threading;
 using SELREFEN.Win7.Models.Messages;
@@ -11,6 +13,7 @@ using Xunit;
 
 // The services share static state (AppServices, the messenger, the cache), so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: SELREFEN.Win7.Tests.OnTestHost]
 
 namespace SELREFEN.Win7.Tests
 {
@@ -29,6 +32,9 @@ namespace SELREFEN.Win7.Tests
             var thread = new Thread(() =>
             {
                 dispatcher = Dispatcher.CurrentDispatcher;
+                // The services are made here, as in the program: the tray icon they build would
+                // give any other thread a WinForms context that nothing pumps.
+                RuntimeHelpers.RunClassConstructor(typeof(AppServices).TypeHandle);
                 // As under WPF, awaits started on the UI thread continue on it.
                 SynchronizationContext.SetSynchronizationContext(new UiContext());
                 DispatcherHelper.Init();
@@ -145,6 +151,17 @@ namespace SELREFEN.Win7.Tests
         public static string Data(string name)
         {
             return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name));
+        }
+    }
+
+    /// <summary>
+    /// Starts the test host before every test, so no test touches the services first.
+    /// </summary>
+    public class OnTestHostAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(MethodInfo methodUnderTest)
+        {
+            RuntimeHelpers.RunClassConstructor(typeof(TestHost).TypeHandle);
         }
     }
 
