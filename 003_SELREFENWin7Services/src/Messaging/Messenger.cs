@@ -32,10 +32,12 @@ namespace SELREFEN.Win7.Services.Messaging
 		{
 			if (Messages.ContainsKey(typeof(T)))
 			{
-                // Adding to an existing list takes no lock, and Send may be enumerating the same
-                // list on a pool thread.
+                // Adding takes the lock under which Send copies the list.
                 var messages = Messages[typeof(T)];
-                messages.Add(callback);
+                lock (Messages)
+                {
+                    messages.Add(callback);
+                }
                 return;
 			}
 
@@ -67,13 +69,19 @@ namespace SELREFEN.Win7.Services.Messaging
 		{
 			await Task.Run(() =>
 			   {
-				   if (!Messages.ContainsKey(typeof(T)))
-					   return;
+				   // The handlers are copied under the lock, so a Register or UnRegister meanwhile
+				   // does not break the loop below.
+				   List<Object> calls;
+				   lock (Messages)
+				   {
+					   if (!Messages.ContainsKey(typeof(T)))
+						   return;
 
-				   // The list is looked up by the runtime type but cast to Action<T> for the
-				   // static T. A message subtype sent through a base-typed T therefore finds a
-				   // different key than the one checked just above.
-				   var calls = Messages[msg.GetType()];
+					   // The list is looked up by the runtime type but cast to Action<T> for the
+					   // static T. A message subtype sent through a base-typed T therefore finds a
+					   // different key than the one checked just above.
+					   calls = new List<Object>(Messages[msg.GetType()]);
+				   }
 				   foreach (var call in calls)
 				   {
 					   if (call == null)
