@@ -1,10 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Net;
+using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
+using System.Xml.Serialization;
+using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
+using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using Xunit;
@@ -22,6 +28,13 @@ namespace SELREFEN.Win7.Tests
     {
         public static readonly Dispatcher Dispatcher;
 
+        /// <summary>
+        /// The weather data server address the tests set: a closed local port, so what a test does
+        /// not Serve fails at once, as when offline. Locale is what the providers put in their URLs.
+        /// </summary>
+        public const string Ds2 = "http://127.0.0.1:9/";
+        public static readonly string Locale = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+
         static TestHost()
         {
             var ready = new ManualResetEvent(false);
@@ -38,6 +51,108 @@ namespace SELREFEN.Win7.Tests
             thread.Start();
             ready.WaitOne();
             Dispatcher = dispatcher;
+
+            // The program reads its version from the entry assembly, which the test runner leaves
+            // unset; running this assembly's empty Main makes it the entry assembly (1.0.0).
+            AppDomain.CurrentDomain.ExecuteAssembly(typeof(TestHost).Assembly.Location);
+            // The program builds its services on the UI thread, which then owns their timers.
+            OnUi(() => RuntimeHelpers.RunClassConstructor(typeof(AppServices).TypeHandle));
+        }
+
+        public static void Main()
+        {
+        }
+
+        /// <summary>
+        /// The server settings as the first start of SettingsService leaves them (its fetch fails
+        /// here, so they are the defaults), pointed at the Ds2 address.
+        /// </summary>
+        public static ServerSettings Settings()
+        {
+            if (AppServices.Settings.LocalSettings == null)
+                WaitFor<SettingsInitialized>(() => OnUi(AppServices.Settings.Start));
+            var server = AppServices.Settings.ServerSettings;
+            server.DS2ServerAddress = Ds2;
+            server.DS2ApiKey = "k";
+            return server;
+        }
+
+        /// <summary>
+        /// Starts the services on the UI thread; disposing the result stops them there.
+        /// </summary>
+        public static IDisposable Run(params IAppService[] services)
+        {
+            OnUi(() => Array.ForEach(services, s => s.Start()));
+            return new Stopper(() => OnUi(() => Array.ForEach(services, s => s.Stop())));
+        }
+
+        private sealed class Stopper : IDisposable
+        {
+            private readonly Action stop;
+            public Stopper(Action stop) { this.stop = stop; }
+            public void Dispose() { stop(); }
+        }
+
+        /// <summary>
+        /// Makes loc the viewing location, as the location service does, and waits until its
+        /// receivers have it.
+        /// </summary>
+        public static void View(Location loc)
+        {
+            WaitFor<ViewLocationUpdated>(() => AppServices.Locations.CurrentViewLocation = loc, m => m.CurrentViewLocation == loc);
+        }
+
+        /// <summary>
+        /// Listens from now on for the next message of type T that match accepts.
+        /// </summary>
+        public static Task<T> Next<T>(Func<T, bool> match = null) where T : MessageBase
+        {
+            var result = new TaskCompletionSource<T>();
+            Action<T> handler = null;
+            handler = m =>
+            {
+                if (match == null || match(m))
+                {
+                    Messenger.UnRegister(handler);
+                    result.TrySetResult(m);
+                }
+            };
+            OnUi(() => Messenger.Register(handler));
+            return result.Task;
+        }
+
+        public static T Get<T>(Task<T> task)
+        {
+            Assert.True(task.Wait(TimeSpan.FromSeconds(20)), "no " + typeof(T).Name + " arrived");
+            return task.Result;
+        }
+
+        /// <summary>
+        /// Waits until condition holds.
+        /// </summary>
+        public static void Until(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "the condition was not met in time");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// A file as the program saved it in DiskStorage beside the executable.
+        /// </summary>
+        public static T Stored<T>(string name)
+        {
+            var path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageHelper.DiskStoragefolder, name);
+            using (var stream = File.OpenRead(path))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
+        }
+
+        public static Location Loc(string key, string city = "Atlanta")
+        {
+            return new Location { Key = key, Name = city, City = city, State = "GA", CountryCode = "US" };
         }
 
         /// <summary>
