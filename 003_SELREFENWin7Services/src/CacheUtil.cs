@@ -20,11 +20,15 @@ namespace SELREFEN.Win7.Services
 
         private static void PurgeCache(object sender, EventArgs e)
         {
-            foreach (var pair in State)
+            // Providers read and write the cache from pool threads, so every access takes the lock.
+            lock (State)
             {
-                if (pair.Value.ExpirationTime < DateTime.Now)
+                foreach (var pair in State)
                 {
-                    pair.Value.Result = null;
+                    if (pair.Value.ExpirationTime < DateTime.Now)
+                    {
+                        pair.Value.Result = null;
+                    }
                 }
             }
         }
@@ -34,7 +38,10 @@ namespace SELREFEN.Win7.Services
             if (!string.IsNullOrEmpty(key) && !string.IsNullOrEmpty(data))
             {
                 var cacheData = new CacheData {Key = key, Result = data, ExpirationTime = DateTime.Now + expiration};
-                State[key] = cacheData;
+                lock (State)
+                {
+                    State[key] = cacheData;
+                }
             }
         }
 
@@ -44,14 +51,17 @@ namespace SELREFEN.Win7.Services
             if (string.IsNullOrEmpty(key)) 
                 return cacheData;
 
-            if (!State.Keys.Contains(key)) 
-                return cacheData;
-
-            cacheData = State[key];
-
-            if (cacheData.ExpirationTime < DateTime.Now)
+            lock (State)
             {
-                cacheData.Result = null;
+                if (!State.Keys.Contains(key)) 
+                    return cacheData;
+
+                cacheData = State[key];
+
+                if (cacheData.ExpirationTime < DateTime.Now)
+                {
+                    cacheData.Result = null;
+                }
             }
 
             return cacheData;
@@ -59,8 +69,11 @@ namespace SELREFEN.Win7.Services
 
         public static void RemoveKey(string key)
         {
-            if (State.Keys.Contains(key))
-                State.Remove(key);
+            lock (State)
+            {
+                if (State.Keys.Contains(key))
+                    State.Remove(key);
+            }
         }
 
         public static Dictionary<string,CacheData> GetCacheData()
