@@ -33,7 +33,7 @@ namespace SELREFEN.Win7.Services.Installation
 
         public void Stop()
         {
-
+            Messenger.UnRegister<AppInitialized>(OnAppInit);
         }
 
         private void OnAppInit(AppInitialized msg)
