@@ -13,7 +13,10 @@ namespace SELREFEN.Win7.Tests
 {
     public class LocationTests
     {
-        private static readonly LocationService Locations = AppServices.Locations;
+        private static LocationService Locations
+        {
+            get { return AppServices.Locations; }
+        }
 
         [Fact]
         public void AddNextPreviousAndRemoveMoveTheViewAndAreStored()
@@ -63,6 +66,7 @@ namespace SELREFEN.Win7.Tests
                 });
                 AppServices.Settings.LocalSettings.IsFTLWizardCompleted = wizardCompleted;
 
+                // SettingsInitialized as SettingsService sends it once the settings are loaded.
                 List<FirstTimeLaunch> first = null;
                 var inits = TestHost.Collect<LocationsInitialized>(
                     () => first = TestHost.Collect<FirstTimeLaunch>(

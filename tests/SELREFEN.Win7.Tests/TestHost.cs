@@ -55,8 +55,26 @@ namespace SELREFEN.Win7.Tests
             // The program reads its version from the entry assembly, which the test runner leaves
             // unset; running this assembly's empty Main makes it the entry assembly (1.0.0).
             AppDomain.CurrentDomain.ExecuteAssembly(typeof(TestHost).Assembly.Location);
-            // The program builds its services on the UI thread, which then owns their timers.
-            OnUi(() => RuntimeHelpers.RunClassConstructor(typeof(AppServices).TypeHandle));
+            // The program builds its services on the UI thread, which then owns their timers. Their
+            // tray icon makes WinForms the thread's synchronization context, whose queue nothing
+            // pumps here; the program's awaits on the UI thread resume on the dispatcher instead.
+            OnUi(() =>
+            {
+                RuntimeHelpers.RunClassConstructor(typeof(AppServices).TypeHandle);
+                SynchronizationContext.SetSynchronizationContext(new UiContext());
+            });
+        }
+
+        /// <summary>
+        /// Posts to the UI dispatcher through the one overload Mono implements (its
+        /// DispatcherSynchronizationContext throws).
+        /// </summary>
+        private sealed class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => d(state)));
+            }
         }
 
         public static void Main()
