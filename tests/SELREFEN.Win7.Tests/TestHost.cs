@@ -1,12 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Globalization;
 using System.Net;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Threading;
+using System.Xml.Serialization;
+using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
+using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using Xunit;
@@ -25,6 +30,13 @@ namespace SELREFEN.Win7.Tests
     {
         public static readonly Dispatcher Dispatcher;
 
+        /// <summary>
+        /// The weather data server address the tests set: a closed local port, so what a test does
+        /// not Serve fails at once, as when offline. Locale is what the providers put in their URLs.
+        /// </summary>
+        public const string Ds2 = "http://127.0.0.1:9/";
+        public static readonly string Locale = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
+
         static TestHost()
         {
             var ready = new ManualResetEvent(false);
@@ -32,11 +44,6 @@ namespace SELREFEN.Win7.Tests
             var thread = new Thread(() =>
             {
                 dispatcher = Dispatcher.CurrentDispatcher;
-                // The services are made here, as in the program: the tray icon they build would
-                // give any other thread a WinForms context that nothing pumps.
-                RuntimeHelpers.RunClassConstructor(typeof(AppServices).TypeHandle);
-                // As under WPF, awaits started on the UI thread continue on it.
-                SynchronizationContext.SetSynchronizationContext(new UiContext());
                 DispatcherHelper.Init();
                 ready.Set();
                 Dispatcher.Run();
@@ -48,6 +55,126 @@ namespace SELREFEN.Win7.Tests
             Dispatcher = dispatcher;
             // Settings saved by an earlier run beside the test host are not this run's.
             IsolatedStorageHelper.DeleteStore();
+
+            // The program reads its version from the entry assembly, which the test runner leaves
+            // unset; running this assembly's empty Main makes it the entry assembly (1.0.0).
+            AppDomain.CurrentDomain.ExecuteAssembly(typeof(TestHost).Assembly.Location);
+            // The program builds its services on the UI thread, which then owns their timers. Their
+            // tray icon makes WinForms the thread's synchronization context, whose queue nothing
+            // pumps here; the program's awaits on the UI thread resume on the dispatcher instead.
+            OnUi(() =>
+            {
+                RuntimeHelpers.RunClassConstructor(typeof(AppServices).TypeHandle);
+                SynchronizationContext.SetSynchronizationContext(new UiContext());
+            });
+        }
+
+        /// <summary>
+        /// Posts to the UI dispatcher through the one overload Mono implements (its
+        /// DispatcherSynchronizationContext throws).
+        /// </summary>
+        private sealed class UiContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => d(state)));
+            }
+        }
+
+        public static void Main()
+        {
+        }
+
+        /// <summary>
+        /// The server settings as the first start of SettingsService leaves them (its fetch fails
+        /// here, so they are the defaults), pointed at the Ds2 address.
+        /// </summary>
+        public static ServerSettings Settings()
+        {
+            if (AppServices.Settings.LocalSettings == null)
+                WaitFor<SettingsInitialized>(() => OnUi(AppServices.Settings.Start));
+            var server = AppServices.Settings.ServerSettings;
+            server.DS2ServerAddress = Ds2;
+            server.DS2ApiKey = "k";
+            return server;
+        }
+
+        /// <summary>
+        /// Starts the services on the UI thread; disposing the result stops them there.
+        /// </summary>
+        public static IDisposable Run(params IAppService[] services)
+        {
+            OnUi(() => Array.ForEach(services, s => s.Start()));
+            return new Stopper(() => OnUi(() => Array.ForEach(services, s => s.Stop())));
+        }
+
+        private sealed class Stopper : IDisposable
+        {
+            private readonly Action stop;
+            public Stopper(Action stop) { this.stop = stop; }
+            public void Dispose() { stop(); }
+        }
+
+        /// <summary>
+        /// Makes loc the viewing location, as the location service does, and waits until its
+        /// receivers have it.
+        /// </summary>
+        public static void View(Location loc)
+        {
+            WaitFor<ViewLocationUpdated>(() => AppServices.Locations.CurrentViewLocation = loc, m => m.CurrentViewLocation == loc);
+        }
+
+        /// <summary>
+        /// Listens from now on for the next message of type T that match accepts.
+        /// </summary>
+        public static Task<T> Next<T>(Func<T, bool> match = null) where T : MessageBase
+        {
+            var result = new TaskCompletionSource<T>();
+            Action<T> handler = null;
+            handler = m =>
+            {
+                if (match == null || match(m))
+                {
+                    Messenger.UnRegister(handler);
+                    result.TrySetResult(m);
+                }
+            };
+            OnUi(() => Messenger.Register(handler));
+            return result.Task;
+        }
+
+        public static T Get<T>(Task<T> task)
+        {
+            Assert.True(task.Wait(TimeSpan.FromSeconds(20)), "no " + typeof(T).Name + " arrived");
+            return task.Result;
+        }
+
+        /// <summary>
+        /// Waits until condition holds.
+        /// </summary>
+        public static void Until(Func<bool> condition, int seconds = 20)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!condition())
+            {
+                Assert.True(DateTime.Now < end, "the condition was not met in time");
+                Thread.Sleep(50);
+            }
+        }
+
+        /// <summary>
+        /// A file as the program saved it in DiskStorage beside the executable.
+        /// </summary>
+        public static T Stored<T>(string name)
+        {
+            var path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageHelper.DiskStoragefolder, name);
+            using (var stream = File.OpenRead(path))
+                return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
+        }
+
+        public static Location Loc(string key, string city = "Atlanta")
+        {
+            return new Location { Key = key, Name = city, City = city, State = "GA", CountryCode = "US" };
         }
 
         /// <summary>
@@ -67,25 +194,6 @@ namespace SELREFEN.Win7.Tests
             Assert.True(done.WaitOne(TimeSpan.FromSeconds(30)), "the UI thread did not run the action");
             if (error != null)
                 throw new Exception("On the UI thread: " + error.Message, error);
-        }
-
-        /// <summary>
-        /// Mono's DispatcherSynchronizationContext hangs here, so posts go through BeginInvoke.
-        /// </summary>
-        private class UiContext : SynchronizationContext
-        {
-            public override void Post(SendOrPostCallback d, object state)
-            {
-                Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => d(state)));
-            }
-
-            public override void Send(SendOrPostCallback d, object state)
-            {
-                if (Dispatcher.CheckAccess())
-                    d(state);
-                else
-                    OnUi(() => d(state));
-            }
         }
 
         /// <summary>
