@@ -71,7 +71,8 @@ namespace SELREFEN.Win7.Services
         {
             lock (State)
             {
-                if (State.Keys.Contains(key))
+                // A null key, as from a provider whose address is not set, names no entry.
+                if (key != null && State.Keys.Contains(key))
                     State.Remove(key);
             }
         }

@@ -10,18 +10,18 @@ namespace SELREFEN.Win7.Tests
         [Fact]
         public void TheDailyPageShowsTenDaysFromTodayOnTwoPagesOfFive()
         {
-            var loc = Forecasts.Place("daily");
+            TestHost.Settings();
             // Noon of each day from today on, as epoch seconds of the place (offset 0).
             var noon = (int)(DateTime.Now.Date.AddHours(12) - new DateTime(1970, 1, 1)).TotalSeconds;
             var days = string.Concat(Enumerable.Range(0, 12).Select(i =>
                 "<forecast><validDate>" + (noon + i * 86400) + "</validDate><maxTemp>" + (70 + i) + "</maxTemp>" +
                 "<day><icon>32</icon><phrase>Sunny</phrase></day></forecast>"));
-            TestHost.Serve(Forecasts.Url("df", loc, "&day=0,1,2,3,4,5,6,7,8,9&locale=" + Forecasts.Locale), "<df>" + days + "</df>");
-            Forecasts.View(loc);
+            TestHost.Serve(TestHost.Ds2 + "df/daily.xml?key=k&day=0,1,2,3,4,5,6,7,8,9&locale=" + TestHost.Locale, "<df>" + days + "</df>");
+            TestHost.View(TestHost.Loc("daily"));
 
             var vm = new DailyViewModel();
             TestHost.OnUi(vm.Load);
-            Forecasts.WaitUntil(() => vm.PageTwoItems.Count == 5);
+            TestHost.Until(() => vm.PageTwoItems.Count == 5);
             TestHost.OnUi(vm.UnLoad);
 
             Assert.Equal(new[] { "Today", "70°", "Today", "Tonight" },

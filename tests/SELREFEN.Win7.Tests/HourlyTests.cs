@@ -9,14 +9,14 @@ namespace SELREFEN.Win7.Tests
         [Fact]
         public void TheHourlyPageShowsTheFirstSixteenHoursOnTwoPagesOfEight()
         {
-            var loc = Forecasts.Place("hourly");
+            TestHost.Settings();
             var hours = string.Concat(Enumerable.Range(0, 48).Select(i => "<hourlyforecast><temp>" + i + "</temp></hourlyforecast>"));
-            TestHost.Serve(Forecasts.Url("hf", loc, "&hours=48&locale=" + Forecasts.Locale), "<hf>" + hours + "</hf>");
-            Forecasts.View(loc);
+            TestHost.Serve(TestHost.Ds2 + "hf/hourly.xml?key=k&hours=48&locale=" + TestHost.Locale, "<hf>" + hours + "</hf>");
+            TestHost.View(TestHost.Loc("hourly"));
 
             var vm = new HourlyViewModel();
             TestHost.OnUi(vm.Load);
-            Forecasts.WaitUntil(() => vm.PageTwoItems.Count == 8);
+            TestHost.Until(() => vm.PageTwoItems.Count == 8);
             TestHost.OnUi(vm.UnLoad);
 
             Assert.Equal(new[] { "0°", "1°", "2°", "3°", "4°", "5°", "6°", "7°" }, vm.PageOneItems.Select(o => o.Temp));

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading;
@@ -12,6 +13,7 @@ using System.Xml.Serialization;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Settings;
+using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using Xunit;
@@ -96,6 +98,8 @@ namespace SELREFEN.Win7.Tests
             var server = AppServices.Settings.ServerSettings;
             server.DS2ServerAddress = Ds2;
             server.DS2ApiKey = "k";
+            // The expected values of the tests are in the data server's English units.
+            AppServices.Settings.LocalSettings.Units = UnitSystem.English;
             return server;
         }
 
@@ -286,7 +290,11 @@ namespace SELREFEN.Win7.Tests
 
         public LoopbackServer()
         {
-            var port = new Random().Next(20000, 60000);
+            // A port the system has just handed out is free.
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
             Root = "http://127.0.0.1:" + port + "/";
             listener.Prefixes.Add(Root);
             listener.Start();
