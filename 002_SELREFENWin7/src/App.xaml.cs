@@ -116,6 +116,7 @@ namespace SELREFEN.Win7
             // start still reach them.
             Messenger.Register<FirstTimeLaunch>(OnFirstTimeLaunch);
             Messenger.Register<AppInitialized>(OnAppInit);
+            Messenger.Register<BackgroundInitialized>(OnBackgroundInit);
             Messenger.Register<ShutDown>(OnShutDown);
             Messenger.Register<ShowMainWindow>(OnShowMainWindow);
             Messenger.Register<ShowSettings>(OnShowSettings);
@@ -133,7 +134,9 @@ namespace SELREFEN.Win7
 
         private void OnNetworkAddressChanged(object sender, EventArgs e)
         {
-            CheckNetWorkAvailability();
+            // NetworkChange raises its events on a thread of its own; the services start and stop
+            // on the UI thread, which owns their timers.
+            DispatcherHelper.InvokeAsync(CheckNetWorkAvailability);
         }
 
         /// <summary>
@@ -188,7 +191,7 @@ namespace SELREFEN.Win7
 
         private void OnNetworkAvailabilityChanged(object sender, NetworkAvailabilityEventArgs e)
         {
-            CheckNetWorkAvailability();
+            DispatcherHelper.InvokeAsync(CheckNetWorkAvailability);
         }
 
         public void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
@@ -272,7 +275,7 @@ namespace SELREFEN.Win7
             // settings are saved on every call.
             if (!AppServices.Settings.LocalSettings.IsFTLWizardCompleted)
             {
-                AppServices.Metrics.SendBeacon(BeaconType.ACTIVITY);
+                AppServices.Metrics.SendBeacon(BeaconType.FirstTimeLaunch);
             }
 
             var installService = new InstallerService();
@@ -293,6 +296,14 @@ namespace SELREFEN.Win7
         }
     
 
+
+    /// <summary>
+    /// Once the locations and the background are initialized on a normal launch, the app is.
+    /// </summary>
+    private void OnBackgroundInit(BackgroundInitialized msg)
+    {
+        Messenger.Send(new AppInitialized());
+    }
 
     public void OnAppInit(AppInitialized msg)
     {
@@ -319,6 +330,7 @@ namespace SELREFEN.Win7
         Messenger.UnRegister<FirstTimeLaunch>(OnFirstTimeLaunch);
         Messenger.UnRegister<ShowMainWindow>(OnShowMainWindow);
         Messenger.UnRegister<AppInitialized>(OnAppInit);
+        Messenger.UnRegister<BackgroundInitialized>(OnBackgroundInit);
         Messenger.UnRegister<ShutDown>(OnShutDown);
         Messenger.UnRegister<ShowSettings>(OnShowSettings);
         Messenger.UnRegister<ShowNotificationWindow>(OnShowNotificationWindow);

@@ -68,6 +68,8 @@ namespace SELREFEN.Win7.Services.Sockets
             if (this.pipeStream != null)
             {
                 this.pipeStream.Dispose();
+                // A later Start (after a network loss and regain) opens a new pipe.
+                this.pipeStream = null;
             }
         }
 
