@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
+using SELREFEN.Win7.Models.Ads;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Ads;
@@ -22,7 +23,7 @@ namespace SELREFEN.Win7.Tests
             server.AdvertisingConfig = "http://ads.test/config.json";
             TestHost.Serve(server.AdvertisingConfig,
                 "{\"adUnitPrefixes\":[{\"region\":\"US\",\"language\":\"en\",\"adUnitPrefix\":\"/7/desk\"}]," +
-                "\"adSlots\":[{\"slotName\":\"banner\",\"adUnitSuffix\":\"main\",\"requiresAdRefresh\":true,\"parameters\":[{\"name\":\"pos\",\"value\":\"top\"}]}]," +
+                "\"adSlots\":[{\"slotName\":\"hourly\",\"adUnitSuffix\":\"main\",\"requiresAdRefresh\":true,\"parameters\":[{\"name\":\"pos\",\"value\":\"top\"}]}]," +
                 "\"gpt_url\":{\"adurl\":\"http://ad.test/gpt\",\"videoadurl\":\"http://ad.test/vast\",\"umuri\":\"http://ad.test/um\"}}");
             AppServices.Advertisements.Config = null;
 
@@ -38,8 +39,12 @@ namespace SELREFEN.Win7.Tests
             Assert.Equal("US en /7/desk", string.Join(" ", config.Region, config.Language, config.AdUnitPrefix));
             Assert.Equal("http://ad.test/gpt http://ad.test/vast http://ad.test/um", string.Join(" ", config.AdParams, config.VideoAdParams, config.UnicornParams));
             var slot = config.AdSlots.Single();
-            Assert.Equal("banner main True", string.Join(" ", slot.SlotName, slot.AdUnitSuffix, slot.RequiresRefresh));
+            Assert.Equal("hourly main True", string.Join(" ", slot.SlotName, slot.AdUnitSuffix, slot.RequiresRefresh));
             Assert.Equal("pos=top", slot.Parameters.Select(p => p.Name + "=" + p.Value).Single());
+
+            // The banner of a page is the slot of the same name, whatever its case.
+            Assert.Equal("http://ad.test/gpt?adunit=%2F7%2Fdeskmain&pos=top", AppServices.Advertisements.GetBannerAdUrl(AdSlotTypes.Hourly));
+            Assert.Null(AppServices.Advertisements.GetBannerAdUrl(AdSlotTypes.Maps));
         }
 
         [Fact]

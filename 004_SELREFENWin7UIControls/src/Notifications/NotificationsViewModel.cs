@@ -164,7 +164,7 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
         /// Severity 1, 2 and 3 give crimson, orange-red and goldenrod. Any other value, such as 0
         /// or 4, gives navy.
         /// </summary>
-        private SolidColorBrush GetIconColor(int severity)
+        internal static SolidColorBrush GetIconColor(int severity)
         {
             switch (severity)
             {

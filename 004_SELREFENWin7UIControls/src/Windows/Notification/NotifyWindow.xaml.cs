@@ -4,6 +4,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using SELREFEN.Win7.UI.Controls.Notifications;
 
 namespace SELREFEN.Win7.UI.Windows.Notification
 {
@@ -35,7 +36,7 @@ namespace SELREFEN.Win7.UI.Windows.Notification
 
             if (info.IsAlertMode)
             {
-                Background = GetSeverityBrush(info.Severity);
+                Background = NotificationsViewModel.GetIconColor(info.Severity);
                 Foreground = Brushes.White;
             }
 
@@ -55,21 +56,6 @@ namespace SELREFEN.Win7.UI.Windows.Notification
                     notifyClosed();
                 }
             };
-        }
-
-        private static Brush GetSeverityBrush(int severity)
-        {
-            switch (severity)
-            {
-                case 1:
-                    return Brushes.Crimson;
-                case 2:
-                    return Brushes.OrangeRed;
-                case 3:
-                    return Brushes.Goldenrod;
-                default:
-                    return Brushes.Navy;
-            }
         }
 
         private void NotifyClicked(object sender, MouseButtonEventArgs e)
