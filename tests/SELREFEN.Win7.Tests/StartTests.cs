@@ -1,3 +1,5 @@
+using System;
+using SELREFEN.Win7.Models.Backgrounds;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
@@ -9,15 +11,18 @@ namespace SELREFEN.Win7.Tests
     public class StartTests
     {
         /// <summary>
-        /// A launch after the wizard: the services start as the App starts them, settings then
-        /// locations then the background are initialized, and the AppInitialized the App answers
-        /// with reaches the upgrade check.
+        /// A launch after the wizard: the services of the start, in the App's order (the pipe
+        /// server aside: Mono cannot stop it while it waits), initialize the settings, then the
+        /// locations, then the background, and the AppInitialized the App answers with reaches
+        /// the upgrade check.
         /// </summary>
         [Fact]
         public void ALaunchAfterTheWizardRunsFromSettingsToTheUpgradeCheck()
         {
             TestHost.Settings();
             AppServices.Settings.LocalSettings.IsFTLWizardCompleted = true;
+            // The theme a first launch keeps, which the built-in theme list holds.
+            AppServices.Settings.LocalSettings.BkgThemeType = ThemeType.Default;
             AppServices.Settings.SaveLocalSettings();
             AppServices.Locations.CurrentViewLocation = TestHost.Loc("start");
             AppServices.Locations.SaveToDisk();
@@ -25,16 +30,18 @@ namespace SELREFEN.Win7.Tests
             var locations = TestHost.Next<LocationsInitialized>();
             var background = TestHost.Next<BackgroundInitialized>();
 
-            try
+            IDisposable services = null;
+            var launches = TestHost.Collect<FirstTimeLaunch>(() =>
             {
-                var launches = TestHost.Collect<FirstTimeLaunch>(() =>
-                {
-                    TestHost.OnUi(AppServices.Start);
-                    TestHost.Get(settings);
-                    TestHost.Get(locations);
-                    TestHost.Get(background);
-                }, 0);
+                TestHost.OnUi(AppServices.BackgroundThemes.Start);
+                services = TestHost.Run(AppServices.Installer, AppServices.Locations, AppServices.Settings);
+                TestHost.Get(settings);
+                TestHost.Get(locations);
+                TestHost.Get(background);
+            }, 0);
 
+            using (services)
+            {
                 Assert.Empty(launches);
                 Assert.Equal("start", AppServices.Locations.CurrentViewLocation.Key);
 
@@ -43,10 +50,7 @@ namespace SELREFEN.Win7.Tests
                 server.ForceUpgrade = true;
                 Assert.False(TestHost.WaitFor<ShowForcedUpgrade>(() => Messenger.Send(new AppInitialized())).AllowOverride);
             }
-            finally
-            {
-                TestHost.OnUi(AppServices.Stop);
-            }
+            TestHost.OnUi(AppServices.BackgroundThemes.Stop);
         }
     }
 }

@@ -33,6 +33,11 @@ namespace SELREFEN.Win7.Tests
         public static readonly Dispatcher Dispatcher;
 
         /// <summary>
+        /// The last exception a handler threw on the UI thread, which would end the program.
+        /// </summary>
+        public static Exception UiError;
+
+        /// <summary>
         /// The weather data server address the tests set: a closed local port, so what a test does
         /// not Serve fails at once, as when offline. Locale is what the providers put in their URLs.
         /// </summary>
@@ -48,7 +53,19 @@ namespace SELREFEN.Win7.Tests
                 dispatcher = Dispatcher.CurrentDispatcher;
                 DispatcherHelper.Init();
                 ready.Set();
-                Dispatcher.Run();
+                // An exception on the UI thread fails the running test (see OnTestHost) and the
+                // thread goes on pumping for the next one.
+                while (true)
+                {
+                    try
+                    {
+                        Dispatcher.Run();
+                    }
+                    catch (Exception e)
+                    {
+                        UiError = e;
+                    }
+                }
             });
             thread.IsBackground = true;
             thread.SetApartmentState(ApartmentState.STA);
@@ -274,6 +291,13 @@ namespace SELREFEN.Win7.Tests
         public override void Before(MethodInfo methodUnderTest)
         {
             RuntimeHelpers.RunClassConstructor(typeof(TestHost).TypeHandle);
+        }
+
+        public override void After(MethodInfo methodUnderTest)
+        {
+            var error = Interlocked.Exchange(ref TestHost.UiError, null);
+            if (error != null)
+                throw new Exception("On the UI thread: " + error.Message, error);
         }
     }
 

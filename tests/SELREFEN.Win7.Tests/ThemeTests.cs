@@ -60,7 +60,8 @@ namespace SELREFEN.Win7.Tests
             using (var web = new LoopbackServer())
             {
                 Offer(ThemeType.Dogs, web.Root + "dogs/1.jpg");
-                TestHost.OnUi(AppServices.BackgroundThemes.Start);
+                // Start shows the default image; the test watches what comes after it.
+                TestHost.WaitFor<BackgroundImageUpdated>(() => TestHost.OnUi(AppServices.BackgroundThemes.Start));
                 try
                 {
                     using (TestHost.Run(AppServices.FileDownloader))
