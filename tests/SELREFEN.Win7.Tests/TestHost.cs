@@ -59,7 +59,9 @@ namespace SELREFEN.Win7.Tests
                 {
                     try
                     {
-                        Dispatcher.Run();
+                        // Once an exception has escaped Mono's Dispatcher.Run, every later Run
+                        // throws at once; a new frame goes on pumping.
+                        Dispatcher.PushFrame(new DispatcherFrame());
                     }
                     catch (Exception e)
                     {
