@@ -167,7 +167,8 @@ namespace SELREFEN.Win7
 
        /// <summary>
        /// Losing the connection shows the full-screen NoInternet page and stops services. Regaining
-       /// it restarts them, and only leaves NoInternet for NowCtrl; any other page stays.
+       /// it restarts them, and only leaves NoInternet: for the wizard while it is not completed,
+       /// for NowCtrl otherwise; any other page stays.
        /// </summary>
        private void CheckNetWorkAvailability()
         {
@@ -184,7 +185,10 @@ namespace SELREFEN.Win7
                 Messenger.Send(new NetworkAccessChanged { IsEnabled = true });
                 if (SELREFEN.Win7.UI.Windows.Main.MainWindow.GetCurrentPageType() == typeof(NoInternet))
                 {
-                    Messenger.Send(new ChangeMainWindow { ControlType = typeof(NowCtrl), ShowHeader = false });
+                    if (!AppServices.Settings.LocalSettings.IsFTLWizardCompleted)
+                        Messenger.Send(new ChangeMainWindow() { ControlType = typeof(FTLWizard), ShowBody = false, IsFullScreen = true, ShowHeader = false, ShowFooter = false, ShowAd=false});
+                    else
+                        Messenger.Send(new ChangeMainWindow { ControlType = typeof(NowCtrl), ShowHeader = false });
                 }
             }
         }

@@ -13,12 +13,17 @@ namespace SELREFEN.Win7.Tests
     public class VideoTests
     {
         private const string NewsUrl = "http://media.example/multimedia/syndication/news/MRSSAdaptive.xml";
+        private const string Feeds = "http://media.example/multimedia/syndication/";
 
         private static string Feed(params string[] titles)
         {
-            return "<videos>" + string.Concat(titles.Select(t => string.Format(
-                "<video><clipid>1</clipid><title>{0}</title><thumbnailURL>http://img.example/{0}_122.jpg</thumbnailURL>" +
-                "<videoURLs><win8NoAdURL>http://video.example/{0}.mp4</win8NoAdURL></videoURLs></video>", t))) + "</videos>";
+            return "<videos>" + string.Concat(titles.Select(t => Clip(t))) + "</videos>";
+        }
+
+        private static string Clip(string title, string more = "")
+        {
+            return string.Format("<video><clipid>1</clipid><title>{0}</title><thumbnailURL>http://img.example/{0}_122.jpg</thumbnailURL>" +
+                "<videoURLs><win8NoAdURL>http://video.example/{0}.mp4</win8NoAdURL></videoURLs>{1}</video>", title, more);
         }
 
         private static VideoMainViewModel Load(object dataParameter, out VideoPlay first)
@@ -61,6 +66,33 @@ namespace SELREFEN.Win7.Tests
 
             Assert.Equal("Three", first.VideoToPlay.Title);
             Assert.Equal(new[] { "Three", "One", "Two" }, vm.VideoList.Select(v => v.Title));
+        }
+
+        [Fact]
+        public void AMarketWithoutALocalClipGetsTheRegionalAndNationalForecasts()
+        {
+            TestHost.Serve(NewsUrl, Feed("News"));
+            TestHost.Serve(Feeds + "top100locals/MRSSAdaptive.xml", "<videos>" + Clip("Elsewhere", "<dma>501</dma>") + "</videos>");
+            TestHost.Serve(Feeds + "regionals/MRSSAdaptive.xml",
+                "<videos>" + Clip("Southeast", "<region>SE</region>") + Clip("Northwest", "<region>NW</region>") + "</videos>");
+            TestHost.Serve(Feeds + "nationalforecasts/MRSSAdaptive.xml", Feed("Nation"));
+            var loc = TestHost.Loc("30339");
+            loc.DmaID = 524;
+            loc.RGN4 = "SE";
+            TestHost.View(loc);
+            VideoPlay first;
+            var vm = Load(null, out first);
+            try
+            {
+                var played = TestHost.WaitFor<VideoPlay>(() => TestHost.OnUi(() => vm.ChangeCategoryCmd.Execute("Forecast")));
+
+                Assert.Equal("Southeast", played.VideoToPlay.Title);
+                Assert.Equal(new[] { "Southeast", "Nation" }, vm.VideoList.Select(v => v.Title));
+            }
+            finally
+            {
+                TestHost.OnUi(vm.UnLoad);
+            }
         }
 
         [Fact]

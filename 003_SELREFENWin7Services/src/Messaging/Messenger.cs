@@ -30,19 +30,19 @@ namespace SELREFEN.Win7.Services.Messaging
 
 		public static void Register<T>(Action<T> callback) where T : MessageBase
 		{
-            // The lists change under the lock, and Send enumerates a copy taken under it.
-            lock (Messages)
-            {
-                if (Messages.ContainsKey(typeof(T)))
-                {
-                    Messages[typeof(T)].Add(callback);
-                    return;
-                }
+			// The lists change under the lock, and Send enumerates a copy taken under it.
+			lock (Messages)
+			{
+				if (Messages.ContainsKey(typeof(T)))
+				{
+					Messages[typeof(T)].Add(callback);
+					return;
+				}
 
-                var list = new List<Object>();
-                list.Add(callback);
-                Messages.Add(typeof(T), list);
-            }
+				var list = new List<Object>();
+				list.Add(callback);
+				Messages.Add(typeof(T), list);
+			}
 		}
 
 		public static void UnRegister<T>(Action<T> callback) where T : MessageBase

@@ -473,15 +473,32 @@ namespace SELREFEN.Win7.Services.ThemeService
 
                         if (o.State == DownloadService.DownloadState.FileCompleted)
                         {
-                            cnt++;
+                            // Callbacks run on pool threads: the count each one takes decides
+                            // alone whether it completed the theme.
+                            var completedCount = Interlocked.Increment(ref cnt);
 
                             Messenger.Send(new BackgrndDownloadStatus (batchId)
                             {
                                 DownloadFailed = false,
-                                NoofdwnldrequestCompleted = cnt, 
+                                NoofdwnldrequestCompleted = completedCount, 
                                 TotaldwnldRequests = theme.Images.Count(),
                                 StatusMessage = msg
                             });
+
+                            // Once the final file completes, this sends a second status message in
+                            // addition to the per-file one above.
+                            if (completedCount == theme.Images.Count())
+                            {
+                                Messenger.Send(new BackgrndDownloadStatus(batchId)
+                                {
+                                    DownloadFailed = false,
+                                    NoofdwnldrequestCompleted = completedCount,
+                                    TotaldwnldRequests = theme.Images.Count(),
+                                    StatusMessage = msg
+                                });
+
+                                completed(true);
+                            }
                         }
 
                         if (o.State == DownloadService.DownloadState.Error)
@@ -495,21 +512,6 @@ namespace SELREFEN.Win7.Services.ThemeService
                             });
 
                             completed(false);
-                        }
-
-                        // Once the final file completes, this sends a second status message in
-                        // addition to the per-file one above.
-                        if (cnt == theme.Images.Count())
-                        {
-                            Messenger.Send(new BackgrndDownloadStatus(batchId)
-                            {
-                                DownloadFailed = false,
-                                NoofdwnldrequestCompleted = cnt,
-                                TotaldwnldRequests = theme.Images.Count(),
-                                StatusMessage = msg
-                            });
-
-                            completed(true);
                         }
                     });
             }

@@ -40,6 +40,7 @@ namespace SELREFEN.Win7.UI.Controls.Maps
         {
             Messenger.UnRegister<MapAnimationInfo>(OnMapAnimationInfo);
             ControlBar.ZoomMap -= ZoomMap;
+            layerManager.StopAnimation();
             layerManager.Dispose();
         }
 

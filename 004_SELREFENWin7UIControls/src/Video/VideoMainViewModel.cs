@@ -263,9 +263,10 @@ namespace SELREFEN.Win7.UI.Controls.Video
 
                     VideoCollection new2 = await prov.GetNationalVideos();
 
-                    // Forecast list order: the local clip first, then regional, then national
-                    // clips.
-                    forecast.Add(f1);
+                    // Forecast list order: the local clip first, when the location's market has
+                    // one, then regional, then national clips.
+                    if (f1 != null)
+                        forecast.Add(f1);
                     forecast.AddRange(new1);
                     forecast.AddRange(new2 ?? new VideoCollection());
 

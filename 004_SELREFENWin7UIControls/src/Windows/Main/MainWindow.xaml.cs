@@ -110,6 +110,9 @@ namespace SELREFEN.Win7.UI.Windows.Main
             FullScreen.Visibility = GetVisibility(msg.IsFullScreen);
             Footer.Visibility = GetVisibility(msg.ShowFooter && !msg.IsFullScreen);
             Ad.Visibility = GetVisibility(msg.ShowAd);
+
+            // Sent once the page is set, so the banner takes the new page's slot.
+            Messenger.Send(new RefreshBannerAd());
         }
 
         private static Visibility GetVisibility(bool isVisible)
