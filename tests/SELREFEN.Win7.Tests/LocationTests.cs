@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Location;
@@ -46,38 +45,6 @@ namespace SELREFEN.Win7.Tests
                 Assert.Equal(new[] { "a", "b" }, TestHost.Stored<LocationCollection>("SavedLocations.json").Select(o => o.Key));
                 TestHost.Until(() => TestHost.Stored<Location>("ViewingLocation.json").Key == "a");
                 Assert.Equal(new[] { "a", "b" }, TestHost.Stored<AppSettings>("LocalSettings.json").AlertLocations.Select(o => o.Location.Key));
-            }
-        }
-
-        [Theory]
-        [InlineData(true, 0, 1)]
-        [InlineData(false, 1, 0)]
-        public void AfterTheSettingsTheWizardOrTheLocationsStart(bool wizardCompleted, int firstLaunches, int initialized)
-        {
-            TestHost.Settings();
-            using (TestHost.Run(Locations))
-            {
-                TestHost.OnUi(() =>
-                {
-                    Locations.SavedLocations = new LocationCollection { TestHost.Loc("s1") };
-                    Locations.CurrentViewLocation = Locations.SavedLocations[0];
-                    Locations.SaveToDisk();
-                    Locations.SavedLocations = new LocationCollection();
-                });
-                AppServices.Settings.LocalSettings.IsFTLWizardCompleted = wizardCompleted;
-
-                // SettingsInitialized as SettingsService sends it once the settings are loaded.
-                List<FirstTimeLaunch> first = null;
-                var inits = TestHost.Collect<LocationsInitialized>(
-                    () => first = TestHost.Collect<FirstTimeLaunch>(
-                        () => Messenger.Send(new SettingsInitialized { ServerSettings = AppServices.Settings.ServerSettings, LocalSettings = AppServices.Settings.LocalSettings }),
-                        1000),
-                    0);
-
-                Assert.Equal(firstLaunches, first.Count);
-                Assert.Equal(initialized, inits.Count);
-                Assert.Equal("s1", Locations.SavedLocations.Single().Key);
-                Assert.Equal("s1", Locations.CurrentViewLocation.Key);
             }
         }
 

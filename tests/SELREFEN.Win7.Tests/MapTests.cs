@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Maps;
-using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Weather;
@@ -14,19 +13,10 @@ namespace SELREFEN.Win7.Tests
     /// </summary>
     public class MapTests
     {
-        /// <summary>
-        /// Local settings (units, the beacons' values) are read from disk when Settings starts.
-        /// </summary>
-        internal static void LoadSettings()
-        {
-            if (AppServices.Settings.LocalSettings == null)
-                TestHost.WaitFor<SettingsInitialized>(() => TestHost.OnUi(AppServices.Settings.Start), null, 30);
-        }
-
         [Fact]
         public async Task TheLayersComeFromTheTileSeriesListOldestFrameFirst()
         {
-            LoadSettings();
+            TestHost.Settings();
             AppServices.Settings.ServerSettings.TileSeriesListUrl = "http://tiles.example/series.xml";
             TestHost.Serve("http://tiles.example/series.xml",
                 "<tiles offset=\"0\"><radar maxZoom=\"9\" nativeZoom=\"4\">" +
@@ -48,7 +38,7 @@ namespace SELREFEN.Win7.Tests
         [Fact]
         public void TheLegendFollowsTheLayerAndTheUnits()
         {
-            LoadSettings();
+            TestHost.Settings();
             var units = AppServices.Settings.LocalSettings.Units;
             AppServices.Settings.ServerSettings.MapLegendUrl = "http://legend.example";
             try

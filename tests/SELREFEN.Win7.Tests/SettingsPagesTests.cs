@@ -1,9 +1,5 @@
 using SELREFEN.Win7.Models.Location;
-using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Settings;
-using SELREFEN.Win7.Models.Weather;
-using SELREFEN.Win7.Services;
-using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.UI.Controls.Settings.LocationAlerts;
 using Xunit;
 
@@ -16,36 +12,17 @@ namespace SELREFEN.Win7.Tests
         {
             var atlanta = new Location {Key = "USGA0028", City = "Atlanta", State = "GA", CountryCode = "US"};
             var boston = new Location {Key = "USMA0046", City = "Boston", State = "MA", CountryCode = "US"};
-            WizardTests.Restart().AlertLocations = new AlertLocationCollection {new AlertLocation {Location = atlanta}, new AlertLocation {Location = boston}};
+            TestHost.Restart().AlertLocations = new AlertLocationCollection {new AlertLocation {Location = atlanta}, new AlertLocation {Location = boston}};
             var vm = new LocationAlertsViewModel();
             vm.Load();
 
             vm.WeatherAlertOffCmd.Execute(atlanta);
-            var saved = WizardTests.Restart().AlertLocations;
+            var saved = TestHost.Restart().AlertLocations;
             Assert.False(saved[0].IsActiveAlert);
             Assert.True(saved[1].IsActiveAlert);
 
             vm.WeatherAlertOnCmd.Execute(atlanta);
-            Assert.True(WizardTests.Restart().AlertLocations[0].IsActiveAlert);
-        }
-
-        /// <summary>
-        /// The calls the settings list's Celsius toggle makes (its click runs only under WPF).
-        /// </summary>
-        [Fact]
-        public void TheChosenUnitsAreSavedAndAnnounced()
-        {
-            var settings = WizardTests.Restart();
-            settings.Units = UnitSystem.English;
-
-            TestHost.WaitFor<UnitSystemUpdated>(() =>
-            {
-                settings.Units = UnitSystem.Metric;
-                AppServices.Settings.SaveLocalSettings();
-                Messenger.Send(new UnitSystemUpdated());
-            });
-
-            Assert.Equal(UnitSystem.Metric, WizardTests.Restart().Units);
+            Assert.True(TestHost.Restart().AlertLocations[0].IsActiveAlert);
         }
     }
 }

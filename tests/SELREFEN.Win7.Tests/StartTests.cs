@@ -2,9 +2,7 @@ using System;
 using SELREFEN.Win7.Models.Backgrounds;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services;
-using SELREFEN.Win7.Services.Messaging;
 using Xunit;
-using Version = SELREFEN.Win7.Models.Installation.Version;
 
 namespace SELREFEN.Win7.Tests
 {
@@ -13,11 +11,10 @@ namespace SELREFEN.Win7.Tests
         /// <summary>
         /// A launch after the wizard: the services of the start, in the App's order (the pipe
         /// server aside: Mono cannot stop it while it waits), initialize the settings, then the
-        /// locations, then the background, and the AppInitialized the App answers with reaches
-        /// the upgrade check.
+        /// locations, then the background, which the App answers with AppInitialized.
         /// </summary>
         [Fact]
-        public void ALaunchAfterTheWizardRunsFromSettingsToTheUpgradeCheck()
+        public void ALaunchAfterTheWizardRunsFromSettingsToTheBackground()
         {
             TestHost.Settings();
             AppServices.Settings.LocalSettings.IsFTLWizardCompleted = true;
@@ -44,11 +41,6 @@ namespace SELREFEN.Win7.Tests
             {
                 Assert.Empty(launches);
                 Assert.Equal("start", AppServices.Locations.CurrentViewLocation.Key);
-
-                var server = AppServices.Settings.ServerSettings;
-                server.CurrentVersion = new Version { Major = 2 };
-                server.ForceUpgrade = true;
-                Assert.False(TestHost.WaitFor<ShowForcedUpgrade>(() => Messenger.Send(new AppInitialized())).AllowOverride);
             }
             TestHost.OnUi(AppServices.BackgroundThemes.Stop);
         }

@@ -123,6 +123,19 @@ namespace SELREFEN.Win7.Tests
         }
 
         /// <summary>
+        /// Restarts the settings service, which reads the saved local settings again.
+        /// </summary>
+        public static AppSettings Restart()
+        {
+            WaitFor<SettingsInitialized>(() => OnUi(() =>
+            {
+                AppServices.Settings.Stop();
+                AppServices.Settings.Start();
+            }));
+            return AppServices.Settings.LocalSettings;
+        }
+
+        /// <summary>
         /// Starts the services on the UI thread; disposing the result stops them there.
         /// </summary>
         public static IDisposable Run(params IAppService[] services)
@@ -274,14 +287,6 @@ namespace SELREFEN.Win7.Tests
         public static void Serve(string url, string body)
         {
             CacheUtil.WriteCache(new Uri(url).AbsoluteUri, body, TimeSpan.FromMinutes(15));
-        }
-
-        /// <summary>
-        /// A file of the test data folder.
-        /// </summary>
-        public static string Data(string name)
-        {
-            return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", name));
         }
     }
 

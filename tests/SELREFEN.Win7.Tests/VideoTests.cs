@@ -28,7 +28,7 @@ namespace SELREFEN.Win7.Tests
 
         private static VideoMainViewModel Load(object dataParameter, out VideoPlay first)
         {
-            MapTests.LoadSettings();
+            TestHost.Settings();
             var vm = new VideoMainViewModel { DataParameter = dataParameter };
             first = TestHost.WaitFor<VideoPlay>(() => TestHost.OnUi(vm.Load));
             return vm;
@@ -98,7 +98,7 @@ namespace SELREFEN.Win7.Tests
         [Fact]
         public void AFailedFeedGivesAnEmptyList()
         {
-            MapTests.LoadSettings();
+            TestHost.Settings();
             TestHost.Serve(NewsUrl, "not a feed");
             var vm = new VideoMainViewModel();
             TestHost.OnUi(vm.Load);

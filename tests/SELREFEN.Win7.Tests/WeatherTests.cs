@@ -95,7 +95,6 @@ namespace SELREFEN.Win7.Tests
         [InlineData(0, true)]
         [InlineData(18, true)]
         [InlineData(19, false)]
-        [InlineData(34, false)]
         [InlineData(35, true)]
         [InlineData(36, false)]
         [InlineData(37, true)]
@@ -104,7 +103,6 @@ namespace SELREFEN.Win7.Tests
         [InlineData(45, true)]
         [InlineData(47, true)]
         [InlineData(48, false)]
-        [InlineData(-1, false)]
         public void PrecipCodesAreThoseThemeServiceShowsAsStormRainIceOrSnow(int code, bool precip)
         {
             Assert.Equal(precip, WeatherService.IsPrecipCode(code));

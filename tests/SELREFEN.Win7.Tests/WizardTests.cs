@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Models.UserProfile;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.UI.Controls.LaunchWizard.EULA;
@@ -15,23 +14,10 @@ namespace SELREFEN.Win7.Tests
 {
     public class WizardTests
     {
-        /// <summary>
-        /// Restarts the settings service, which reads the saved local settings again.
-        /// </summary>
-        internal static AppSettings Restart()
-        {
-            TestHost.WaitFor<SettingsInitialized>(() => TestHost.OnUi(() =>
-            {
-                AppServices.Settings.Stop();
-                AppServices.Settings.Start();
-            }));
-            return AppServices.Settings.LocalSettings;
-        }
-
         [Fact]
         public void EulaAcceptanceIsSavedAndTheWizardMovesOn()
         {
-            Restart().IsEULAAccepted = false;
+            TestHost.Restart().IsEULAAccepted = false;
             // Without a metrics address the acceptance beacon throws.
             AppServices.Settings.ServerSettings.MetricConfig = "http://metrics.example/config.xml";
             var vm = new EULAViewModel();
@@ -42,13 +28,13 @@ namespace SELREFEN.Win7.Tests
             var change = TestHost.WaitFor<FTLWizardPageChange>(() => vm.LoadNextPage.Execute(null));
 
             Assert.True(change.canGoToNextPage);
-            Assert.True(Restart().IsEULAAccepted);
+            Assert.True(TestHost.Restart().IsEULAAccepted);
         }
 
         [Fact]
         public async Task TheProfilePageAddsTheFoundPlaceAsViewingLocationAndSavesTheProfile()
         {
-            Restart();
+            TestHost.Restart();
             AppServices.Settings.ServerSettings.DS2ServerAddress = "http://ds2.example/";
             TestHost.Serve("http://ds2.example/locsearch/Atlanta.xml?key=&locale=" + CultureInfo.CurrentUICulture.TwoLetterISOLanguageName,
                 "<locations><location key=\"USGA0028\" type=\"1\" countryCode=\"US\"><city>Atlanta</city><state>GA</state></location></locations>");
@@ -60,7 +46,7 @@ namespace SELREFEN.Win7.Tests
 
             Assert.True(change.canGoToNextPage);
             Assert.Equal("USGA0028", AppServices.Locations.CurrentViewLocation.Key);
-            var profile = Restart().UserProfile;
+            var profile = TestHost.Restart().UserProfile;
             Assert.Equal(Gender.Female, profile.UserGender);
             Assert.Equal(1980, profile.YearOfBirth);
         }
@@ -68,7 +54,7 @@ namespace SELREFEN.Win7.Tests
         [Fact]
         public void TheProfilePageWithoutPlaceOrYearShowsErrorsAndStays()
         {
-            Restart();
+            TestHost.Restart();
             var vm = new ProfileEntryViewModel {YearOfBirth = "19x0"};
             List<FTLWizardPageChange> changes = null;
 
@@ -85,18 +71,18 @@ namespace SELREFEN.Win7.Tests
         [Fact]
         public void TheWizardOpensAtStartUntilItsCompletionIsSaved()
         {
-            Restart().IsFTLWizardCompleted = false;
+            TestHost.Restart().IsFTLWizardCompleted = false;
             AppServices.Settings.SaveLocalSettings();
             AppServices.Locations.CurrentViewLocation = new Location {Key = "USNY0996", City = "New York", State = "NY", CountryCode = "US"};
             AppServices.Locations.SaveToDisk();
             TestHost.OnUi(AppServices.Locations.Start);
             try
             {
-                TestHost.WaitFor<FirstTimeLaunch>(() => Restart());
+                TestHost.WaitFor<FirstTimeLaunch>(() => TestHost.Restart());
 
                 AppServices.Settings.LocalSettings.IsFTLWizardCompleted = true;
                 AppServices.Settings.SaveLocalSettings();
-                var launches = TestHost.Collect<FirstTimeLaunch>(() => TestHost.WaitFor<LocationsInitialized>(() => Restart()), 300);
+                var launches = TestHost.Collect<FirstTimeLaunch>(() => TestHost.WaitFor<LocationsInitialized>(() => TestHost.Restart()), 300);
 
                 Assert.Empty(launches);
             }
