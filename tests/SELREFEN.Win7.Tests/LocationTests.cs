@@ -4,6 +4,7 @@ using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Services;
+using SELREFEN.Win7.Services.Extensions;
 using SELREFEN.Win7.Services.Locations;
 using SELREFEN.Win7.Services.Messaging;
 using Xunit;
@@ -100,6 +101,34 @@ namespace SELREFEN.Win7.Tests
             Assert.Equal("31201", found.Key);
             Assert.Equal("Macon, GA", found.Name);
             Assert.Equal("PopulatedPlace", found.TypeDescription);
+        }
+
+        [Fact]
+        public async Task WhenTheWeatherSearchFindsNothingAndTheKeyLookupFailsTheMapGeocoderIsAsked()
+        {
+            TestHost.Settings().BingApiKey = "b";
+            TestHost.Serve(TestHost.Ds2 + "locsearch/Valdosta.xml?key=k&locale=" + TestHost.Locale, "<locations/>");
+            TestHost.Serve("http://dev.virtualearth.net/REST/v1/Locations?output=xml&query=Valdosta&key=b&culture=" + System.Globalization.CultureInfo.CurrentUICulture.Name,
+                "<Response xmlns=\"http://schemas.microsoft.com/search/local/ws/rest/v1\"><ResourceSets><ResourceSet><Resources>" +
+                "<Location><Name>Valdosta, GA</Name><Point><Latitude>30.83</Latitude><Longitude>-83.28</Longitude></Point><EntityType>PopulatedPlace</EntityType></Location>" +
+                "</Resources></ResourceSet></ResourceSets></Response>");
+            TestHost.Serve(TestHost.Ds2 + "loc/get.xml?key=k&lat=30.83&lng=-83.28&locale=" + TestHost.Locale,
+                "<loc><location key=\"31601\" type=\"4\" countryCode=\"US\"><name>Valdosta</name><state>GA</state></location></loc>");
+
+            var found = (await new LocationProvider().LocationSearch("Valdosta")).Single();
+
+            Assert.Equal("31601", found.Key);
+        }
+
+        [Fact]
+        public void DeleteItemsRemovesOneSavedLocationPerItemGiven()
+        {
+            var a = TestHost.Loc("a");
+            var locs = new LocationCollection { a, TestHost.Loc("b"), a };
+
+            locs.DeleteItems(new[] { a });
+
+            Assert.Equal(new[] { "b", "a" }, locs.Select(o => o.Key));
         }
     }
 }

@@ -9,6 +9,23 @@ namespace SELREFEN.Win7.Tests
 {
     public class MessengerTests
     {
+        private class Shown : MessageBase
+        {
+        }
+
+        private class ShownAgain : Shown
+        {
+        }
+
+        [Fact]
+        public void AMessageSentAsItsBaseTypeReachesTheBaseTypesHandlers()
+        {
+            // Sent from the UI thread, as the program does, so a failure there fails the test.
+            var received = TestHost.WaitFor<Shown>(() => TestHost.OnUi(() => Messenger.Send<Shown>(new ShownAgain())));
+
+            Assert.IsType<ShownAgain>(received);
+        }
+
         [Fact]
         public void ARegisterRightAfterAnUnRegisterOfTheSameHandlerIsKept()
         {

@@ -65,6 +65,29 @@ namespace SELREFEN.Win7.Tests
         }
 
         [Fact]
+        public void PollenCallsATonightIndexTonight()
+        {
+            TestHost.Settings();
+            var loc = new Location { Key = "POLLEN2" };
+            TestHost.Serve(TestHost.Ds2 + "idx/POLLEN2.xml?key=k&indexType=grasspollen", string.Format(
+                "<idx><indexItem><indexItem><night><dateTime>{0}</dateTime><value>2</value></night></indexItem></indexItem></idx>", Epoch(0)));
+            TestHost.Serve(TestHost.Ds2 + "idx/POLLEN2.xml?key=k&indexType=weedpollen", "<idx/>");
+            TestHost.Serve(TestHost.Ds2 + "idx/POLLEN2.xml?key=k&indexType=treepollen", "<idx/>");
+            TestHost.View(loc);
+            var vm = new PollenViewModel();
+            TestHost.OnUi(vm.Load);
+            try
+            {
+                TestHost.Until(() => vm.GrassPollen != null);
+                Assert.Equal("Tonight", vm.Today);
+            }
+            finally
+            {
+                TestHost.OnUi(vm.UnLoad);
+            }
+        }
+
+        [Fact]
         public void ColdFluPagesTheLastYearsReportsFourAtATime()
         {
             TestHost.Settings();

@@ -1,7 +1,9 @@
 using System.Linq;
+using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Video;
 using SELREFEN.Win7.Services.Messaging;
+using SELREFEN.Win7.Services.Video;
 using SELREFEN.Win7.UI.Controls.Video;
 using Xunit;
 
@@ -93,6 +95,44 @@ namespace SELREFEN.Win7.Tests
             {
                 TestHost.OnUi(vm.UnLoad);
             }
+        }
+
+        [Fact]
+        public void FailedLocalAndRegionalFeedsStillGiveTheNationalForecasts()
+        {
+            TestHost.Serve(NewsUrl, Feed("News"));
+            TestHost.Serve(Feeds + "top100locals/MRSSAdaptive.xml", "not a feed");
+            TestHost.Serve(Feeds + "regionals/MRSSAdaptive.xml", "not a feed");
+            TestHost.Serve(Feeds + "nationalforecasts/MRSSAdaptive.xml", Feed("Nation"));
+            TestHost.View(TestHost.Loc("30340"));
+            VideoPlay first;
+            var vm = Load(null, out first);
+            try
+            {
+                var played = TestHost.WaitFor<VideoPlay>(() => TestHost.OnUi(() => vm.ChangeCategoryCmd.Execute("Forecast")));
+
+                Assert.Equal("Nation", played.VideoToPlay.Title);
+                Assert.Equal(new[] { "Nation" }, vm.VideoList.Select(v => v.Title));
+            }
+            finally
+            {
+                TestHost.OnUi(vm.UnLoad);
+            }
+        }
+
+        [Fact]
+        public async Task ASearchGivesTheMatchingClipsOfTheFeedsThatLoaded()
+        {
+            TestHost.Settings();
+            TestHost.Serve(NewsUrl, "<videos>" + Clip("Storm", "<description>A snow storm ahead</description>") +
+                Clip("Sun", "<description>A sunny weekend</description>") + "</videos>");
+            TestHost.Serve(Feeds + "top100locals/MRSSAdaptive.xml", "not a feed");
+            TestHost.Serve(Feeds + "regionals/MRSSAdaptive.xml", "not a feed");
+            TestHost.Serve(Feeds + "ontv/MRSSAdaptive.xml", "not a feed");
+
+            var found = await new VideoProvider().Search("storm");
+
+            Assert.Equal(new[] { "Storm" }, found.Select(v => v.Title));
         }
 
         [Fact]

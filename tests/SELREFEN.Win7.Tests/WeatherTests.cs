@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Models.Weather;
@@ -88,6 +90,34 @@ namespace SELREFEN.Win7.Tests
             finally
             {
                 AppServices.Settings.LocalSettings.Units = UnitSystem.English;
+            }
+        }
+
+        [Fact]
+        public async Task ABadNowcastIsFetchedAgainOnTheNextCall()
+        {
+            var server = TestHost.Settings();
+            using (var web = new LoopbackServer())
+            {
+                server.DS2ServerAddress = web.Root;
+                try
+                {
+                    web.Responses["/obs/w4.xml"] = Encoding.UTF8.GetBytes("<obs><observation key=\"w4\"><temp>72</temp></observation></obs>");
+                    web.Responses["/now_hirad/w4.xml"] = Encoding.UTF8.GetBytes("<now><hiradNowcast><phrase>Light Snow</phrase><snowfall>1</snowfall></hiradNowcast></now>");
+                    // A bad answer of the nowcast, cached as any answer is.
+                    TestHost.Serve(web.Root + "now_hirad/w4.xml?key=k", "Service Unavailable");
+                    var provider = new ObservationProvider();
+
+                    Assert.Null((await provider.GetCurrentCondition(TestHost.Loc("w4"), false, UnitSystem.English)).Key);
+                    var obs = await provider.GetCurrentCondition(TestHost.Loc("w4"), false, UnitSystem.English);
+
+                    Assert.Equal("w4", obs.Key);
+                    Assert.Equal("Light Snow", obs.Phrase);
+                }
+                finally
+                {
+                    server.DS2ServerAddress = TestHost.Ds2;
+                }
             }
         }
 

@@ -26,12 +26,14 @@ namespace SELREFEN.Win7.Services.Extensions
         }
 
         /// <summary>
-        /// Works on a copy of the sequence, so the caller's sequence is never changed.
+        /// Removes the first equal occurrence of each item to delete from the caller's collection,
+        /// as the List overload does. A sequence that is not a collection cannot be changed and throws.
         /// </summary>
         public static void DeleteItems<T>(this IEnumerable<T> sourceList, IEnumerable<T> itemsToDelete)
         {
-            var dList = sourceList.ToList();
-            dList.DeleteItems(itemsToDelete);
+            var dList = (ICollection<T>)sourceList;
+            foreach (var item in itemsToDelete.ToList())
+                dList.Remove(item);
         }
     }
 }

@@ -136,10 +136,10 @@ namespace SELREFEN.Win7.Services.Locations
 
                 foreach (var coordinate in allCoordinates)
                 {
-                    // A result without a point, or with an unparsable coordinate, has a null
-                    // latitude or longitude and is skipped. The weather data service needs both
-                    // values to resolve the place.
-                    if (coordinate.Coord.Latitude == null || coordinate.Coord.Longitude == null) continue;
+                    // A result without a point has a null Coord, and one with an unparsable
+                    // coordinate a null latitude or longitude; both are skipped. The weather data
+                    // service needs both values to resolve the place.
+                    if (coordinate.Coord == null || coordinate.Coord.Latitude == null || coordinate.Coord.Longitude == null) continue;
 
                     // Each geocoder hit costs one more request, made one after another, so ten
                     // hits mean ten sequential lookups.
@@ -195,9 +195,8 @@ namespace SELREFEN.Win7.Services.Locations
             catch
             {
                 CacheUtil.RemoveKey(uri);
-                // A failure yields an empty Location rather than null. Callers that test for null
-                // therefore treat it as a found location.
-                return new Location();
+                // A failure yields null, so callers that test for null find no location.
+                return null;
             }
         }
 
@@ -233,9 +232,8 @@ namespace SELREFEN.Win7.Services.Locations
             catch
             {
                 CacheUtil.RemoveKey(uri);
-                // As with the key lookup, a failure returns an empty Location rather than null.
-                // The geocoder fallback then adds it with no name or key.
-                return new Location();
+                // As with the key lookup, a failure returns null, and the geocoder fallback skips it.
+                return null;
             }
         }
 
@@ -389,8 +387,8 @@ namespace SELREFEN.Win7.Services.Locations
         private static LocationCollection BuildLocations(XDocument doc)
         {
             // Each "location" element anywhere in the document becomes one Location, in document
-            // order. A missing or unparsable "type" attribute gives Type 4, while TypeDescription
-            // reads the attribute's Value directly and throws when the attribute is absent.
+            // order. A missing or unparsable "type" attribute gives Type 4, and a missing one gives
+            // TypeDescription City.
             // Latitude, Longitude and TZ fall back to 0, so a location with no coordinates sits at
             // 0,0.
             var locs = from xml in doc.Descendants("location")
@@ -412,7 +410,7 @@ namespace SELREFEN.Win7.Services.Locations
                            RGN9 = ParseString(xml.Element("rgn9")),
                            State = ParseString(xml.Element("state")),
                            Type = ParseInt(xml.Attribute("type")) ?? 4,
-                           TypeDescription = ParseDs2LocType(xml.Attribute("type").Value),
+                           TypeDescription = ParseDs2LocType(ParseString(xml.Attribute("type"))),
                            TZ = ParseDouble(xml.Element("tz")) ?? 0,
                            ZipCode = ParseString(xml.Element("zip")),
                            ClaritasId = ParseString(xml.Element("cID"))

@@ -293,6 +293,10 @@ namespace SELREFEN.Win7.Services.Locations
 			// Clear the collection fo locations.
 			this.SavedLocations.Clear();
 
+			// Remove the alerts of the removed locations.
+			AppServices.Settings.LocalSettings.AlertLocations.Clear();
+			AppServices.Settings.SaveLocalSettings();
+
 			// Save the saved locations data to disk.
 			this.SaveToDisk();
 

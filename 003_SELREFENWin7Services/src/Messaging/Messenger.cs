@@ -71,10 +71,10 @@ namespace SELREFEN.Win7.Services.Messaging
 					   if (!Messages.ContainsKey(typeof(T)))
 						   return;
 
-					   // The list is looked up by the runtime type but cast to Action<T> for the
-					   // static T. A message subtype sent through a base-typed T therefore finds a
-					   // different key than the one checked just above.
-					   calls = new List<Object>(Messages[msg.GetType()]);
+					   // The list is looked up by the static T, the key checked just above and the
+					   // type its callbacks are cast to, so a message subtype sent through a
+					   // base-typed T reaches the base type's handlers.
+					   calls = new List<Object>(Messages[typeof(T)]);
 				   }
 				   foreach (var call in calls)
 				   {

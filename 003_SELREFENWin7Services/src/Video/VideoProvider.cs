@@ -98,10 +98,10 @@ namespace SELREFEN.Win7.Services.Video
 
         public async Task<SELREFEN.Win7.Models.Video.Video> GetLocalForecast(Location loc)
         {
-            var coll = await GetLocalForecasts().ConfigureAwait(false);
+            var coll = await GetLocalForecasts().ConfigureAwait(false) ?? new VideoCollection();
 
-            // GetLocalForecasts returns null when its download or parse fails, so this call then
-            // throws rather than returning null; a missing DmaID match yields null.
+            // GetLocalForecasts returns null when its download or parse fails, which finds no
+            // clip, so this returns null; a missing DmaID match yields null too.
             return coll.FirstOrDefault(o => o.DMA == loc.DmaID);
         }
 
@@ -132,9 +132,9 @@ namespace SELREFEN.Win7.Services.Video
 
         public async Task<VideoCollection> GetRegionalForecast(Location loc)
         {
-            var coll = await GetRegionalForecast().ConfigureAwait(false);
+            var coll = await GetRegionalForecast().ConfigureAwait(false) ?? new VideoCollection();
             // A clip is kept when its region matches either the four-region or the nine-region
-            // code of the location; a failed feed leaves coll null and this line throws.
+            // code of the location; a failed feed gives no clips.
             var filtered = coll.Where(o => o.RegionCode == loc.RGN4 || o.RegionCode == loc.RGN9);
 
             return new VideoCollection(filtered);
@@ -188,7 +188,7 @@ namespace SELREFEN.Win7.Services.Video
             var vids = new VideoCollection();
 
             // The four feeds are fetched one after another, so search time is their sum. Any feed
-            // that fails returns null and makes Filter throw.
+            // that fails returns null and adds no clips.
             var news = await this.GetNewsVideos().ConfigureAwait(false);
             var locals = await this.GetLocalForecasts().ConfigureAwait(false);
             var regional = await this.GetRegionalForecast().ConfigureAwait(false);
@@ -216,7 +216,7 @@ namespace SELREFEN.Win7.Services.Video
             var splits = key.Split(' ');
             var bAdd = true;
 
-            foreach (var vid in vids)
+            foreach (var vid in vids ?? new VideoCollection())
             {
                 foreach (var split in splits)
                 {

@@ -91,8 +91,8 @@ namespace SELREFEN.Win7.Services.Weather
 						o.DayWx.Narrative = unitsArr[0];
 					if (o.NightWx != null && unitsArr.Any())
 						o.NightWx.Narrative = unitsArr.Count() > 1 ? unitsArr[1] : unitsArr[0];
-					//MergedWx still merges while DayWx is null
-					if (o.MergedWx != null && unitsArr.Any() && o.NightWx != null)
+					//MergedWx still merges while DayWx or NightWx is null
+					if (o.MergedWx != null && unitsArr.Any())
 						o.MergedWx.Narrative = o.DayWx != null && o.DayWx.Narrative != null ? o.DayWx.Narrative : o.NightWx.Narrative;
 				}
 			}

@@ -130,8 +130,8 @@ namespace SELREFEN.Win7.Services.Weather
                 if (element != null)
                 {
                     currentCondition.Phrase = element.phrase;
-                    // A missing snowfall element makes Value throw. The catch then discards the
-                    // whole condition, not just the nowcast.
+                    // ParseDouble gives 0 for a missing snowfall element, so Value does not throw
+                    // here and the nowcast then reports no snowfall.
                     currentCondition.SnowFall = element.snowFall.Value;
                 }
                 // Units are converted last, so the values taken from the nowcast are converted
@@ -141,9 +141,10 @@ namespace SELREFEN.Win7.Services.Weather
             }
             catch
             {
-                // Only the observation URL's cache entry is cleared here, even when the nowcast
-                // download was the one that failed.
+                // Both the observation's and the nowcast's cache entries are cleared, so a bad
+                // response of either is fetched again on the next call.
                 CacheUtil.RemoveKey(currentConditionUrlString);
+                CacheUtil.RemoveKey(secondaryUrlString);
                 return new CurrentCondition();
             }
             

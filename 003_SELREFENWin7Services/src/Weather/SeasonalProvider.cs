@@ -106,7 +106,7 @@ namespace SELREFEN.Win7.Services.Weather
                                {
                                  DateAndTime = ParseEpochDateGMTToLocalOffset(xml.Element("dateTime"), offset),
                                  Description = ParseString(xml.Element("description")),
-                                 DayPart = default(DayPart),
+                                 DayPart = DayPart.Day,
                                  Duration = ParseInt(xml.Element("idxDuration")),
                                  IndexType = ParseEnum<WxIndexType>(xml.Element("indexType")),
                                  Value = ParseInt(xml.Element("value")),
@@ -121,7 +121,7 @@ namespace SELREFEN.Win7.Services.Weather
                                {
                                  DateAndTime = ParseEpochDateGMTToLocalOffset(xml.Element("dateTime"), offset),
                                  Description = ParseString(xml.Element("description")),
-                                 DayPart = default(DayPart),
+                                 DayPart = DayPart.Night,
                                  Duration = ParseInt(xml.Element("idxDuration")),
                                  IndexType = ParseEnum<WxIndexType>(xml.Element("indexType")),
                                  Value = ParseInt(xml.Element("value")),
