@@ -72,9 +72,8 @@ namespace SELREFEN.Win7.Services {
                 }
             }
             catch (Exception) {
-                // Removes by OriginalString while the cache is written and read by AbsoluteUri, so
-                // the two keys match only when both forms of the Uri are the same string.
-                CacheUtil.RemoveKey(dsUri.OriginalString);
+                // Removes by AbsoluteUri, the key the cache is written and read by.
+                CacheUtil.RemoveKey(dsUri.AbsoluteUri);
                 return null;
             }
         }
@@ -83,22 +82,21 @@ namespace SELREFEN.Win7.Services {
             // Goes through DownloadString so the response is cached, and the next line drops that
             // entry so every beacon reaches the server again.
             await DownloadString(new Uri(url)).ConfigureAwait(false);
-            // Removes by the raw url string, which matches the cache key only when it equals the
-            // Uri's AbsoluteUri.
-            CacheUtil.RemoveKey(url);
+            // Removes by the Uri's AbsoluteUri, the key DownloadString cached the response under.
+            CacheUtil.RemoveKey(new Uri(url).AbsoluteUri);
         }
 
         protected async Task<bool> UploadXml(Uri httpRequest, XDocument xml) {
-            var client = new HttpClient();
-            var response = await client.PostAsync(httpRequest, new StringContent(xml.ToString(), Encoding.UTF8, "text/xml")).ConfigureAwait(false);
-
-            // Only the status code is checked; network errors and timeouts propagate to the caller
-            // as exceptions rather than returning false.
-            if (response.IsSuccessStatusCode) {
-                return true;
-            }
-            else {
-                return false;
+            using (var client = new HttpClient())
+            using (var response = await client.PostAsync(httpRequest, new StringContent(xml.ToString(), Encoding.UTF8, "text/xml")).ConfigureAwait(false)) {
+                // Only the status code is checked; network errors and timeouts propagate to the caller
+                // as exceptions rather than returning false.
+                if (response.IsSuccessStatusCode) {
+                    return true;
+                }
+                else {
+                    return false;
+                }
             }
         }
 
@@ -288,24 +286,26 @@ namespace SELREFEN.Win7.Services {
         /// <returns></returns>
         static public async Task<bool> DownloadFile(Uri url , string localPath )
         {
-            var httpClient = new System.Net.Http.HttpClient();
-            try {
-                var response = await httpClient.GetAsync(url).ConfigureAwait(false);
-                // Anything but 200 counts as failure, including other 2xx codes; a redirect that
-                // is followed and ends in 200 is accepted.
-                if (response.StatusCode != System.Net.HttpStatusCode.OK) {
+            using (var httpClient = new System.Net.Http.HttpClient()) {
+                try {
+                    using (var response = await httpClient.GetAsync(url).ConfigureAwait(false)) {
+                        // Anything but 200 counts as failure, including other 2xx codes; a redirect that
+                        // is followed and ends in 200 is accepted.
+                        if (response.StatusCode != System.Net.HttpStatusCode.OK) {
+                            // the service is not available
+                            return false;
+                        }
+                        var result = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                        // Overwrites any existing file at localPath; write errors are caught and reported
+                        // as false.
+                        File.WriteAllBytes(localPath, result);
+                        return true;
+                    }
+                }
+                catch {
                     // the service is not available
                     return false;
                 }
-                var result = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-                // Overwrites any existing file at localPath; write errors are caught and reported
-                // as false.
-                File.WriteAllBytes(localPath, result);
-                return true;
-            }
-            catch {
-                // the service is not available
-                return false;
             }
         }
 

@@ -42,16 +42,19 @@ namespace SELREFEN.Win7.Services
                     Directory.CreateDirectory(path);
 
                 path = Path.Combine(path, fileName);
+
+                // Written beside the old file first, which is replaced only once the new one is
+                // whole, so a failed save keeps what was saved before.
+                var serializer = new XmlSerializer(obj.GetType());
+                using (var stream = new StreamWriter(path + ".tmp"))
+                {
+                    serializer.Serialize(stream, obj);
+                }
                 if (File.Exists(path))
                 {
                     File.Delete(path);
                 }
-
-                var serializer = new XmlSerializer(obj.GetType());
-                using (var stream = new StreamWriter(path))
-                {
-                    serializer.Serialize(stream, obj);
-                }
+                File.Move(path + ".tmp", path);
             }catch
             {
 

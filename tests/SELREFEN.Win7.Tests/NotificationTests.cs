@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Reflection;
 using System.Windows.Forms;
 using SELREFEN.Win7.Models.Messages;
@@ -95,6 +97,65 @@ namespace SELREFEN.Win7.Tests
                 TestHost.Until(() => tray.Text.Contains("Macon 64°"));
             }
             Assert.Equal("n3", TestHost.Stored<AppSettings>("LocalSettings.json").TaskBarLocation.Key);
+        }
+
+        [Fact]
+        public void TheTrayTipOfAPlaceWithALongNameIsCutToWhatTheTrayTakes()
+        {
+            const string name = "Llanfairpwllgwyngyllgogerychwyrndrobwllllantysiliogogogoch";
+            TestHost.Settings();
+            TestHost.Serve(TestHost.Ds2 + "obs_hirad/n4.xml?key=k&locale=" + TestHost.Locale, "<obs><observation><temp>50</temp></observation></obs>");
+            TestHost.Serve(TestHost.Ds2 + "now_hirad/n4.xml?key=k", "<now/>");
+            var tray = (NotifyIcon)typeof(Services.Notifications.NotificationService).GetField("ico", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AppServices.Notifications);
+
+            using (TestHost.Run(AppServices.Notifications))
+            {
+                TestHost.View(TestHost.Loc("n4", name));
+                TestHost.Until(() => tray.Text.StartsWith("Skyline Forecast (Llanfair"));
+            }
+            Assert.Equal(63, tray.Text.Length);
+            Assert.Equal("n4", TestHost.Stored<AppSettings>("LocalSettings.json").TaskBarLocation.Key);
+        }
+
+        /// <summary>
+        /// Records whether each notification was added on the UI thread.
+        /// </summary>
+        private sealed class ThreadRecordingCollection : NotificationCollection
+        {
+            public readonly List<bool> OnUi = new List<bool>();
+
+            protected override void InsertItem(int index, Notification item)
+            {
+                lock (OnUi) OnUi.Add(TestHost.Dispatcher.CheckAccess());
+                base.InsertItem(index, item);
+            }
+        }
+
+        [Fact]
+        public void RainFetchedFromTheServerIsListedOnTheUiThread()
+        {
+            var server = TestHost.Settings();
+            Alert("n6", false, 24);
+            var items = new ThreadRecordingCollection();
+            var before = AppServices.Notifications.NotificationItems;
+            using (var web = new LoopbackServer())
+            {
+                web.Responses["/hf/n6.xml"] = Encoding.UTF8.GetBytes("<hf><hourlyforecast><dateTime>1700000000</dateTime><icon>11</icon></hourlyforecast></hf>");
+                web.Responses["/wwir/n6.xml"] = Encoding.UTF8.GetBytes("<x><wwir><standardPhrase>Rain in 10 minutes</standardPhrase><overallType>1</overallType></wwir></x>");
+                server.DS2ServerAddress = web.Root;
+                AppServices.Notifications.NotificationItems = items;
+                try
+                {
+                    using (TestHost.Run(AppServices.Notifications))
+                        TestHost.WaitFor<NotificationsUpdated>(() => Messenger.Send(new HourlyUpdated { Location = TestHost.Loc("n6") }));
+                }
+                finally
+                {
+                    AppServices.Notifications.NotificationItems = before;
+                    server.DS2ServerAddress = TestHost.Ds2;
+                }
+            }
+            Assert.Equal(new[] { true }, items.OnUi);
         }
     }
 }

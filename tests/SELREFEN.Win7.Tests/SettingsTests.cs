@@ -45,5 +45,17 @@ namespace SELREFEN.Win7.Tests
             Assert.NotEqual(before.InstallID, loaded.InstallID);
             AppServices.Settings.SaveLocalSettings();
         }
+
+        [Fact]
+        public void ARefreshThatCannotReachTheServerKeepsTheLoadedSettings()
+        {
+            var server = TestHost.Settings();
+            server.EULAConfig = "https://config.example/eula.txt";
+
+            TestHost.WaitFor<SettingsUpdated>(() => TestHost.OnUi(() => AppServices.Settings.RefreshServerSettings(AppServices.Settings.LocalSettings.IsProductionMode)));
+
+            Assert.Equal(TestHost.Ds2, AppServices.Settings.ServerSettings.DS2ServerAddress);
+            Assert.Equal("https://config.example/eula.txt", AppServices.Settings.ServerSettings.EULAConfig);
+        }
     }
 }

@@ -36,7 +36,7 @@ namespace SELREFEN.Win7.Tests
         {
             TestHost.Restart();
             AppServices.Settings.ServerSettings.DS2ServerAddress = "http://ds2.example/";
-            TestHost.Serve("http://ds2.example/locsearch/Atlanta.xml?key=&locale=" + CultureInfo.CurrentUICulture.TwoLetterISOLanguageName,
+            TestHost.Serve("http://ds2.example/locsearch/Atlanta.xml?key=" + AppServices.Settings.ServerSettings.DS2ApiKey + "&locale=" + CultureInfo.CurrentUICulture.TwoLetterISOLanguageName,
                 "<locations><location key=\"USGA0028\" type=\"1\" countryCode=\"US\"><city>Atlanta</city><state>GA</state></location></locations>");
             var vm = new ProfileEntryViewModel {SearchText = "Atlanta", Gender = Gender.Female, YearOfBirth = "1980"};
 

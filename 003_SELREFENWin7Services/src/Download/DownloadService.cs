@@ -4,6 +4,7 @@ namespace SELREFEN.Win7.Services.Download
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Linq;
+    using System.Threading;
     using System.Threading.Tasks;
     using System.Xml.Serialization;
 
@@ -23,8 +24,8 @@ namespace SELREFEN.Win7.Services.Download
         private Queue<DownloadInfo> fileQue;
 
         /// <summary>
-        /// Count of transfers in flight; raised before a transfer starts and lowered once in every
-        /// outcome, including a throwing start.
+        /// Count of transfers in flight; raised under the queue's lock as an item is taken and
+        /// lowered once in every outcome, including a throwing start.
         /// </summary>
         private int speed;
 
@@ -65,22 +66,25 @@ namespace SELREFEN.Win7.Services.Download
 
             // Both DownloadFile overloads feed the same callback, so results from other batches
             // are filtered out by BatchId.
+            // Results come on pool threads: each counts atomically, and only the one whose count
+            // reaches the total calls completed.
             Action<DownloadService.DownloadStatus> onCompleted = o =>
                 {
+                    int processed = 0;
                     if (o.State == DownloadState.FileCompleted && o.Info.BatchId == batchId)
                     {
-                        processedCount++;
-                        downloadedCount++;
+                        Interlocked.Increment(ref downloadedCount);
+                        processed = Interlocked.Increment(ref processedCount);
                     }
 
                     if (o.State == DownloadState.Error && o.Info.BatchId == batchId)
                     {
-                        processedCount++;
+                        processed = Interlocked.Increment(ref processedCount);
                     }
 
                     // An empty batch never reaches this check with processedCount equal to zero,
                     // because no callback fires, so completed is never called.
-                    if (totalrequestCount == processedCount)
+                    if (totalrequestCount == processed)
                     {
                         if (totalrequestCount == downloadedCount)
                         {
@@ -107,7 +111,10 @@ namespace SELREFEN.Win7.Services.Download
             downloadInfo.DestinationPath = destination;
             downloadInfo.BatchId = batchId;
 
-            this.fileQue.Enqueue(downloadInfo);
+            lock (this.fileQue)
+            {
+                this.fileQue.Enqueue(downloadInfo);
+            }
             await this.StartDownloads().ConfigureAwait(false);
         }
 
@@ -117,22 +124,27 @@ namespace SELREFEN.Win7.Services.Download
         /// </summary>
         private async Task StartDownloads()
         {
-            // Guard that limits concurrency; the recursive calls below depend on it to stop.
-            if (this.fileQue.Count == 0 || this.speed >= MaxSpeed)
+            // Callers and finished transfers on pool threads come here at once, so the check, the
+            // dequeue and the slot taken are one step under the queue's lock.
+            DownloadInfo dnl;
+            lock (this.fileQue)
             {
-                return;
-            }
+                // Guard that limits concurrency; the recursive calls below depend on it to stop.
+                if (this.fileQue.Count == 0 || this.speed >= MaxSpeed)
+                {
+                    return;
+                }
 
-            // Starting download:
-            DownloadInfo dnl = this.fileQue.Dequeue();
+                // Starting download:
+                dnl = this.fileQue.Dequeue();
+                this.speed++;
+            }
             if (dnl.Status != null)
             {
                 dnl.Status(new DownloadStatus { Info = dnl, State = DownloadState.Started });
             }
             try
             {
-                this.speed++;
-
                 await
                     DownloadFile(new Uri(dnl.SourcePath), dnl.DestinationPath).ContinueWith(
                         completed =>
@@ -141,7 +153,7 @@ namespace SELREFEN.Win7.Services.Download
                                 // neither branch runs and the slot is not released here.
                                 if (!completed.Result)
                                 {
-                                    this.speed--;
+                                    Interlocked.Decrement(ref this.speed);
 
                                     if (dnl.Status != null)
                                     {
@@ -151,7 +163,7 @@ namespace SELREFEN.Win7.Services.Download
                                 }
                                 else
                                 {
-                                    this.speed--;
+                                    Interlocked.Decrement(ref this.speed);
 
                                     if (dnl.Status != null)
                                     {
@@ -187,12 +199,14 @@ namespace SELREFEN.Win7.Services.Download
             }
             catch
             {
-                // Releases the slot taken above when starting or awaiting the transfer throws.
-                this.speed--;
+                // Releases the slot taken above when starting or awaiting the transfer throws, and
+                // goes on with the queue as a finished transfer does.
+                Interlocked.Decrement(ref this.speed);
                 if (dnl.Status != null)
                 {
                     dnl.Status(new DownloadStatus { Info = dnl, State = DownloadState.Error });
                 }
+                this.StartDownloads();
             }
         }
 
@@ -203,8 +217,11 @@ namespace SELREFEN.Win7.Services.Download
                 return;
             }
 
-            List<DownloadInfo> updatedQue = this.fileQue.ToList();
-            IsolatedStorageHelper.SaveToStorage(DownloadService.QFile, updatedQue);
+            lock (this.fileQue)
+            {
+                List<DownloadInfo> updatedQue = this.fileQue.ToList();
+                IsolatedStorageHelper.SaveToStorage(DownloadService.QFile, updatedQue);
+            }
         }
 
         public enum DownloadState

@@ -6,6 +6,7 @@ namespace SELREFEN.Win7.Services.Notifications
   using System.Collections.Generic;
   using System.ComponentModel;
   using System.Linq;
+  using System.Runtime.InteropServices;
   using SELREFEN.Win7.Models.Location;
   using SELREFEN.Win7.Models.Messages;
   using SELREFEN.Win7.Models.Notifications;
@@ -18,6 +19,10 @@ namespace SELREFEN.Win7.Services.Notifications
     private readonly Forms.NotifyIcon ico;
     private readonly Forms.ContextMenu notifyMenu;
     private readonly Queue<Notification> notifications = new Queue<Notification>(); 
+
+    [DllImport("user32.dll")]
+    private static extern bool DestroyIcon(IntPtr handle);
+
     public NotificationService()
     {
       // In the designer nothing is created, so ico stays null and Start, RemoveTaskBar and the
@@ -108,12 +113,12 @@ namespace SELREFEN.Win7.Services.Notifications
       if (msg.CurrentViewLocation != null)
       {
         var obsProvider = new ObservationProvider();
-        // ConfigureAwait(false) means the rest of this method, including the icon update and
-        // settings save, may run on a thread-pool thread.
-        var observations = await obsProvider.GetCurrentCondition(msg.CurrentViewLocation, true, AppServices.Settings.LocalSettings.Units).ConfigureAwait(false);
+        // The awaits resume on the UI thread, so the icon update and settings save run there, as
+        // the other handlers of this service do.
+        var observations = await obsProvider.GetCurrentCondition(msg.CurrentViewLocation, true, AppServices.Settings.LocalSettings.Units);
         var cur = observations;
         var severeProvider = new SevereWxProvider();
-        var severeItems = await severeProvider.GetSevereWeather(msg.CurrentViewLocation).ConfigureAwait(false);
+        var severeItems = await severeProvider.GetSevereWeather(msg.CurrentViewLocation);
         var sevItems = severeItems;
         // Severity 1 is the most urgent, so the lowest value sets the tint; Min over nullable ints
         // skips nulls and gives null for no alerts or all-null, which falls back to 0 and the
@@ -167,7 +172,8 @@ namespace SELREFEN.Win7.Services.Notifications
       var showPopup = alertLoc != null && alertLoc.LastPrecipAlert.AddHours(3) < DateTime.Now;
 
       var provider = new HourlyProvider();
-      var result = await provider.GetHourlyForecast(msg.Location, 6, AppServices.Settings.LocalSettings.Units).ConfigureAwait(false);
+      // Resumes on the UI thread, where the notification list and popup queue are changed.
+      var result = await provider.GetHourlyForecast(msg.Location, 6, AppServices.Settings.LocalSettings.Units);
       HourlyForecast rainForecast = null;
       foreach (HourlyForecast forecast in result.Item1)
       {
@@ -184,7 +190,7 @@ namespace SELREFEN.Win7.Services.Notifications
       }
 
       var locationProvider = new ObservationProvider();
-      var observations = await locationProvider.GetRainPhrase(msg.Location).ConfigureAwait(false);
+      var observations = await locationProvider.GetRainPhrase(msg.Location);
       var obs = observations;
       if (obs != null && (obs.TypeCode != 0 && !string.IsNullOrEmpty(obs.StandardPhrase)))
       {
@@ -212,7 +218,7 @@ namespace SELREFEN.Win7.Services.Notifications
         if (AppServices.Settings.LocalSettings.TaskBarLocation.Key == msg.Location.Key)
         {
           var obsProvider = new SevereWxProvider();
-          var observations = await obsProvider.GetSevereWeather(msg.Location).ConfigureAwait(false);
+          var observations = await obsProvider.GetSevereWeather(msg.Location);
           var severe = observations;
           int severity = severe.Min(o => o.Severity) ?? 0;
           this.UpdateTaskBar(msg.Obs.Temp, severity, msg.Location);
@@ -223,7 +229,8 @@ namespace SELREFEN.Win7.Services.Notifications
     private void UpdateTaskBar(int? temp, int level, Location loc)
     {
       // With no temperature the plain application icon is shown; the tooltip then shows the name
-      // with an empty temperature.
+      // with an empty temperature. The icon replaced is disposed, which frees its handle.
+      var shown = this.ico.Icon;
       if (temp.HasValue)
       {
         this.ico.Icon = this.GetIcon(temp.Value, level);
@@ -232,8 +239,11 @@ namespace SELREFEN.Win7.Services.Notifications
       {
         this.ico.Icon = new Drawing.Icon("Assets/SELREFEN.ico");
       }
+      shown.Dispose();
 
-      this.ico.Text = string.Format("Skyline Forecast ({0} {1}°) ", loc.Name, temp);
+      // The tray takes at most 63 characters of tip, so a long place name is cut.
+      var text = string.Format("Skyline Forecast ({0} {1}°) ", loc.Name, temp);
+      this.ico.Text = text.Length > 63 ? text.Substring(0, 63) : text;
     }
 
     private void OnSevereUpdated(SevereWxUpdated msg)
@@ -436,9 +446,18 @@ namespace SELREFEN.Win7.Services.Notifications
         }
 
         // GetHicon creates an unmanaged icon handle; Icon.FromHandle does not take ownership of
-        // it, so it is not freed when the bitmap is disposed.
+        // it, so it is not freed when the bitmap is disposed. The icon returned is a copy that owns
+        // its handle, and the first handle is destroyed here (on Windows, where it is one).
         IntPtr ptr = bm.GetHicon();
-        return Drawing.Icon.FromHandle(ptr);
+        using (var icon = Drawing.Icon.FromHandle(ptr))
+        {
+          var owned = (Drawing.Icon)icon.Clone();
+          if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+          {
+            DestroyIcon(ptr);
+          }
+          return owned;
+        }
       }
     }
   }

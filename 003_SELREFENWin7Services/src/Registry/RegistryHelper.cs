@@ -14,7 +14,7 @@ namespace SELREFEN.Win7.Services.Registry
 
         public static string GetFromRegistry(string registryRoot, string subKey, string registryKey)
         {
-            if(Defaultkey.Contains(registryKey))
+            if(Defaultkey == registryKey)
             {
                 registryKey = string.Empty;
             }
@@ -30,7 +30,10 @@ namespace SELREFEN.Win7.Services.Registry
 
                 if (rk != null)
                 {
-                    output = rk.GetValue(registryKey);
+                    using (rk)
+                    {
+                        output = rk.GetValue(registryKey);
+                    }
                 }
             }
 
@@ -52,7 +55,10 @@ namespace SELREFEN.Win7.Services.Registry
 
                 if (rk != null)
                 {
-                    rk.SetValue(registryKey, setValue);
+                    using (rk)
+                    {
+                        rk.SetValue(registryKey, setValue);
+                    }
                 }
             }
         }
@@ -69,7 +75,10 @@ namespace SELREFEN.Win7.Services.Registry
 
                 if (rk != null)
                 {
-                    rk.DeleteValue(registryKey);
+                    using (rk)
+                    {
+                        rk.DeleteValue(registryKey);
+                    }
                 }
             }
         }

@@ -14,10 +14,10 @@ namespace SELREFEN.Win7.Services.Settings
     public class SettingsProvider : AbstractDataProvider
     {
         private const string ServerSettingsPath =
-            "http://config.example/windows-prod/win7desktop/Win7ConfigProdv2.xml";
+            "https://config.example/windows-prod/win7desktop/Win7ConfigProdv2.xml";
 
         private const string TestServerSettingsPath =
-           "http://config.example/windows-prod/win7desktop/Win7ConfigTestv2.xml";
+           "https://config.example/windows-prod/win7desktop/Win7ConfigTestv2.xml";
 
         private const string LocalSettingsPath = "LocalSettings.json";
 
@@ -70,9 +70,9 @@ namespace SELREFEN.Win7.Services.Settings
             }
             catch
             {
-                // A failed download or parse gives empty default settings rather than an
-                // exception.
-                return new ServerSettings();
+                // A failed download or parse keeps the settings loaded so far (the defaults
+                // before the first load) rather than throwing.
+                return this.Configuration;
             }
         }
 

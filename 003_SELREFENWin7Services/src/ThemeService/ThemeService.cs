@@ -31,7 +31,7 @@ namespace SELREFEN.Win7.Services.ThemeService
 
         /// <summary>
         /// Keys are weather icon codes 0 to 47, and {0} is filled with "Day" or "Night". An
-        /// IconCode outside that range makes the indexer throw a KeyNotFoundException.
+        /// IconCode outside that range is not looked up (GetNextWeatherImage shows the first image).
         /// </summary>
         private static readonly Dictionary<int,string> iconMapping =
             new Dictionary<int, string>
@@ -190,12 +190,20 @@ namespace SELREFEN.Win7.Services.ThemeService
         /// </summary>
         private void OnLocationsInit(LocationsInitialized msg)
         {
-            // GetCurrentTheme returns null when the saved type is not among the server themes, and
-            // .Type would then throw.
-            OnChangeTheme(new ChangeTheme()
-                {
-                    NewTheme = GetCurrentTheme().Type
-                });
+            // GetCurrentTheme returns null when the saved type is not among the server themes;
+            // the default backdrop then stays, as after a settings update.
+            var theme = GetCurrentTheme();
+            if (theme == null)
+            {
+                ShowDefaultTheme();
+            }
+            else
+            {
+                OnChangeTheme(new ChangeTheme()
+                    {
+                        NewTheme = theme.Type
+                    });
+            }
             Messenger.Send(new BackgroundInitialized());
         }
 
@@ -391,14 +399,15 @@ namespace SELREFEN.Win7.Services.ThemeService
         }
 
         /// <summary>
-        /// This is async void, so exceptions such as a missing icon key are not seen by the caller.
+        /// This is async void, so nothing here may throw: without a viewing location or with an icon
+        /// code the table lacks, the first image is shown as for missing data.
         /// Because of ConfigureAwait(false), the code after the await can run off the UI thread.
         /// </summary>
         private async void GetNextWeatherImage()
         {
             var loc = AppServices.Locations.CurrentViewLocation;
             var provider = new ObservationProvider();
-            CurrentCondition c = await provider.GetCurrentCondition(loc, true, AppServices.Settings.LocalSettings.Units).ConfigureAwait(false);
+            CurrentCondition c = loc == null ? null : await provider.GetCurrentCondition(loc, true, AppServices.Settings.LocalSettings.Units).ConfigureAwait(false);
 
             // Default First Value
             var idx = 0;
@@ -412,7 +421,7 @@ namespace SELREFEN.Win7.Services.ThemeService
             BkgImage bkgImage;
 
             // Do we have observation data?
-            if (c == null || c.SunRiseSet == null || c.SunRiseSet.Set == null || c.IconCode == null)
+            if (c == null || c.SunRiseSet == null || c.SunRiseSet.Set == null || c.IconCode == null || !iconMapping.ContainsKey(c.IconCode.Value))
             {
 
                 // Load Path and Create Image For Full Path use
