@@ -92,7 +92,7 @@ namespace SELREFEN.Win7.Models
                 return null;
             }
 
-            return (double)((double)o / 0.0295301);
+            return (double)((double)o * 0.0295301);
         }
 
 
@@ -133,9 +133,12 @@ namespace SELREFEN.Win7.Models
         /// </summary>
         protected void RaisePropertyChanged(string name)
         {
-            if (propChanged != null)
+            // Read once, so a handler removed on another thread after the check is still called
+            // instead of a null field.
+            PropertyChangedEventHandler handler = propChanged;
+            if (handler != null)
             {
-                propChanged(this, new PropertyChangedEventArgs(name));
+                handler(this, new PropertyChangedEventArgs(name));
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.UI.Controls.Daily;
 using Xunit;
 
@@ -29,6 +30,17 @@ namespace SELREFEN.Win7.Tests
             Assert.Equal(5, vm.PageOneItems.Count);
             Assert.Equal(new[] { 5, 9 }, new[] { vm.PageTwoItems[0].Position, vm.PageTwoItems[4].Position });
             Assert.Equal("79°", vm.PageTwoItems[4].HighTemp);
+        }
+
+        [Theory]
+        [InlineData(0, "0 Low")]
+        [InlineData(3, "3 Moderate")]
+        [InlineData(7, "7 High")]
+        [InlineData(8, "8 Very High")]
+        [InlineData(11, "11 Extreme")]
+        public void ADayPartLabelsItsUvIndexOnTheUvScale(int uv, string text)
+        {
+            Assert.Equal(text, new DailyForecast.DayPart { UV = uv }.FormattedUV);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.UI.Controls.Hourly;
 using Xunit;
 
@@ -21,6 +22,18 @@ namespace SELREFEN.Win7.Tests
 
             Assert.Equal(new[] { "0°", "1°", "2°", "3°", "4°", "5°", "6°", "7°" }, vm.PageOneItems.Select(o => o.Temp));
             Assert.Equal(new[] { "8°", "15°" }, new[] { vm.PageTwoItems[0].Temp, vm.PageTwoItems[7].Temp });
+        }
+
+        [Fact]
+        public void AnHourSwitchedToMetricShowsItsDewPointAndWindInMetricUnits()
+        {
+            var h = new HourlyForecast { DewPoint = 50 };
+            h.Wind.Speed = 10;
+            h.Wind.DirectionString = "N";
+            h.SwitchScale(UnitSystem.Metric);
+
+            Assert.Equal("10°C", h.FormattedDewPoint);
+            Assert.Equal("N at 16 km", h.FormattedWind);
         }
     }
 }

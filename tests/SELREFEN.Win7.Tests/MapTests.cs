@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Maps;
 using SELREFEN.Win7.Models.Weather;
@@ -53,6 +55,20 @@ namespace SELREFEN.Win7.Tests
             {
                 AppServices.Settings.LocalSettings.Units = units;
             }
+        }
+
+        [Fact]
+        public void FramesOfTheSameTimeAreOneInAHashSet()
+        {
+            var time = new DateTime(2014, 5, 13, 12, 0, 0);
+            var frames = new HashSet<MapLayerInfo>
+            {
+                new MapLayerInfo { Effective = time, TileSourceUrl = "http://tiles.example/a/{quadkey}.png" },
+                new MapLayerInfo { Effective = time, TileSourceUrl = "http://tiles.example/b/{quadkey}.png" },
+                new MapLayerInfo { Effective = time }
+            };
+
+            Assert.Single(frames);
         }
     }
 }

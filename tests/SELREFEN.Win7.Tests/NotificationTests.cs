@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -95,6 +96,16 @@ namespace SELREFEN.Win7.Tests
                 TestHost.Until(() => tray.Text.Contains("Macon 64°"));
             }
             Assert.Equal("n3", TestHost.Stored<AppSettings>("LocalSettings.json").TaskBarLocation.Key);
+        }
+
+        [Fact]
+        public void AHashSetFindsANotificationByItsLocationAndText()
+        {
+            var unplaced = new Notification { Text = "Fog" };
+            var set = new HashSet<Notification> { unplaced, new Notification { Loc = TestHost.Loc("n4"), Text = "Fog", Title = "Fog Advisory" } };
+
+            Assert.False(set.Add(new Notification { Loc = TestHost.Loc("n4"), Text = "Fog" }));
+            Assert.True(set.Remove(unplaced));
         }
     }
 }

@@ -108,5 +108,16 @@ namespace SELREFEN.Win7.Tests
             Assert.Empty(vm.VideoList);
             Assert.Null(vm.NowPlaying);
         }
+
+        [Fact]
+        public void TheCursorStepsBackWithinAListRefilledWithFewerClips()
+        {
+            var clips = new VideoCollection(new[] { "a", "b", "c" }.Select(u => new Video { VideoUrl = u }));
+            clips.NextItems(3);
+            clips.Clear();
+            clips.Add(new Video { VideoUrl = "d" });
+
+            Assert.Equal("d", clips.PreviousItems(1).Single().VideoUrl);
+        }
     }
 }

@@ -91,6 +91,22 @@ namespace SELREFEN.Win7.Tests
             }
         }
 
+        [Fact]
+        public void AnObservationSwitchedToMetricAndBackKeepsItsValuesAndLabelsTheirUnits()
+        {
+            var c = new CurrentCondition { Visibility = 10, Pressure = 29.92 };
+            c.Wind.Gust = 20;
+            var unreported = new CurrentCondition();
+            c.SwitchScale(UnitSystem.Metric);
+            unreported.SwitchScale(UnitSystem.Metric);
+
+            Assert.Equal("16 km", c.FormattedVisibility);
+            Assert.Equal("gusting to 32 km", c.FormattedWindGust);
+            Assert.Null(unreported.Visibility);
+            c.SwitchScale(UnitSystem.English);
+            Assert.Equal(29.92, c.Pressure);
+        }
+
         [Theory]
         [InlineData(0, true)]
         [InlineData(18, true)]

@@ -316,8 +316,8 @@ namespace SELREFEN.Win7.Models.Maps
 
         public override int GetHashCode()
         {
-            // TileSourceUrl must be non-null when hashing, or this throws.
-            return this.TileSourceUrl.GetHashCode();
+            // Effective, as in Equals; a null Effective hashes to 0.
+            return this.Effective.GetHashCode();
         }
     }
 }

@@ -45,8 +45,8 @@ namespace SELREFEN.Win7.Models.Notifications
         public override int GetHashCode()
         {
             if (Loc == null)
-                return Guid.NewGuid().GetHashCode();
-            return Loc.GetHashCode() + Title.GetHashCode();
+                return base.GetHashCode();
+            return Loc.GetHashCode() + (Text == null ? 0 : Text.GetHashCode());
         }
     }
 

@@ -177,10 +177,11 @@ namespace SELREFEN.Win7.Models.Video
         /// </summary>
         public void MovePrevious()
         {
-            // Wraps to the end. From index 0 or the initial -1, with 3 items, this moves to 2. On
-            // an empty collection the index stays at -1.
+            // Wraps to the end. From index 0, the initial -1 or an index left past the end by a
+            // shrunk list, with 3 items, this moves to 2. On an empty collection the index stays
+            // at -1.
             index--;
-            if(index < 0)
+            if(index < 0 || index >= this.Count())
             {
                 index = this.Count() - 1;
             }
@@ -192,7 +193,7 @@ namespace SELREFEN.Win7.Models.Video
         public VideoCollection NextItems(int x)
         {
             var list = new VideoCollection();
-            for (int i = 0; i <= (x-1); i++)
+            for (int i = 0; i <= (x-1) && this.Count > 0; i++)
             {
                 MoveNext();
                 list.Add(this[index]);
@@ -206,7 +207,7 @@ namespace SELREFEN.Win7.Models.Video
         public VideoCollection PreviousItems(int x)
         {
             var list = new VideoCollection();
-            for (int i = 0; i <= (x - 1); i++)
+            for (int i = 0; i <= (x - 1) && this.Count > 0; i++)
             {
                 MovePrevious();
                 list.Add(this[index]);

@@ -40,8 +40,8 @@ namespace SELREFEN.Win7.Models.Weather
         public double? SnowFall { get; set; }
         public UnitSystem CurrentUnit { get; set; }
         /// <summary>
-        /// Converts temperatures, visibility, pressure and wind speed in place. A call with the
-        /// current unit does nothing, so repeated calls do not convert twice.
+        /// Converts temperatures, visibility, pressure, wind speed and gust in place. A call with
+        /// the current unit does nothing, so repeated calls do not convert twice.
         /// </summary>
         public void SwitchScale(UnitSystem unit)
         {
@@ -52,9 +52,12 @@ namespace SELREFEN.Win7.Models.Weather
                 this.Temp = this.FahrenheitToCelsius(this.Temp);
                 this.FeelsLike = this.FahrenheitToCelsius(this.FeelsLike);
                 this.DewPoint = this.FahrenheitToCelsius(this.DewPoint);
-                // Visibility is cut to a whole number before conversion, so any fraction is lost.
-                // For example, 7.8 is converted as 7.
-                this.Visibility = Convert.ToDouble(this.MilesToKm(Convert.ToInt32(this.Visibility)));
+                // Visibility is rounded to a whole number before conversion, so any fraction is
+                // lost. For example, 7.8 is converted as 8. A missing visibility stays null.
+                if (this.Visibility.HasValue)
+                {
+                    this.Visibility = Convert.ToDouble(this.MilesToKm(Convert.ToInt32(this.Visibility)));
+                }
                 this.Pressure = InToMb(Pressure);
                 if (Pressure != null)
                 {
@@ -64,6 +67,7 @@ namespace SELREFEN.Win7.Models.Weather
                 if (this.Wind != null)
                 {
                     this.Wind.Speed = this.MilesToKm(Wind.Speed);
+                    this.Wind.Gust = this.MilesToKm(Wind.Gust);
                 }
             }
             else
@@ -71,7 +75,10 @@ namespace SELREFEN.Win7.Models.Weather
                 this.Temp = this.CelsiusToFahrenheit(this.Temp);
                 this.FeelsLike = this.CelsiusToFahrenheit(this.FeelsLike);
                 this.DewPoint = this.CelsiusToFahrenheit(this.DewPoint);
-                this.Visibility = Convert.ToDouble(this.KmToMiles(Convert.ToInt32(this.Visibility)));
+                if (this.Visibility.HasValue)
+                {
+                    this.Visibility = Convert.ToDouble(this.KmToMiles(Convert.ToInt32(this.Visibility)));
+                }
                 this.Pressure = MbToIn(this.Pressure);
                 if (this.Pressure != null)
                 {
@@ -80,6 +87,7 @@ namespace SELREFEN.Win7.Models.Weather
                 if (this.Wind != null)
                 {
                     this.Wind.Speed = this.KmToMiles(Wind.Speed);
+                    this.Wind.Gust = this.KmToMiles(Wind.Gust);
                 }
             }
 
@@ -144,7 +152,8 @@ namespace SELREFEN.Win7.Models.Weather
             get
             {
                 if (!Visibility.HasValue) return "--";
-                return string.Format("{0} mi", Visibility);
+                string unitSign = CurrentUnit == UnitSystem.Metric ? "km" : "mi";
+                return string.Format("{0} {1}", Visibility, unitSign);
             }
         }
 
@@ -184,8 +193,8 @@ namespace SELREFEN.Win7.Models.Weather
         {
             get
             {
-                // Shows "--" only when both the direction and the gust are missing.
-                if (Wind.DirectionString == null && !Wind.Gust.HasValue) return "--";
+                // Shows "--" only when both the direction and the speed are missing.
+                if (Wind.DirectionString == null && !Wind.Speed.HasValue) return "--";
                 if (Wind.DirectionString == null)
                 {
                     switch (CurrentUnit)

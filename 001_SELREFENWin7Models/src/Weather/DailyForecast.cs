@@ -285,14 +285,14 @@ namespace SELREFEN.Win7.Models.Weather
 
             /// <summary>
             /// Do our scale and directions conlesce. Cases:
-            /// Null wind direction and gust, Valid direction, valid speed + scale
+            /// Null wind direction and speed, Valid direction, valid speed + scale
             /// </summary>
             public string FormattedWind
             {
                 get
                 {
-                    // With no direction and no gust the wind shows "--" even when a speed is set.
-                    if (Wind.DirectionString == null && Wind.Gust == null)
+                    // With no direction and no speed the wind shows "--".
+                    if (Wind.DirectionString == null && Wind.Speed == null)
                         return "--";
                     else
                         if (Wind.DirectionString == null)
@@ -340,8 +340,8 @@ namespace SELREFEN.Win7.Models.Weather
                 get
                 {
                     if (!UV.HasValue) return String.Empty;
-                    // Every value, including values outside 1 to 10, is labelled "Low", and
-                    // anything not 1 to 10 shows as "1 Low".
+                    // The UV index scale: up to 2 Low, 3 to 5 Moderate, 6 and 7 High, 8 to 10 Very
+                    // High, above 10 Extreme.
                     switch (UV.Value)
                     {
                         case (1):
@@ -349,23 +349,23 @@ namespace SELREFEN.Win7.Models.Weather
                         case 2:
                             return "2 Low";
                         case 3:
-                            return "3 Low";
+                            return "3 Moderate";
                         case 4:
-                            return "4 Low";
+                            return "4 Moderate";
                         case 5:
-                            return "5 Low";
+                            return "5 Moderate";
                         case 6:
-                            return "6 Low";
+                            return "6 High";
                         case 7:
-                            return "7 Low";
+                            return "7 High";
                         case 8:
-                            return "8 Low";
+                            return "8 Very High";
                         case 9:
-                            return "9 Low";
+                            return "9 Very High";
                         case 10:
-                            return "10 Low";
+                            return "10 Very High";
                         default:
-                            return "1 Low";
+                            return String.Format("{0} {1}", UV, UV > 10 ? "Extreme" : "Low");
                     };
                 }
             }
@@ -375,7 +375,7 @@ namespace SELREFEN.Win7.Models.Weather
     }
 
     /// <summary>
-    /// The collection's CurrentUnit is never changed by SwitchScale; each item tracks its own unit.
+    /// SwitchScale converts each item, which tracks its own unit, and records the unit.
     /// </summary>
     public class DailyForecastCollection : ObservableCollection<DailyForecast>, IUnitConverter
     {
@@ -410,6 +410,7 @@ namespace SELREFEN.Win7.Models.Weather
             {
                 d.SwitchScale(unit);
             }
+            this.CurrentUnit = unit;
         }
     }
 }

@@ -33,8 +33,8 @@ namespace SELREFEN.Win7.Models.Weather
 
         public string FormattedDate
         {
-            // DateAndTime must have a value; a null date throws. Example output: "March 5, 2010".
-            get { return DateAndTime.Value.ToString("MMMM d, yyyy"); }
+            // A null date gives an empty string. Example output: "March 5, 2010".
+            get { return DateAndTime.HasValue ? DateAndTime.Value.ToString("MMMM d, yyyy") : string.Empty; }
         }
 
         /// <summary>

@@ -178,6 +178,7 @@ namespace SELREFEN.Win7.Models.Weather
             {
                 Temp = FahrenheitToCelsius(Temp);
                 FeelsLike = FahrenheitToCelsius(FeelsLike);
+                DewPoint = FahrenheitToCelsius(DewPoint);
 
                 //Convert to from miles to kilo meters
                 if (Wind != null)
@@ -189,6 +190,7 @@ namespace SELREFEN.Win7.Models.Weather
             {
                 Temp = CelsiusToFahrenheit(Temp);
                 FeelsLike = CelsiusToFahrenheit(FeelsLike);
+                DewPoint = CelsiusToFahrenheit(DewPoint);
 
                 //Convert from kilo meters to miles
                 if (Wind != null)
@@ -311,24 +313,23 @@ namespace SELREFEN.Win7.Models.Weather
 
         /// <summary>
         /// Do our scale and directions conlesce. Cases:
-        /// Null wind direction and gust, Valid direction, valid speed + scale
+        /// Null wind direction and speed, Valid direction, valid speed + scale
         /// </summary>
         public string FormattedWind
         {
             get
             {
-                // This version always says "mph", even after a switch to Metric, unlike
-                // FormattedWindSpeed.
-                if (Wind.DirectionString == null && Wind.Gust == null)
+                // The unit follows CurrentUnit, as in FormattedWindSpeed.
+                if (Wind.DirectionString == null && Wind.Speed == null)
                     return "--";
                 else
                     if (Wind.DirectionString == null)
-                        return String.Format("{0} mph", Wind.Speed);
+                        return (CurrentUnit == UnitSystem.English ? String.Format("{0} mph", Wind.Speed) : String.Format("{0} km", Wind.Speed));
                     else
                         if (!Wind.Speed.HasValue)
                             return Wind.DirectionString;
                         else
-                            return String.Format("{0} at {1} mph", Wind.DirectionString, Wind.Speed);
+                            return (CurrentUnit == UnitSystem.English ? String.Format("{0} at {1} mph", Wind.DirectionString, Wind.Speed) : String.Format("{0} at {1} km", Wind.DirectionString, Wind.Speed));
             }
         }
     }
@@ -367,11 +368,11 @@ namespace SELREFEN.Win7.Models.Weather
         /// <param name="unit"></param>
         public void SwitchScale(UnitSystem unit)
         {
-            // The collection's CurrentUnit is not updated here; only the items change.
             foreach (var h in this)
             {
                 h.SwitchScale(unit);
             }
+            this.CurrentUnit = unit;
         }
     }
 

@@ -150,14 +150,14 @@ namespace SELREFEN.Win7.Models.Weather
                 return false;
             }
 
-            // Equal when WxClass and Description match; TextId, which drives the hash, plays no
+            // Equal when WxClass and Description match, which also drive the hash; TextId plays no
             // part.
             return (item.WxClass.ToString() == this.WxClass.ToString() && item.Description == this.Description);
         }
 
         public override int GetHashCode()
         {
-            return TextId.GetHashCode();
+            return WxClass.GetHashCode() ^ (Description == null ? 0 : Description.GetHashCode());
         }
     }
 
