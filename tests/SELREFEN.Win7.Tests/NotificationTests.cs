@@ -157,5 +157,15 @@ namespace SELREFEN.Win7.Tests
             }
             Assert.Equal(new[] { true }, items.OnUi);
         }
+
+        [Fact]
+        public void AHashSetFindsANotificationByItsLocationAndText()
+        {
+            var unplaced = new Notification { Text = "Fog" };
+            var set = new HashSet<Notification> { unplaced, new Notification { Loc = TestHost.Loc("n4"), Text = "Fog", Title = "Fog Advisory" } };
+
+            Assert.False(set.Add(new Notification { Loc = TestHost.Loc("n4"), Text = "Fog" }));
+            Assert.True(set.Remove(unplaced));
+        }
     }
 }
