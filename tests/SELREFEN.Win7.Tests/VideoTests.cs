@@ -57,6 +57,18 @@ namespace SELREFEN.Win7.Tests
         }
 
         [Fact]
+        public void AClipShownWhileNothingPlaysIsPlayed()
+        {
+            var vm = new VideoMainViewModel();
+            var clip = new Video { Title = "One", VideoUrl = "http://video.example/One.mp4" };
+
+            var played = TestHost.WaitFor<VideoPlay>(() => TestHost.OnUi(() => vm.ShowVideo(clip)));
+
+            Assert.Same(clip, played.VideoToPlay);
+            Assert.Same(clip, vm.NowPlaying);
+        }
+
+        [Fact]
         public void AClipOpenedFromAPromoPlaysFirstAndIsListedOnce()
         {
             TestHost.Serve(NewsUrl, Feed("One", "Two", "Three"));

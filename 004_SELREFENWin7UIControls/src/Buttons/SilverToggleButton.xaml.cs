@@ -35,8 +35,7 @@ namespace SELREFEN.Win7.UI.Controls.Buttons
         void TextButtonUnloaded(object sender, RoutedEventArgs e)
         {
             // The static event would otherwise keep this button alive after it leaves the tree.
-            Loaded -= TextButtonLoaded;
-            Unloaded -= TextButtonUnloaded;
+            // Loaded and Unloaded stay hooked, so a button loaded again joins its group again.
             SelectionChanged -= TextButtonSelectionChanged;
             Click -= NavTextButtonClick;
         }

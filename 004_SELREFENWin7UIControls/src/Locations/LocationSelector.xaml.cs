@@ -48,7 +48,7 @@ namespace SELREFEN.Win7.UI.Controls.Locations
         }
 
         /// <summary>
-        /// Stops the timer after one search so it does not repeat until the text changes again.
+        /// Stops the timer before one search so it does not repeat until the text changes again.
         /// </summary>
         private async void TimerTick(object sender, System.EventArgs e)
         {
@@ -60,8 +60,8 @@ namespace SELREFEN.Win7.UI.Controls.Locations
                 timer.Stop();
                 return;
             }
-            await vm.SearchLocations(SearchBox.Text);
             timer.Stop();
+            await vm.SearchLocations(SearchBox.Text);
         }
 
         /// <summary>

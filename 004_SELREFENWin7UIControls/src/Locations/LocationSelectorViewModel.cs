@@ -112,13 +112,14 @@ namespace SELREFEN.Win7.UI.Controls.Locations
 
         /// <summary>
         /// Removes from both lists so the deleted place leaves the current page and later pages,
-        /// then redraws the page.
+        /// then redraws the page from its first remaining row.
         /// </summary>
         private void OnLocDeleted(LocationDeleted msg)
         {
             AllLocations.Remove(msg.Loc);
             Locations.Remove(msg.Loc);
             Messenger.Send(new RefreshBannerAd());
+            SetPositions(Locations.Count > 0 ? AllLocations.IndexOf(Locations[0]) : 0);
             ShowNextLocations();
         }
 
@@ -158,6 +159,7 @@ namespace SELREFEN.Win7.UI.Controls.Locations
                 item.Tag = false;
                 AllLocations.Add(item);
             }
+            SetPositions(0);
             ShowNextLocations();
             SearchTitle = "Select New Location";
             SetButtonVisibility();
@@ -173,6 +175,7 @@ namespace SELREFEN.Win7.UI.Controls.Locations
                 AllLocations.Add(loc);
             }
             SetButtonVisibility();
+            SetPositions(0);
             ShowNextLocations();
             SearchTitle = "Favorite Locations";
         }
@@ -197,6 +200,19 @@ namespace SELREFEN.Win7.UI.Controls.Locations
                 positions[i] = (positions[i]++ < AllLocations.Count-1) ? positions[i]++ : 0;
 
                 Locations.Add(AllLocations[positions[i]]);
+            }
+        }
+
+        /// <summary>
+        /// Sets each row to the position before its item on the page that starts at first, so the
+        /// next ShowNextLocations shows that page.
+        /// </summary>
+        private void SetPositions(int first)
+        {
+            positions[0] = first - 1;
+            for (var i = 1; i <= MaxResults - 1; i++)
+            {
+                positions[i] = (positions[i - 1] < AllLocations.Count - 1) ? positions[i - 1] + 1 : 0;
             }
         }
 

@@ -144,7 +144,10 @@ namespace SELREFEN.Win7.UI.Controls.Maps
             this.ChangeMapLayer(typ);
 
 
-            //register here
+            //register here; a second load (see ChangeMapLayer) replaces the first one's handlers
+            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapLayersUpdated>(OnMapLayersUpdated);
+            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapAnimationStart>(OnMapAnimationStart);
+            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapAnimationStop>(OnMapAnimationStop);
             SELREFEN.Win7.Services.Messaging.Messenger.Register<SELREFEN.Win7.Models.Messages.MapLayersUpdated>(OnMapLayersUpdated);
             SELREFEN.Win7.Services.Messaging.Messenger.Register<SELREFEN.Win7.Models.Messages.MapAnimationStart>(OnMapAnimationStart);
             SELREFEN.Win7.Services.Messaging.Messenger.Register<SELREFEN.Win7.Models.Messages.MapAnimationStop>(OnMapAnimationStop);
@@ -205,8 +208,9 @@ namespace SELREFEN.Win7.UI.Controls.Maps
             if (this.mapLayers == null)
             {
                 // Covers a call that arrives before the constructor's unawaited load has filled
-                // mapLayers.
-                await this.InitializeMapLayers(MapLayerType.Radar);
+                // mapLayers. The load shows this type, and so also sets displayingLayer and the pin.
+                await this.InitializeMapLayers(type);
+                return;
             }
 
             MapLayerInfo layer;
@@ -350,6 +354,9 @@ namespace SELREFEN.Win7.UI.Controls.Maps
         {
             this.isAnimating = false;
             this.animationTimer.Stop();
+            // The next start loads its first frame behind firstLayer, where ChangeMapLayer puts the
+            // latest frame.
+            this.nextLayerToShow = null;
             
             if (this.mapSurface.Children.Contains(this.secondLayer))
             {
@@ -432,9 +439,9 @@ namespace SELREFEN.Win7.UI.Controls.Maps
             }
 
 
-            // The two tile layers take turns. On the first pass null becomes firstLayer and then
-            // flips to secondLayer, so the first looped frame loads behind the latest frame that
-            // ChangeMapLayer put on firstLayer.
+            // The two tile layers take turns. On the first pass after a stop null becomes firstLayer
+            // and then flips to secondLayer, so the first looped frame loads behind the latest frame
+            // that ChangeMapLayer put on firstLayer.
             this.nextLayerToShow = object.Equals(this.nextLayerToShow, this.firstLayer) ? this.secondLayer : this.firstLayer;
 
             // Tiles load at zero opacity so that the swap on the next tick shows a frame that has

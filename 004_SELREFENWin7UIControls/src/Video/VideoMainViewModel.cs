@@ -115,7 +115,7 @@ namespace SELREFEN.Win7.UI.Controls.Video
 
         public void ShowVideo(Video video)
         {
-            if (this.NowPlaying == null)
+            if (video == null)
             {
                 return;
             }

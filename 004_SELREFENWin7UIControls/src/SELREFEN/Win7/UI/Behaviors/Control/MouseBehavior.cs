@@ -27,9 +27,9 @@ namespace SELREFEN.Win7.UI.Behaviors.Control
         }
 
         /// <summary>
-        /// Handlers are hooked only when the value goes from null to a command. Swapping one
-        /// command for another keeps the existing hooks, since the handler reads the current value
-        /// at click time.
+        /// Handlers are hooked only when the value goes from null to a command, and unhooked when it
+        /// goes back to null. Swapping one command for another keeps the existing hooks, since the
+        /// handler reads the current value at click time.
         /// </summary>
         private static void DoubleClickChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
@@ -45,11 +45,18 @@ namespace SELREFEN.Win7.UI.Behaviors.Control
                 element.MouseDoubleClick += ElementMouseDoubleClick;
                 element.Unloaded += ElementUnloaded;
             }
+            // If the new value is null and the old value is not null we need to detach our behavior
+            else if (e.NewValue == null && e.OldValue != null)
+            {
+                element.MouseDoubleClick -= ElementMouseDoubleClick;
+                element.Unloaded -= ElementUnloaded;
+                element.Loaded -= ElementLoaded;
+            }
         }
 
         /// <summary>
-        /// Detaches both handlers when the control unloads, so later double clicks on it no longer
-        /// run the command.
+        /// Detaches both handlers when the control unloads, and attaches them again when it is
+        /// loaded again.
         /// </summary>
         private static void ElementUnloaded(object sender, RoutedEventArgs e)
         {
@@ -58,6 +65,17 @@ namespace SELREFEN.Win7.UI.Behaviors.Control
                 return;
             element.MouseDoubleClick -= ElementMouseDoubleClick;
             element.Unloaded -= ElementUnloaded;
+            element.Loaded += ElementLoaded;
+        }
+
+        private static void ElementLoaded(object sender, RoutedEventArgs e)
+        {
+            var element = sender as System.Windows.Controls.Control;
+            if (element == null)
+                return;
+            element.Loaded -= ElementLoaded;
+            element.MouseDoubleClick += ElementMouseDoubleClick;
+            element.Unloaded += ElementUnloaded;
         }
 
 

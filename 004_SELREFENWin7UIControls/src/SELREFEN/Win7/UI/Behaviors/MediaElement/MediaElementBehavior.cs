@@ -23,8 +23,9 @@ namespace SELREFEN.Win7.UI.Behaviors.MediaElement
         }
 
         /// <summary>
-        /// Only MediaElement targets are hooked, and only on the first change from null to a
-        /// command. Later command swaps are picked up by the lookup in ElementMediaEnded.
+        /// Only MediaElement targets are hooked, and only on a change from null to a command; a
+        /// change back to null unhooks them. Later command swaps are picked up by the lookup in
+        /// ElementMediaEnded.
         /// </summary>
         private static void MediaEndedChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
@@ -39,6 +40,13 @@ namespace SELREFEN.Win7.UI.Behaviors.MediaElement
             {
                 element.MediaEnded += ElementMediaEnded;
                 element.Unloaded += ElementUnloaded;
+            }
+            // If the new value is null and the old value is not null we need to detach our behavior
+            else if (e.NewValue == null && e.OldValue != null)
+            {
+                element.MediaEnded -= ElementMediaEnded;
+                element.Unloaded -= ElementUnloaded;
+                element.Loaded -= ElementLoaded;
             }
         }
 
@@ -57,7 +65,8 @@ namespace SELREFEN.Win7.UI.Behaviors.MediaElement
         }
 
         /// <summary>
-        /// Removes both handlers on unload, which ends command calls for this element.
+        /// Removes both handlers on unload, which ends command calls for this element until it is
+        /// loaded again.
         /// </summary>
         private static void ElementUnloaded(object sender, RoutedEventArgs e)
         {
@@ -66,6 +75,17 @@ namespace SELREFEN.Win7.UI.Behaviors.MediaElement
                 return;
             element.MediaEnded -= ElementMediaEnded;
             element.Unloaded -= ElementUnloaded;
+            element.Loaded += ElementLoaded;
+        }
+
+        private static void ElementLoaded(object sender, RoutedEventArgs e)
+        {
+            var element = sender as System.Windows.Controls.MediaElement;
+            if (element == null)
+                return;
+            element.Loaded -= ElementLoaded;
+            element.MediaEnded += ElementMediaEnded;
+            element.Unloaded += ElementUnloaded;
         }
     }
 }

@@ -34,7 +34,7 @@ namespace SELREFEN.Win7.UI.Behaviors.Selector
 
         /// <summary>
         /// Works on any Selector subclass. Handlers are added only when the value goes from null to
-        /// a command.
+        /// a command, and removed when it goes back to null.
         /// </summary>
         private static void SelectionChanged(DependencyObject target, DependencyPropertyChangedEventArgs e)
         {
@@ -50,10 +50,17 @@ namespace SELREFEN.Win7.UI.Behaviors.Selector
                 element.SelectionChanged += ElementSelectionChanged;
                 element.Unloaded += ElementUnloaded;
             }
+            // If the new value is null and the old value is not null we need to detach our behavior
+            else if (e.NewValue == null && e.OldValue != null)
+            {
+                element.SelectionChanged -= ElementSelectionChanged;
+                element.Unloaded -= ElementUnloaded;
+                element.Loaded -= ElementLoaded;
+            }
         }
 
         /// <summary>
-        /// Unhooks both handlers on unload.
+        /// Unhooks both handlers on unload and hooks them again on the next load.
         /// </summary>
         private static void ElementUnloaded(object sender, RoutedEventArgs e)
         {
@@ -62,6 +69,17 @@ namespace SELREFEN.Win7.UI.Behaviors.Selector
                 return;
             element.SelectionChanged -= ElementSelectionChanged;
             element.Unloaded -= ElementUnloaded;
+            element.Loaded += ElementLoaded;
+        }
+
+        private static void ElementLoaded(object sender, RoutedEventArgs e)
+        {
+            var element = sender as System.Windows.Controls.Primitives.Selector;
+            if (element == null)
+                return;
+            element.Loaded -= ElementLoaded;
+            element.SelectionChanged += ElementSelectionChanged;
+            element.Unloaded += ElementUnloaded;
         }
 
         #endregion
