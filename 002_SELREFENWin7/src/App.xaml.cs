@@ -337,6 +337,7 @@ namespace SELREFEN.Win7
         Messenger.UnRegister<BackgroundInitialized>(OnBackgroundInit);
         Messenger.UnRegister<ShutDown>(OnShutDown);
         Messenger.UnRegister<ShowSettings>(OnShowSettings);
+        Messenger.UnRegister<ShowForcedUpgrade>(OnShowForcedUpgrade);
         Messenger.UnRegister<ShowNotificationWindow>(OnShowNotificationWindow);
         base.OnExit(e);
     }

@@ -113,6 +113,7 @@ namespace SELREFEN.Win7.Tests
                 TestHost.Until(() => vm.NoDataText == "No Data Available");
                 Assert.Empty(vm.FluActivityDisplay);
                 Assert.False(vm.IsDownNavVisible);
+                Assert.False(vm.IsUpNavVisible);
 
                 AppServices.Locations.CurrentViewLocation = withData;
                 TestHost.Until(() => vm.FluActivityDisplay.Count == 2);
@@ -144,6 +145,26 @@ namespace SELREFEN.Win7.Tests
             Assert.Equal("W2", vm.TipInfo);
             Assert.False(vm.IsEnableRightNav);
             Assert.True(vm.IsEnableLeftNav);
+        }
+
+        [Fact]
+        public void BeautyShowsTodaysForecastAndNoneWhenTheForecastStartsTomorrow()
+        {
+            TestHost.Settings();
+            foreach (var start in new[] { 0, 1 })
+            {
+                var days = string.Concat(new[] { start, start + 1 }.Select(d => string.Format(
+                    "<forecast><validDate>{0}</validDate><day><phrase>Day {1}</phrase></day></forecast>", Epoch(d), d)));
+                TestHost.Serve(TestHost.Ds2 + "df/BEAUTY" + start + ".xml?key=k&day=0,1&locale=" + TestHost.Locale, "<df>" + days + "</df>");
+                TestHost.View(new Location { Key = "BEAUTY" + start });
+                var vm = new BeautyViewModel();
+                TestHost.OnUi(vm.Load);
+                TestHost.Until(() => vm.IsTodaySelected);
+                // The rest of the load, and what it throws, runs on the UI thread before the second.
+                TestHost.OnUi(() => { });
+                TestHost.OnUi(() => { });
+                Assert.Equal(start == 0 ? "Day 0" : null, vm.CurrentForeCast == null ? null : vm.CurrentForeCast.Phrase);
+            }
         }
     }
 }

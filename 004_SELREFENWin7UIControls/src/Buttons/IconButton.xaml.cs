@@ -222,10 +222,10 @@ namespace SELREFEN.Win7.UI.Controls.Buttons
             Geometry g;
             // TryGetValue leaves g null when the value has no entry, as with None.
             Icons.TryGetValue((IconButtonType) e.NewValue, out g);
-            // An unmapped value returns without touching Data, so whichever icon was shown before
-            // remains.
+            // An unmapped value, such as None, clears the icon shown before.
             if (g == null)
             {
+                c.PIcon.Data = null;
                 return;
             }
 

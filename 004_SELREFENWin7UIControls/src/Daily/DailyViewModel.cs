@@ -81,7 +81,7 @@ namespace SELREFEN.Win7.UI.Controls.Daily
 		#region Private Methods
 		/// <summary>
 		/// Runs the four requests one after another, then rebuilds both pages with the same ten-day
-		/// span.
+		/// span, unless another location is viewed by then.
 		/// </summary>
 		private async void Init(Location loc)
 		{
@@ -94,6 +94,8 @@ namespace SELREFEN.Win7.UI.Controls.Daily
 			var sun = await obsProvider.GetSunRiseSet(loc, 10);
 			var moon = await obsProvider.GetMoonPhase(loc, 10);
 
+			if (!object.Equals(loc, AppServices.Locations.CurrentViewLocation))
+				return;
 			Init(daily, climo, sun, moon);
 		}
 
@@ -197,7 +199,7 @@ namespace SELREFEN.Win7.UI.Controls.Daily
 				Phrase = d.Phrase;
 				Precip = string.Format("{0}%", d.Pop);
 
-				var unit_short = AppServices.Settings.LocalSettings.Units == UnitSystem.English ? "mph" : "km";
+				var unit_short = AppServices.Settings.LocalSettings.Units == UnitSystem.English ? "mph" : "kmh";
 				// For example "NW 12 mph".
 				WindSpeed = string.Format("{0} {1} {2}", d.Wind.DirectionString, d.Wind.Speed, unit_short);
 

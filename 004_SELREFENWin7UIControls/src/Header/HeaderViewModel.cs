@@ -114,8 +114,9 @@ namespace SELREFEN.Win7.UI.Controls.Header
             EnableNavigation = AppServices.Locations.SavedLocations.Count > 1;
             var provider = new ObservationProvider();
             var cur = await provider.GetCurrentCondition(loc, true, AppServices.Settings.LocalSettings.Units);
-            // With no current condition, the header keeps whatever it showed before.
-            if (cur == null)
+            // With no current condition, or once another place is viewed, the header keeps whatever
+            // it showed before.
+            if (cur == null || !object.Equals(loc, AppServices.Locations.CurrentViewLocation))
             {
                 return;
             }

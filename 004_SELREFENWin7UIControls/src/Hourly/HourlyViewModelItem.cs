@@ -30,7 +30,7 @@ namespace SELREFEN.Win7.UI.Controls.Hourly
         public HourlyViewModelItem(Models.Weather.HourlyForecast hrly) : this()
         {
             // The unit label follows the saved unit system at the time the item is built.
-            var windUnits = AppServices.Settings.LocalSettings.Units == Models.Weather.UnitSystem.English ? "mph" : "km";
+            var windUnits = AppServices.Settings.LocalSettings.Units == Models.Weather.UnitSystem.English ? "mph" : "kmh";
             // "h tt" gives an hour such as "3 PM", and "ddd" a short day such as "Mon". Both
             // follow the current culture. With no date, both are empty.
             DisplayTime = !hrly.Date.HasValue ? "" : hrly.Date.Value.ToString("h tt");

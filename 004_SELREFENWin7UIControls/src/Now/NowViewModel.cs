@@ -243,8 +243,8 @@ namespace SELREFEN.Win7.UI.Controls.Now
         #endregion
 
         /// <summary>
-        /// Callers do not wait for this method. Overlapping calls each set the properties when
-        /// their own fetches finish.
+        /// Callers do not wait for this method. Of overlapping calls, only those for the place still
+        /// viewed set the properties when their own fetches finish.
         /// </summary>
         private async void InitData(Location loc)
         {
@@ -254,8 +254,9 @@ namespace SELREFEN.Win7.UI.Controls.Now
             var provider = new ObservationProvider();
             var condition = await provider.GetCurrentCondition(loc, true, AppServices.Settings.LocalSettings.Units);
 
-            // A null condition leaves every field as the previous load set it.
-            if (condition != null)
+            // A null condition, or one for a place no longer viewed, leaves every field as the
+            // previous load set it.
+            if (condition != null && object.Equals(loc, AppServices.Locations.CurrentViewLocation))
             {
                 // English selects °F, mph, in and mi. Any other unit system selects °C, kmh, mb
                 // and km.
@@ -302,6 +303,8 @@ namespace SELREFEN.Win7.UI.Controls.Now
                 // The moon phase is awaited after the other fields are set. A null result leaves
                 // MoonPhase unchanged, and an empty collection gives "n/a".
                 MoonPhaseCollection phases = await provider.GetMoonPhase(loc, 1);
+                if (!object.Equals(loc, AppServices.Locations.CurrentViewLocation))
+                    return;
 
                 if (phases != null)
                     MoonPhase = phases.Count >= 1 ? string.Format("{0}", phases[0].Phrase) : "n/a";

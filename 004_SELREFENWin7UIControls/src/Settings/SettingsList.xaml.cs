@@ -107,6 +107,8 @@ namespace SELREFEN.Win7.UI.Controls.Settings
                         break;
                 }
 
+                // Cleared, so choosing Help or Feedback again, which keep this page, opens it again.
+                (sender as ListView).SelectedIndex = -1;
                 e.Handled = true;
             }
         }

@@ -410,8 +410,11 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         private void GetTemperature(Day day)
         {
             // Picks the entry whose ValidDate falls on the local current date, whichever Day is
-            // passed. The Day only decides between that entry's day and night parts.
+            // passed. The Day only decides between that entry's day and night parts. With no such
+            // entry, CurrentForeCast stays as it was.
             var today = DailyForecastColl.FirstOrDefault(o => o.ValidDate.Value.Date == DateTime.Now.Date);                   
+            if (today == null)
+                return;
             
                 // Day gives DayWx, and any other DayPart gives NightWx.
                 if (day.DayPart == DayPart.Day)

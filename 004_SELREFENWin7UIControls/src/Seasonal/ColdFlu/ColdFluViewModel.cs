@@ -192,8 +192,12 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
             IsDownNavVisible = false;
             FluReportText = "Flu Report for " + AppServices.Locations.CurrentViewLocation.State;
             SeasonalProvider seasonProvider = new SeasonalProvider();
+            var loc = AppServices.Locations.CurrentViewLocation;
 
             FluActivityCollection fluActivityData = await seasonProvider.GetFluActivityCollection(AppServices.Locations.CurrentViewLocation);
+            // A slower load for a place no longer viewed is dropped; the newer load fills the page.
+            if (!object.Equals(loc, AppServices.Locations.CurrentViewLocation))
+                return;
             // This keeps reports from the last year, counted back from local now. Every report
             // must carry a DateAndTime, because .Value is read.
             this.FluActivityCollection = new FluActivityCollection(fluActivityData.Where(o => o.DateAndTime.Value >= DateTime.Now.AddYears(-1)));
