@@ -32,7 +32,7 @@ namespace SELREFEN.Win7.Services.Settings
             var provider = new SettingsProvider();
             this.LocalSettings = provider.GetLocalSettings();
             // The continuation reads x.Result; GetServerSettings catches its own errors, so this
-            // sees defaults on failure.
+            // sees the settings loaded before (the defaults at first) on failure.
             provider.GetServerSettings(this.LocalSettings.IsProductionMode).ContinueWith(
                 x =>
                     {
