@@ -85,16 +85,25 @@ namespace SELREFEN.Win7.Tests
             Assert.Equal(LocationType.City.ToString(), found.TypeDescription);
         }
 
+        /// <summary>
+        /// Serves one map geocoder hit for the search text and the weather data service's place
+        /// at its point.
+        /// </summary>
+        private static void ServeGeocoderHit(string city, string lat, string lng, string key)
+        {
+            TestHost.Settings().BingApiKey = "b";
+            TestHost.Serve("http://dev.virtualearth.net/REST/v1/Locations?output=xml&query=" + city + "&key=b&culture=" + System.Globalization.CultureInfo.CurrentUICulture.Name,
+                "<Response xmlns=\"http://schemas.microsoft.com/search/local/ws/rest/v1\"><ResourceSets><ResourceSet><Resources>" +
+                "<Location><Name>" + city + ", GA</Name><Point><Latitude>" + lat + "</Latitude><Longitude>" + lng + "</Longitude></Point><EntityType>PopulatedPlace</EntityType></Location>" +
+                "</Resources></ResourceSet></ResourceSets></Response>");
+            TestHost.Serve(TestHost.Ds2 + "loc/get.xml?key=k&lat=" + lat + "&lng=" + lng + "&locale=" + TestHost.Locale,
+                "<loc><location key=\"" + key + "\" type=\"4\" countryCode=\"US\"><name>" + city + "</name><state>GA</state></location></loc>");
+        }
+
         [Fact]
         public async Task WhenTheWeatherSearchFailsTheMapGeocoderIsAsked()
         {
-            TestHost.Settings().BingApiKey = "b";
-            TestHost.Serve("http://dev.virtualearth.net/REST/v1/Locations?output=xml&query=Macon&key=b&culture=" + System.Globalization.CultureInfo.CurrentUICulture.Name,
-                "<Response xmlns=\"http://schemas.microsoft.com/search/local/ws/rest/v1\"><ResourceSets><ResourceSet><Resources>" +
-                "<Location><Name>Macon, GA</Name><Point><Latitude>32.84</Latitude><Longitude>-83.63</Longitude></Point><EntityType>PopulatedPlace</EntityType></Location>" +
-                "</Resources></ResourceSet></ResourceSets></Response>");
-            TestHost.Serve(TestHost.Ds2 + "loc/get.xml?key=k&lat=32.84&lng=-83.63&locale=" + TestHost.Locale,
-                "<loc><location key=\"31201\" type=\"4\" countryCode=\"US\"><name>Macon</name><state>GA</state></location></loc>");
+            ServeGeocoderHit("Macon", "32.84", "-83.63", "31201");
 
             var found = (await new LocationProvider().LocationSearch("Macon")).Single();
 
@@ -106,14 +115,8 @@ namespace SELREFEN.Win7.Tests
         [Fact]
         public async Task WhenTheWeatherSearchFindsNothingAndTheKeyLookupFailsTheMapGeocoderIsAsked()
         {
-            TestHost.Settings().BingApiKey = "b";
+            ServeGeocoderHit("Valdosta", "30.83", "-83.28", "31601");
             TestHost.Serve(TestHost.Ds2 + "locsearch/Valdosta.xml?key=k&locale=" + TestHost.Locale, "<locations/>");
-            TestHost.Serve("http://dev.virtualearth.net/REST/v1/Locations?output=xml&query=Valdosta&key=b&culture=" + System.Globalization.CultureInfo.CurrentUICulture.Name,
-                "<Response xmlns=\"http://schemas.microsoft.com/search/local/ws/rest/v1\"><ResourceSets><ResourceSet><Resources>" +
-                "<Location><Name>Valdosta, GA</Name><Point><Latitude>30.83</Latitude><Longitude>-83.28</Longitude></Point><EntityType>PopulatedPlace</EntityType></Location>" +
-                "</Resources></ResourceSet></ResourceSets></Response>");
-            TestHost.Serve(TestHost.Ds2 + "loc/get.xml?key=k&lat=30.83&lng=-83.28&locale=" + TestHost.Locale,
-                "<loc><location key=\"31601\" type=\"4\" countryCode=\"US\"><name>Valdosta</name><state>GA</state></location></loc>");
 
             var found = (await new LocationProvider().LocationSearch("Valdosta")).Single();
 
