@@ -4,7 +4,6 @@ using System.IO;
 using System.Net.NetworkInformation;
 using System.Threading;
 using System.Windows;
-using SELREFEN.Win7.Models;
 using System.Windows.Threading;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Metrics;
@@ -24,15 +23,9 @@ using SELREFEN.Win7.UI.Controls.Video;
 using SELREFEN.Win7.UI.Windows.Main;
 using SELREFEN.Win7.UI.Windows.Notification;
 using SELREFEN.Win7.Services.Installation;
-using Button = System.Windows.Controls.Button;
-using Clipboard = System.Windows.Forms.Clipboard;
 using MessageBox = System.Windows.MessageBox;
-using Process = System.Diagnostics.Process;
 using SystemParameters = System.Windows.SystemParameters;
 using SELREFEN.Win7.UI.Controls.Hourly;
-using System.Windows.Controls;
-using TabControl = System.Windows.Forms.TabControl;
-using UserControl = System.Windows.Controls.UserControl;
 
 namespace SELREFEN.Win7
 {
