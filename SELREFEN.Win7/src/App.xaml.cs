@@ -52,7 +52,7 @@ namespace SELREFEN.Win7
            
             // Runs before the single-instance check, so a second instance that is about to exit
             // also clears the flag.
-            IsJustInstalled();
+            ClearStoreIfJustInstalled();
 
             // Exceptions are marked handled only when the "Application" event source exists;
             // otherwise they still end the process.
@@ -129,20 +129,20 @@ namespace SELREFEN.Win7
         {
             // NetworkChange raises its events on a thread of its own; the services start and stop
             // on the UI thread, which owns their timers.
-            DispatcherHelper.InvokeAsync(CheckNetWorkAvailability);
+            DispatcherHelper.InvokeAsync(CheckNetworkAvailability);
         }
 
         /// <summary>
         /// A missing value leaves the registry untouched. Any present value becomes "false", so
         /// isolated storage is cleared only once after "true" is written.
         /// </summary>
-        private void IsJustInstalled()
+        private void ClearStoreIfJustInstalled()
         {
-            var waseJustInstalled = RegistryHelper.GetFromRegistry("HKEY_CURRENT_USER", "SOFTWARE\\The Weather Channel", "JustInstalled");
-            if (waseJustInstalled == null)
+            var wasJustInstalled = RegistryHelper.GetFromRegistry("HKEY_CURRENT_USER", "SOFTWARE\\The Weather Channel", "JustInstalled");
+            if (wasJustInstalled == null)
                 return;
 
-            if (waseJustInstalled.ToLower() == "true")
+            if (wasJustInstalled.ToLower() == "true")
             {
                 IsolatedStorageHelper.DeleteStore();
                  
@@ -163,7 +163,7 @@ namespace SELREFEN.Win7
        /// it restarts them, and only leaves NoInternet: for the wizard while it is not completed,
        /// for NowCtrl otherwise; any other page stays.
        /// </summary>
-       private void CheckNetWorkAvailability()
+       private void CheckNetworkAvailability()
         {
             if (!SocketService.Ping())
             {
@@ -188,7 +188,7 @@ namespace SELREFEN.Win7
 
         private void OnNetworkAvailabilityChanged(object sender, NetworkAvailabilityEventArgs e)
         {
-            DispatcherHelper.InvokeAsync(CheckNetWorkAvailability);
+            DispatcherHelper.InvokeAsync(CheckNetworkAvailability);
         }
 
         public void OnUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
