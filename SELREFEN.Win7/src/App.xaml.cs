@@ -211,7 +211,7 @@ namespace SELREFEN.Win7
             {
                 if (msg.AllowOverride)
                 {
-                    var wnd = new MainWindow(typeof(UpgradeCtrl), (object)msg.AllowOverride);
+                    var wnd = new MainWindow(typeof(UpgradeCtrl), msg.AllowOverride);
                     wnd.Show();
                 }
                 else
