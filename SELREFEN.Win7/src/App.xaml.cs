@@ -45,7 +45,7 @@ namespace SELREFEN.Win7
             // Working directory is set to the executable's folder so relative paths resolve there,
             // whatever folder the process was launched from.
             var path = System.Windows.Forms.Application.ExecutablePath;
-            System.IO.Directory.SetCurrentDirectory(Path.GetDirectoryName(path));
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(path));
 
             base.OnStartup(e);
            
