@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Xml.Serialization;
 using SELREFEN.Win7.Models.Weather;
 
 namespace SELREFEN.Win7.Models.Location

@@ -1,5 +1,4 @@
 using System;
-using SELREFEN.Win7.Models.Backgrounds;
 
 namespace SELREFEN.Win7.Models.Messages
 {

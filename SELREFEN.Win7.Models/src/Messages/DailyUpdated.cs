@@ -1,4 +1,3 @@
-using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Weather;
 
 namespace SELREFEN.Win7.Models.Messages

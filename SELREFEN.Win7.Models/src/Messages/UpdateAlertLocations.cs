@@ -1,5 +1,3 @@
-using Location = SELREFEN.Win7.Models.Location;
-
 namespace SELREFEN.Win7.Models.Messages
 {
     public class UpdateAlertLocations : MessageBase

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Weather;
 using System.Collections.ObjectModel;
 

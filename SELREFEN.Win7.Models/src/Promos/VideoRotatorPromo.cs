@@ -1,5 +1,3 @@
-using System.Xml.Serialization;
-
 namespace SELREFEN.Win7.Models.Promos
 {
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using SELREFEN.Win7.Models.Location;
 
 namespace SELREFEN.Win7.Models.Settings
 {

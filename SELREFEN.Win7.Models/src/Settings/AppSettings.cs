@@ -1,7 +1,5 @@
 using System;
-using System.Windows;
 using SELREFEN.Win7.Models.Backgrounds;
-using SELREFEN.Win7.Models.Installation;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.UserProfile;
 using SELREFEN.Win7.Models.Weather;

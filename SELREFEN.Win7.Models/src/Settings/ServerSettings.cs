@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using SELREFEN.Win7.Models.Backgrounds;
-using SELREFEN.Win7.Models.Installation;
 using SELREFEN.Win7.Models.Promos;
 using SELREFEN.Win7.Models.Weather;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Linq;
 
 namespace SELREFEN.Win7.Models.Weather
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
-using System.Xml.Serialization;
 
 namespace SELREFEN.Win7.Models.Weather
 {

@@ -1,5 +1,3 @@
-using System;
-
 namespace SELREFEN.Win7.Models.Weather
 {
     /// <summary>
