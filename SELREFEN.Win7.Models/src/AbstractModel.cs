@@ -31,7 +31,7 @@ namespace SELREFEN.Win7.Models
             {
                 return null;
             }
-            return (int)((temp.Value - 32) * 5)/9;
+            return ((temp.Value - 32) * 5)/9;
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace SELREFEN.Win7.Models
             {
                 return null;
             }
-            return (int)((temp.Value * 9) / 5) + 32;
+            return ((temp.Value * 9) / 5) + 32;
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace SELREFEN.Win7.Models
                 return null;
             }
 
-            return (double)((double)o * 33.8637526);
+            return (double)o * 33.8637526;
         }
 
         protected double? MbToIn(double? o)
@@ -92,7 +92,7 @@ namespace SELREFEN.Win7.Models
                 return null;
             }
 
-            return (double)((double)o * 0.0295301);
+            return (double)o * 0.0295301;
         }
 
 
