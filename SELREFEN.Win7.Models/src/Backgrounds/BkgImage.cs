@@ -27,8 +27,7 @@ namespace SELREFEN.Win7.Models.Backgrounds
         /// </summary>
         public override int GetHashCode()
         {
-            String hc = String.Format("{0}.{1}", this.Url, this.ImageName);
-            return hc.GetHashCode();
+            return String.Format("{0}.{1}", this.Url, this.ImageName).GetHashCode();
         }
     }
 

@@ -74,8 +74,7 @@ namespace SELREFEN.Win7.Models.Location
         {
             get
             {
-                DateTime t = DateTime.Now;
-                return t.ToUniversalTime().AddHours(TZ);
+                return DateTime.Now.ToUniversalTime().AddHours(TZ);
             }
         }
 
@@ -214,9 +213,8 @@ namespace SELREFEN.Win7.Models.Location
         /// </summary>
         public string GetMapTileImage(string mapServerUrl, int height, int width, int zoom, string layer, bool showLogo)
         {
-            string mapRequest = string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo={7}&baseLogo={7}",
+            return string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo={7}&baseLogo={7}",
                 mapServerUrl,Latitude.ToString(AbstractModel.NFI),Longitude.ToString(AbstractModel.NFI), height, width, zoom, layer, showLogo);
-            return mapRequest;
         }
 
         /// <summary>
@@ -224,9 +222,8 @@ namespace SELREFEN.Win7.Models.Location
         /// </summary>
         public string GetMapTileImage(string mapServerUrl, int height, int width, int zoom, string layer)
         {
-            string mapRequest = string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=true&baseLogo=true",
+            return string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=true&baseLogo=true",
                 mapServerUrl, Latitude.ToString(AbstractModel.NFI), Longitude.ToString(AbstractModel.NFI), height, width, zoom, layer);
-            return mapRequest;
         }
     }
 
