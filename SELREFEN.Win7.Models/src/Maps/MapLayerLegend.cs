@@ -286,7 +286,7 @@ namespace SELREFEN.Win7.Models.Maps
         public string UnixDate { get; set; }
         public bool? IsPast { get; set; }
 
-        public bool IsForcastLayer { get; set; }
+        public bool IsForecastLayer { get; set; }
 
         public string TileSourceUrl
         {

@@ -142,7 +142,7 @@ namespace SELREFEN.Win7.Models.Weather
             set;
         }
 
-        public bool IsLocalSeverMode
+        public bool IsLocalSevereMode
         {
             get;
             set;

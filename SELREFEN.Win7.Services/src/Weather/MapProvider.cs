@@ -303,7 +303,7 @@ namespace SELREFEN.Win7.Services.Weather
                                  UnixDate = ParseString(xml.Attribute("unixDate")),
                                  Effective = ParseMapDate(xml.Attribute("unixDate"), timeZoneOffSet ? tZOffSet : 0),
                                  IsPast = false,
-                                 IsForcastLayer = false,
+                                 IsForecastLayer = false,
                                  TileSourceUrl = string.Format(TileServerUrl, standardNode.ToLower(), ParseString(xml.Attribute("unixDate")), "{quadkey}")
                              }).OrderBy(o => o.Effective);
                 // MinZoom is taken from nativeZoom. A zoom value that does not parse as an integer
@@ -344,7 +344,7 @@ namespace SELREFEN.Win7.Services.Weather
                                  UnixDate = ParseString(xml.xml.Attribute("unixDate")),
                                  Effective = ParseMapDate(xml.xml.Attribute("unixDate"), timeZoneOffSet ? tZOffSet : 0),
                                  IsPast = false,
-                                 IsForcastLayer = true,
+                                 IsForecastLayer = true,
                                  TileSourceUrl = string.Format(FutureTileServerUrl, 
                                     standardNode.ToLower(), 
                                     xml.seriesDte, 
