@@ -27,7 +27,7 @@ namespace SELREFEN.Win7.Tests
             vm.IsEULAAccepted = true;
             var change = TestHost.WaitFor<FTLWizardPageChange>(() => vm.LoadNextPage.Execute(null));
 
-            Assert.True(change.canGoToNextPage);
+            Assert.True(change.CanGoToNextPage);
             Assert.True(TestHost.Restart().IsEULAAccepted);
         }
 
@@ -44,7 +44,7 @@ namespace SELREFEN.Win7.Tests
             vm.SelectedLocation = vm.SearchResults.Single();
             var change = TestHost.WaitFor<FTLWizardPageChange>(() => vm.LoadNextPage.Execute(null));
 
-            Assert.True(change.canGoToNextPage);
+            Assert.True(change.CanGoToNextPage);
             Assert.Equal("USGA0028", AppServices.Locations.CurrentViewLocation.Key);
             var profile = TestHost.Restart().UserProfile;
             Assert.Equal(Gender.Female, profile.UserGender);

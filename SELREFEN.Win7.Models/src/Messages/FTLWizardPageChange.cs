@@ -5,7 +5,7 @@ namespace SELREFEN.Win7.Models.Messages
     /// </summary>
     public class FTLWizardPageChange : MessageBase
     {
-        public bool canGoToNextPage { get; set; }
+        public bool CanGoToNextPage { get; set; }
 
     }
 

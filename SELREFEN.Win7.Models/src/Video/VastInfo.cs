@@ -18,7 +18,7 @@ namespace SELREFEN.Win7.Models.Video
 
         public string VideoAdUrl { get; set; }
 
-        public bool hasAdInfo { get; set; }
+        public bool HasAdInfo { get; set; }
 
         public TimeSpan Duration { get; set; }
 

@@ -169,7 +169,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard
         {
             //Increments and decrements the pageIndex depending on 
             //whether the user clicks the 'next' or 'back' buttons
-            if (msg.canGoToNextPage)
+            if (msg.CanGoToNextPage)
             {
                 pageIndex++;
             }

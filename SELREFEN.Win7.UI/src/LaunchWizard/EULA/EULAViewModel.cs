@@ -56,7 +56,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.EULA
             // advance.
             AppServices.Settings.LocalSettings.IsEULAAccepted = IsEULAAccepted;
             AppServices.Settings.SaveLocalSettings();
-            Messenger.Send<FTLWizardPageChange>(new FTLWizardPageChange { canGoToNextPage = true });
+            Messenger.Send<FTLWizardPageChange>(new FTLWizardPageChange { CanGoToNextPage = true });
             // The beacon is sent only on acceptance.
             if (IsEULAAccepted)
             {

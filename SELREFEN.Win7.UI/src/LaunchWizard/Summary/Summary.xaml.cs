@@ -87,7 +87,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.Summary
 
         private void PreviousPage()
         {
-            Messenger.Send(new FTLWizardPageChange {canGoToNextPage = false});
+            Messenger.Send(new FTLWizardPageChange {CanGoToNextPage = false});
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.Summary
         /// </summary>
         private void NextPage()
         {
-            Messenger.Send(new FTLWizardPageChange {canGoToNextPage = true});
+            Messenger.Send(new FTLWizardPageChange {CanGoToNextPage = true});
 
             AppServices.Settings.LocalSettings.IsFTLWizardCompleted = true;
             AppServices.Settings.SaveLocalSettings();

@@ -130,12 +130,12 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.ThirdPartyOffers
             // Sending an empty error list clears any messages the wizard is showing before the
             // page is left.
             Messenger.Send(new FTLWizardErrorMessages {Messages = messages});
-            Messenger.Send(new FTLWizardPageChange {canGoToNextPage = false});
+            Messenger.Send(new FTLWizardPageChange {CanGoToNextPage = false});
         }
 
         private void NextPage()
         {
-            Messenger.Send(new FTLWizardPageChange {canGoToNextPage = true});
+            Messenger.Send(new FTLWizardPageChange {CanGoToNextPage = true});
         }
 
         /// <summary>

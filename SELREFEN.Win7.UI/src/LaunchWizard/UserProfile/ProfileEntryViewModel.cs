@@ -137,7 +137,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.UserProfile
         {
             // An empty list clears the errors the wizard shows.
             Messenger.Send(new FTLWizardErrorMessages {Messages = new List<string>()});
-            Messenger.Send(new FTLWizardPageChange {canGoToNextPage = false});
+            Messenger.Send(new FTLWizardPageChange {CanGoToNextPage = false});
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.UserProfile
             AppServices.Settings.LocalSettings.UserProfile.YearOfBirth = year;
             AppServices.Settings.SaveLocalSettings();
 
-            Messenger.Send(new FTLWizardPageChange {canGoToNextPage = true});
+            Messenger.Send(new FTLWizardPageChange {CanGoToNextPage = true});
         }
     }
 }
