@@ -46,7 +46,7 @@ namespace SELREFEN.Win7.Tests
 
                         var done = TestHost.Get(status);
                         Assert.False(done.DownloadFailed);
-                        Assert.Equal(1, done.TotaldwnldRequests);
+                        Assert.Equal(1, done.TotalDownloadRequests);
                         Assert.Equal(Path.Combine(dir, "1.jpg"), shown.NewImage.Url);
                         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(shown.NewImage.Url));
                         Assert.Equal(ThemeType.Cats, AppServices.Settings.LocalSettings.BkgThemeType);

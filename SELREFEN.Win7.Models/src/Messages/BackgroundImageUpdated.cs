@@ -21,12 +21,12 @@ namespace SELREFEN.Win7.Models.Messages
             get;
             set;
         }
-        public int NoofdwnldrequestCompleted
+        public int DownloadRequestsCompleted
         {
             get;
             set;
         }
-        public int TotaldwnldRequests
+        public int TotalDownloadRequests
         {
             get;
             set;

@@ -489,8 +489,8 @@ namespace SELREFEN.Win7.Services.ThemeService
                             Messenger.Send(new BackgrndDownloadStatus (batchId)
                             {
                                 DownloadFailed = false,
-                                NoofdwnldrequestCompleted = completedCount, 
-                                TotaldwnldRequests = theme.Images.Count(),
+                                DownloadRequestsCompleted = completedCount, 
+                                TotalDownloadRequests = theme.Images.Count(),
                                 StatusMessage = msg
                             });
 
@@ -501,8 +501,8 @@ namespace SELREFEN.Win7.Services.ThemeService
                                 Messenger.Send(new BackgrndDownloadStatus(batchId)
                                 {
                                     DownloadFailed = false,
-                                    NoofdwnldrequestCompleted = completedCount,
-                                    TotaldwnldRequests = theme.Images.Count(),
+                                    DownloadRequestsCompleted = completedCount,
+                                    TotalDownloadRequests = theme.Images.Count(),
                                     StatusMessage = msg
                                 });
 
@@ -515,8 +515,8 @@ namespace SELREFEN.Win7.Services.ThemeService
                             Messenger.Send(new BackgrndDownloadStatus(batchId)
                             {
                                 DownloadFailed = true,
-                                NoofdwnldrequestCompleted = cnt,
-                                TotaldwnldRequests = theme.Images.Count(),
+                                DownloadRequestsCompleted = cnt,
+                                TotalDownloadRequests = theme.Images.Count(),
                                 StatusMessage = msg
                             });
 

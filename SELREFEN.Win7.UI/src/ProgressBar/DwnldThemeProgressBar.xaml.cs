@@ -83,12 +83,12 @@ namespace SELREFEN.Win7.UI.Controls.ProgressBar
 
             this.Status.Text = downloadStatus.StatusMessage;
             this.Progress.Minimum = 0;
-            this.Progress.Maximum = downloadStatus.TotaldwnldRequests;
-            this.Progress.Value = downloadStatus.NoofdwnldrequestCompleted;
+            this.Progress.Maximum = downloadStatus.TotalDownloadRequests;
+            this.Progress.Value = downloadStatus.DownloadRequestsCompleted;
             // Fraction of requests completed, e.g. 3 of 4 gives 0.75 and "75 %".
-            var value = (double)(downloadStatus.NoofdwnldrequestCompleted) / (double)(downloadStatus.TotaldwnldRequests);
+            var value = (double)(downloadStatus.DownloadRequestsCompleted) / (double)(downloadStatus.TotalDownloadRequests);
             Percentage.Text = Math.Round((value) * 100, 0) + " %";
-            if (downloadStatus.TotaldwnldRequests == downloadStatus.NoofdwnldrequestCompleted || downloadStatus.DownloadFailed)
+            if (downloadStatus.TotalDownloadRequests == downloadStatus.DownloadRequestsCompleted || downloadStatus.DownloadFailed)
             {
                 // This is the same entry read above, because the dictionary has not changed since.
                 // Removing it and recursing shows the next download right away. If that one is
