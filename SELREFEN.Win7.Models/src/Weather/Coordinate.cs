@@ -43,12 +43,12 @@ namespace SELREFEN.Win7.Models.Weather
             {
                 throw new ArgumentException("Coordinates are not correctly positioned as top left(first arg) and bottom right(second arg)");
             }
-            topLeft = topLeftCoordinate;
-            bottomRight = bottomRightCoordinate;
+            TopLeft = topLeftCoordinate;
+            BottomRight = bottomRightCoordinate;
         }
 
-        public Coordinate topLeft { get; private set; }
-        public Coordinate bottomRight { get; private set; }
+        public Coordinate TopLeft { get; private set; }
+        public Coordinate BottomRight { get; private set; }
 
         /// <summary>
         /// Edges count as inside. Any null latitude or longitude makes the result false. For
@@ -57,10 +57,10 @@ namespace SELREFEN.Win7.Models.Weather
         /// </summary>
         public bool Encloses(Coordinate coordinate)
         {
-            return (coordinate.Latitude <= topLeft.Latitude &&
-                    coordinate.Latitude >= bottomRight.Latitude &&
-                    coordinate.Longitude >= topLeft.Longitude &&
-                    coordinate.Longitude <= bottomRight.Longitude);
+            return (coordinate.Latitude <= TopLeft.Latitude &&
+                    coordinate.Latitude >= BottomRight.Latitude &&
+                    coordinate.Longitude >= TopLeft.Longitude &&
+                    coordinate.Longitude <= BottomRight.Longitude);
         }
     }
 }
