@@ -19,25 +19,25 @@ namespace SELREFEN.Win7.Models.Location
         
         public Location()
         {     
-            Coordinate topRight = new Coordinate { Latitude = 33.284619968887675, Longitude = -136.23046875 };
-            Coordinate bottomLeft = new Coordinate { Latitude = 6.315298538330033, Longitude = -53.26171875 };
-            centralAmericaRect = new CoordinateRect(topRight, bottomLeft);
+            Coordinate centralAmericaTopLeft = new Coordinate { Latitude = 33.284619968887675, Longitude = -136.23046875 };
+            Coordinate centralAmericaBottomRight = new Coordinate { Latitude = 6.315298538330033, Longitude = -53.26171875 };
+            centralAmericaRect = new CoordinateRect(centralAmericaTopLeft, centralAmericaBottomRight);
             
-            Coordinate topRight1 = new Coordinate {Latitude = 71.965388, Longitude = -22.5};
-            Coordinate bottomLeft1 = new Coordinate {Latitude = 33.72434, Longitude = 42.1875};
-            europeRect = new CoordinateRect(topRight1,bottomLeft1);
+            Coordinate europeTopLeft = new Coordinate {Latitude = 71.965388, Longitude = -22.5};
+            Coordinate europeBottomRight = new Coordinate {Latitude = 33.72434, Longitude = 42.1875};
+            europeRect = new CoordinateRect(europeTopLeft,europeBottomRight);
 
-            Coordinate topRight2 = new Coordinate {Latitude = 50.176898, Longitude = -133.066406};
-            Coordinate bottomLeft2 = new Coordinate { Latitude = 21.616579, Longitude = -50.449219 };
-            lower48StatesUSARect = new CoordinateRect(topRight2,bottomLeft2);
+            Coordinate lower48StatesTopLeft = new Coordinate {Latitude = 50.176898, Longitude = -133.066406};
+            Coordinate lower48StatesBottomRight = new Coordinate { Latitude = 21.616579, Longitude = -50.449219 };
+            lower48StatesUSARect = new CoordinateRect(lower48StatesTopLeft,lower48StatesBottomRight);
 
-            Coordinate topRight3 = new Coordinate { Latitude = 70.728979, Longitude = -173.671875 };
-            Coordinate bottomLeft3 = new Coordinate { Latitude = 7.710992, Longitude = -57.304687 };
-            northAmericaRect = new CoordinateRect(topRight3,bottomLeft3);
+            Coordinate northAmericaTopLeft = new Coordinate { Latitude = 70.728979, Longitude = -173.671875 };
+            Coordinate northAmericaBottomRight = new Coordinate { Latitude = 7.710992, Longitude = -57.304687 };
+            northAmericaRect = new CoordinateRect(northAmericaTopLeft,northAmericaBottomRight);
 
-            Coordinate topRight4 = new Coordinate { Latitude = 11.178401873711785, Longitude = -89.296875 };
-            Coordinate bottomLeft4 = new Coordinate { Latitude = -58.81374171570779, Longitude = -26.71875 };
-            southAmericaRect = new CoordinateRect(topRight4,bottomLeft4);
+            Coordinate southAmericaTopLeft = new Coordinate { Latitude = 11.178401873711785, Longitude = -89.296875 };
+            Coordinate southAmericaBottomRight = new Coordinate { Latitude = -58.81374171570779, Longitude = -26.71875 };
+            southAmericaRect = new CoordinateRect(southAmericaTopLeft,southAmericaBottomRight);
 
             // Key starts empty rather than null so GetHashCode works on a new instance.
             WxClass = WeatherClass.Observation;
