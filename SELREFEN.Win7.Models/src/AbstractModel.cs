@@ -49,50 +49,50 @@ namespace SELREFEN.Win7.Models
         /// <summary>
         /// Truncates after scaling: 10 miles gives 16.1, stored as 16.
         /// </summary>
-        protected int? MilesToKm(int? o)
+        protected int? MilesToKm(int? miles)
         {
-            if(!o.HasValue)
+            if(!miles.HasValue)
             {
                 return null;
             }
-            return (int) ((double) o*1.61);
+            return (int) ((double) miles*1.61);
         }
 
         /// <summary>
         /// Inverse of MilesToKm with the same factor, also truncated: 16 km gives 9.93, stored as
         /// 9.
         /// </summary>
-        protected int? KmToMiles(int? o)
+        protected int? KmToMiles(int? km)
         {
             // km to miles conversion
-            if (!o.HasValue)
+            if (!km.HasValue)
             {
                 return null;
             }
-            return (int)((double)o / 1.61);
+            return (int)((double)km / 1.61);
         }
 
         /// <summary>
         /// Inches of mercury to millibars: 29.92 gives about 1013.2.
         /// </summary>
-        protected double? InToMb(double? o)
+        protected double? InToMb(double? inches)
         {
-            if (!o.HasValue)
+            if (!inches.HasValue)
             {
                 return null;
             }
 
-            return (double)o * 33.8637526;
+            return (double)inches * 33.8637526;
         }
 
-        protected double? MbToIn(double? o)
+        protected double? MbToIn(double? millibars)
         {
-            if (!o.HasValue)
+            if (!millibars.HasValue)
             {
                 return null;
             }
 
-            return (double)o * 0.0295301;
+            return (double)millibars * 0.0295301;
         }
 
 

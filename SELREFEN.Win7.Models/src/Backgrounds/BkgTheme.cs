@@ -27,9 +27,9 @@ namespace SELREFEN.Win7.Models.Backgrounds
         /// <summary>
         /// Adds themes in enumeration order. A null sequence throws when enumerated.
         /// </summary>
-        public BkgThemeCollection(IEnumerable<BkgTheme> Themes)
+        public BkgThemeCollection(IEnumerable<BkgTheme> themes)
         {
-            foreach (BkgTheme theme in Themes)
+            foreach (BkgTheme theme in themes)
             {
                 Add(theme);
             }
