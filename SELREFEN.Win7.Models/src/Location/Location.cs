@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Xml.Serialization;
 using SELREFEN.Win7.Models.Weather;
 
 namespace SELREFEN.Win7.Models.Location
@@ -20,25 +19,25 @@ namespace SELREFEN.Win7.Models.Location
         
         public Location()
         {     
-            Coordinate topRight = new Coordinate { Latitude = 33.284619968887675, Longitude = -136.23046875 };
-            Coordinate bottomLeft = new Coordinate { Latitude = 6.315298538330033, Longitude = -53.26171875 };
-            centralAmericaRect = new CoordinateRect(topRight, bottomLeft);
+            Coordinate centralAmericaTopLeft = new Coordinate { Latitude = 33.284619968887675, Longitude = -136.23046875 };
+            Coordinate centralAmericaBottomRight = new Coordinate { Latitude = 6.315298538330033, Longitude = -53.26171875 };
+            centralAmericaRect = new CoordinateRect(centralAmericaTopLeft, centralAmericaBottomRight);
             
-            Coordinate topRight1 = new Coordinate {Latitude = 71.965388, Longitude = -22.5};
-            Coordinate bottomLeft1 = new Coordinate {Latitude = 33.72434, Longitude = 42.1875};
-            europeRect = new CoordinateRect(topRight1,bottomLeft1);
+            Coordinate europeTopLeft = new Coordinate {Latitude = 71.965388, Longitude = -22.5};
+            Coordinate europeBottomRight = new Coordinate {Latitude = 33.72434, Longitude = 42.1875};
+            europeRect = new CoordinateRect(europeTopLeft,europeBottomRight);
 
-            Coordinate topRight2 = new Coordinate {Latitude = 50.176898, Longitude = -133.066406};
-            Coordinate bottomLeft2 = new Coordinate { Latitude = 21.616579, Longitude = -50.449219 };
-            lower48StatesUSARect = new CoordinateRect(topRight2,bottomLeft2);
+            Coordinate lower48StatesTopLeft = new Coordinate {Latitude = 50.176898, Longitude = -133.066406};
+            Coordinate lower48StatesBottomRight = new Coordinate { Latitude = 21.616579, Longitude = -50.449219 };
+            lower48StatesUSARect = new CoordinateRect(lower48StatesTopLeft,lower48StatesBottomRight);
 
-            Coordinate topRight3 = new Coordinate { Latitude = 70.728979, Longitude = -173.671875 };
-            Coordinate bottomLeft3 = new Coordinate { Latitude = 7.710992, Longitude = -57.304687 };
-            northAmericaRect = new CoordinateRect(topRight3,bottomLeft3);
+            Coordinate northAmericaTopLeft = new Coordinate { Latitude = 70.728979, Longitude = -173.671875 };
+            Coordinate northAmericaBottomRight = new Coordinate { Latitude = 7.710992, Longitude = -57.304687 };
+            northAmericaRect = new CoordinateRect(northAmericaTopLeft,northAmericaBottomRight);
 
-            Coordinate topRight4 = new Coordinate { Latitude = 11.178401873711785, Longitude = -89.296875 };
-            Coordinate bottomLeft4 = new Coordinate { Latitude = -58.81374171570779, Longitude = -26.71875 };
-            southAmericaRect = new CoordinateRect(topRight4,bottomLeft4);
+            Coordinate southAmericaTopLeft = new Coordinate { Latitude = 11.178401873711785, Longitude = -89.296875 };
+            Coordinate southAmericaBottomRight = new Coordinate { Latitude = -58.81374171570779, Longitude = -26.71875 };
+            southAmericaRect = new CoordinateRect(southAmericaTopLeft,southAmericaBottomRight);
 
             // Key starts empty rather than null so GetHashCode works on a new instance.
             WxClass = WeatherClass.Observation;
@@ -75,8 +74,7 @@ namespace SELREFEN.Win7.Models.Location
         {
             get
             {
-                DateTime t = DateTime.Now;
-                return t.ToUniversalTime().AddHours(TZ);
+                return DateTime.Now.ToUniversalTime().AddHours(TZ);
             }
         }
 
@@ -215,9 +213,8 @@ namespace SELREFEN.Win7.Models.Location
         /// </summary>
         public string GetMapTileImage(string mapServerUrl, int height, int width, int zoom, string layer, bool showLogo)
         {
-            string mapRequest = string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo={7}&baseLogo={7}",
+            return string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo={7}&baseLogo={7}",
                 mapServerUrl,Latitude.ToString(AbstractModel.NFI),Longitude.ToString(AbstractModel.NFI), height, width, zoom, layer, showLogo);
-            return mapRequest;
         }
 
         /// <summary>
@@ -225,9 +222,8 @@ namespace SELREFEN.Win7.Models.Location
         /// </summary>
         public string GetMapTileImage(string mapServerUrl, int height, int width, int zoom, string layer)
         {
-            string mapRequest = string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=true&baseLogo=true",
+            return string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=true&baseLogo=true",
                 mapServerUrl, Latitude.ToString(AbstractModel.NFI), Longitude.ToString(AbstractModel.NFI), height, width, zoom, layer);
-            return mapRequest;
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 
 namespace SELREFEN.Win7.Models.Weather
 {
@@ -143,7 +142,7 @@ namespace SELREFEN.Win7.Models.Weather
             set;
         }
 
-        public bool IsLocalSeverMode
+        public bool IsLocalSevereMode
         {
             get;
             set;
