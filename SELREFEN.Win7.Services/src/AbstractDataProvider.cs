@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Globalization;
 using System.IO;
-using System.Xml.Serialization;
 using System.Runtime.Serialization.Json;
 
 namespace SELREFEN.Win7.Services {

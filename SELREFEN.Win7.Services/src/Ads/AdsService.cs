@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.NetworkInformation;
-using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Ads;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;

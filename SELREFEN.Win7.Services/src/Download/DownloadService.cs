@@ -8,7 +8,6 @@ namespace SELREFEN.Win7.Services.Download
     using System.Threading.Tasks;
     using System.Xml.Serialization;
 
-    using SELREFEN.Win7.Services.Messaging;
 
     /// <summary>
     /// Keeps a queue of downloads with at most MaxSpeed transfers in flight; the queue is saved to

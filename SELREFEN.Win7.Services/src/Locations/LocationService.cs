@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 
-using SELREFEN.Win7.Models;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Settings;

@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Metrics;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using SELREFEN.Win7.Models.Offers;
 using System.IO;
 using System.Xml.Serialization;

@@ -1,5 +1,3 @@
-using System;
-using System.Linq;
 using Microsoft.Win32;
 
 namespace SELREFEN.Win7.Services.Registry

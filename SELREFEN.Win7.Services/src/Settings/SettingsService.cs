@@ -1,7 +1,6 @@
 namespace SELREFEN.Win7.Services.Settings
 {
     using System;
-    using System.Threading.Tasks;
     using System.Windows.Threading;
 
     using SELREFEN.Win7.Models.Messages;

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows;
-using System.Threading.Tasks;
 using System.Windows.Threading;
 using SELREFEN.Win7.Models.Backgrounds;
 using SELREFEN.Win7.Models.Messages;

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Models.Location;
 using System.Globalization;
-using System.Windows;
 
 namespace SELREFEN.Win7.Services.Weather
 {

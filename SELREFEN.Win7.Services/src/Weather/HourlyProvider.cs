@@ -4,7 +4,6 @@ using System.Linq;
 using System.Xml.Linq;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Weather;
-using System.Device.Location;
 using System.Threading.Tasks;
 namespace SELREFEN.Win7.Services.Weather
 {

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Xml.Linq;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Weather;
-using System.Device.Location;
 using System.Globalization;
 using System.Threading.Tasks;
 
