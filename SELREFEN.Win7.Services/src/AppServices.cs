@@ -6,7 +6,7 @@ using SELREFEN.Win7.Services.Metrics;
 using SELREFEN.Win7.Services.Notifications;
 using SELREFEN.Win7.Services.Settings;
 using SELREFEN.Win7.Services.Sockets;
-using SELREFEN.Win7.Services.ThemeService;
+using SELREFEN.Win7.Services.Themes;
 using SELREFEN.Win7.Services.Weather;
 
 namespace SELREFEN.Win7.Services
@@ -27,7 +27,7 @@ namespace SELREFEN.Win7.Services
             Locations = new LocationService();
             Settings = new SettingsService();            
             Weather = new WeatherService();
-            BackgroundThemes = new ThemeService.ThemeService();
+            BackgroundThemes = new ThemeService();
             FileDownloader = new DownloadService();
             Advertisements = new AdsService();
             Metrics = new MetricsService();
@@ -39,7 +39,7 @@ namespace SELREFEN.Win7.Services
         public static LocationService Locations { get; set; }
         public static SettingsService Settings { get; set; }
         public static WeatherService Weather { get; set; }
-        public static ThemeService.ThemeService BackgroundThemes { get; set; }
+        public static ThemeService BackgroundThemes { get; set; }
         public static DownloadService FileDownloader { get; set; }
         public static AdsService Advertisements { get; set; }
         public static MetricsService Metrics { get; set; }

@@ -11,7 +11,7 @@ using SELREFEN.Win7.Services.Download;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Services.Weather;
 
-namespace SELREFEN.Win7.Services.ThemeService
+namespace SELREFEN.Win7.Services.Themes
 {
     /// <summary>
     /// ThemeService 
