@@ -18,7 +18,7 @@ namespace SELREFEN.Win7.Services {
 
         #region Properties
 
-        protected SELREFEN.Win7.Models.Settings.ServerSettings Configuration { get; set; }
+        protected ServerSettings Configuration { get; set; }
         protected TimeSpan Expiration { get; set; }
 
         #endregion Properties
@@ -231,7 +231,7 @@ namespace SELREFEN.Win7.Services {
                 var gmt = new DateTime(1970, 1, 1).AddSeconds(sec);
                 // Offset is in hours, so -5 with epoch 0 gives 1969-12-31 19:00; fractional
                 // offsets like 5.5 work, and a null offset leaves the GMT time unchanged.
-                var offsetGMT = gmt.AddHours((double)(timeZoneOffsetHours ?? 0.0));
+                var offsetGMT = gmt.AddHours(timeZoneOffsetHours ?? 0.0);
                 return offsetGMT;
             }
             return null;
@@ -257,11 +257,11 @@ namespace SELREFEN.Win7.Services {
 
             string value = null;
             if (e is XElement) {
-                value = ((XElement)e).Value as string;
+                value = ((XElement)e).Value;
 
             }
             else if (e is XAttribute) {
-                value = ((XAttribute)e).Value as string;
+                value = ((XAttribute)e).Value;
             }
             else {
                 return null;
@@ -285,12 +285,12 @@ namespace SELREFEN.Win7.Services {
         /// <returns></returns>
         static public async Task<bool> DownloadFile(Uri url , string localPath )
         {
-            using (var httpClient = new System.Net.Http.HttpClient()) {
+            using (var httpClient = new HttpClient()) {
                 try {
                     using (var response = await httpClient.GetAsync(url).ConfigureAwait(false)) {
                         // Anything but 200 counts as failure, including other 2xx codes; a redirect that
                         // is followed and ends in 200 is accepted.
-                        if (response.StatusCode != System.Net.HttpStatusCode.OK) {
+                        if (response.StatusCode != HttpStatusCode.OK) {
                             // the service is not available
                             return false;
                         }

@@ -67,7 +67,7 @@ namespace SELREFEN.Win7.Services.Download
             // are filtered out by BatchId.
             // Results come on pool threads: each counts atomically, and only the one whose count
             // reaches the total calls completed.
-            Action<DownloadService.DownloadStatus> onCompleted = o =>
+            Action<DownloadStatus> onCompleted = o =>
                 {
                     int processed = 0;
                     if (o.State == DownloadState.FileCompleted && o.Info.BatchId == batchId)

@@ -218,9 +218,9 @@ namespace SELREFEN.Win7.Services.Installation
             String installCmdLineParams = p.FirstTimeInstall.CmdLineParams;
 
             if (!String.IsNullOrEmpty(installCmdLineParams))
-                System.Diagnostics.Process.Start(filename, installCmdLineParams);
+                Process.Start(filename, installCmdLineParams);
             else
-                System.Diagnostics.Process.Start(filename);
+                Process.Start(filename);
 	    }
 
         private static bool IsInsideFolder(string baseFolder, string path)

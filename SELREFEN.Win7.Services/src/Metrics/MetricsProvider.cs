@@ -22,7 +22,7 @@ namespace SELREFEN.Win7.Services.Metrics
 
             try
             {
-                var xml = await DownloadString(new System.Uri(id)).ConfigureAwait(false);
+                var xml = await DownloadString(new Uri(id)).ConfigureAwait(false);
 
                 var doc = XDocument.Parse(xml);
                 return BuildConfig(doc);

@@ -26,7 +26,7 @@ namespace SELREFEN.Win7.Services.Metrics
             var id = LIVE_URL;
             try
             {
-                var json = await DownloadString(new System.Uri(id)).ConfigureAwait(false);
+                var json = await DownloadString(new Uri(id)).ConfigureAwait(false);
                 var wxFxModel = ParseJson<WxFxModel>(json);
 
                 return wxFxModel;

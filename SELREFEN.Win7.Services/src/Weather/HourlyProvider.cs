@@ -11,7 +11,7 @@ namespace SELREFEN.Win7.Services.Weather
   {
     // HOURLY
 
-public async Task<System.Tuple<HourlyForecastCollection , HourlyForecastByDayCollection>> GetHourlyForecast(Location location, int hours, UnitSystem units)
+public async Task<Tuple<HourlyForecastCollection , HourlyForecastByDayCollection>> GetHourlyForecast(Location location, int hours, UnitSystem units)
 			{
 				System.Globalization.CultureInfo currentCulture = System.Globalization.CultureInfo.CurrentUICulture;
 				// The locale sent is the two-letter UI language, so "en-GB" and "en-US" both send
@@ -35,7 +35,7 @@ public async Task<System.Tuple<HourlyForecastCollection , HourlyForecastByDayCol
           // call fetches again instead of reusing it; callers get empty collections rather than an
           // exception.
           CacheUtil.RemoveKey(url);
-          return new System.Tuple<HourlyForecastCollection, HourlyForecastByDayCollection>(new HourlyForecastCollection(), new HourlyForecastByDayCollection());
+          return new Tuple<HourlyForecastCollection, HourlyForecastByDayCollection>(new HourlyForecastCollection(), new HourlyForecastByDayCollection());
 				}
 			}
 
