@@ -44,8 +44,7 @@ namespace SELREFEN.Win7.Services {
             }
             // Yields null when the request fails or times out, since MakeHttpRequest swallows
             // every exception.
-            var json = await MakeHttpRequest(dsUri).ConfigureAwait(false);
-            return json;
+            return await MakeHttpRequest(dsUri).ConfigureAwait(false);
         }
 
         private async Task<string> MakeHttpRequest(Uri dsUri) {
@@ -214,8 +213,7 @@ namespace SELREFEN.Win7.Services {
             }
             int sec;
             if (int.TryParse(epoch, out sec)) {
-                var gmt = new DateTime(1970, 1, 1).AddSeconds(sec);
-                return gmt;
+                return new DateTime(1970, 1, 1).AddSeconds(sec);
             }
             return null;
         }
@@ -231,8 +229,7 @@ namespace SELREFEN.Win7.Services {
                 var gmt = new DateTime(1970, 1, 1).AddSeconds(sec);
                 // Offset is in hours, so -5 with epoch 0 gives 1969-12-31 19:00; fractional
                 // offsets like 5.5 work, and a null offset leaves the GMT time unchanged.
-                var offsetGMT = gmt.AddHours(timeZoneOffsetHours ?? 0.0);
-                return offsetGMT;
+                return gmt.AddHours(timeZoneOffsetHours ?? 0.0);
             }
             return null;
         }
@@ -242,8 +239,7 @@ namespace SELREFEN.Win7.Services {
                 var enumString = GetValue(e);
                 // Matching is case-insensitive; a null, empty or unknown value, or a type that is
                 // not an enum, falls to default(T).
-                var theEnum = Enum.Parse(typeof(T), enumString, true);
-                return (T)theEnum;
+                return (T)Enum.Parse(typeof(T), enumString, true);
             }
             catch {
                 return default(T);
@@ -325,8 +321,7 @@ namespace SELREFEN.Win7.Services {
             byte[] byteArray = Encoding.UTF8.GetBytes(json);
             using (var stream = new MemoryStream(byteArray)) {
                 var serializer = new DataContractJsonSerializer(typeof(T));
-                T result = (T)serializer.ReadObject(stream);
-                return result;
+                return (T)serializer.ReadObject(stream);
             }
         }
 

@@ -81,7 +81,6 @@ namespace SELREFEN.Win7.Services
 
         internal static async System.Threading.Tasks.Task<bool> DownloadFileToDisk(string url, string fileName)
         {
-            bool returnValue;
             string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
@@ -93,8 +92,7 @@ namespace SELREFEN.Win7.Services
                 return false;
             }
 
-            returnValue = await AbstractDataProvider.DownloadFile(new Uri(url), path);
-            return returnValue;
+            return await AbstractDataProvider.DownloadFile(new Uri(url), path);
         }
 
         internal static void MoveFileToDisk(string destinationPath, string filename)

@@ -14,15 +14,13 @@ namespace SELREFEN.Win7.Services.Installation
             try
             {
                 string url = string.Format("{0}?cacheBuster={1}", AppServices.Settings.ServerSettings.UpgradeManifestUrl, Guid.NewGuid());
-                var json = await DownloadString(new Uri(url)).ConfigureAwait(false);
+                var xml = await DownloadString(new Uri(url)).ConfigureAwait(false);
                 var serializer = new XmlSerializer(typeof(UpgradeManifest));
-                string jsonString = json;
 
-                using (var reader = new StringReader(jsonString))
+                using (var reader = new StringReader(xml))
                 using (var xmlReader = XmlReader.Create(reader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
                 {
-                    var result = (UpgradeManifest)serializer.Deserialize(xmlReader);
-                    return result;
+                    return (UpgradeManifest)serializer.Deserialize(xmlReader);
                 }
             }
             catch

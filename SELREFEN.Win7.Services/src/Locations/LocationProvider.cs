@@ -170,7 +170,6 @@ namespace SELREFEN.Win7.Services.Locations
         /// <param name="key">The DS key for the location.</param>
         public async Task<Location> GetLocation(string key)
         {
-            Location loc = null;
             var culture = CultureInfo.CurrentUICulture;
 
             var uri = string.Format
@@ -188,9 +187,7 @@ namespace SELREFEN.Win7.Services.Locations
 
                 var doc = XDocument.Parse(serviceResponse);
 
-                loc = BuildLocation(doc); //Pipeline DS returns Location XML for loc
-
-                return loc;
+                return BuildLocation(doc); //Pipeline DS returns Location XML for loc
             }
             catch
             {
@@ -225,9 +222,7 @@ namespace SELREFEN.Win7.Services.Locations
 
                 var doc = XDocument.Parse(serviceResponse);
 
-                Location loc = BuildLocation(doc);
-
-                return loc;
+                return BuildLocation(doc);
             }
             catch
             {
@@ -256,9 +251,7 @@ namespace SELREFEN.Win7.Services.Locations
 
                 var doc = XDocument.Parse(serviceResponse);
 
-                var colLoc = BuildLocations(doc);  //Pipeline DS returns location list XML for loc
-
-                return colLoc;
+                return BuildLocations(doc);  //Pipeline DS returns location list XML for loc
             }
             catch
             {
@@ -303,9 +296,7 @@ namespace SELREFEN.Win7.Services.Locations
 
                 var doc = XDocument.Parse(serviceResponse);
 
-                var colLoc = BuildLocations(doc);  //Pipeline DS returns location list XML for loc
-
-                return colLoc;
+                return BuildLocations(doc);  //Pipeline DS returns location list XML for loc
             }
             catch
             {
@@ -352,9 +343,7 @@ namespace SELREFEN.Win7.Services.Locations
 
                 var doc = XDocument.Parse(serviceResponse);
 
-                var colLoc = BuildLocations(doc);  //Pipeline DS returns location list XML for loc
-
-                return colLoc;
+                return BuildLocations(doc);  //Pipeline DS returns location list XML for loc
             }
             catch
             {
@@ -497,8 +486,7 @@ namespace SELREFEN.Win7.Services.Locations
                 // Any read or deserialisation failure gives an empty collection, so a corrupt file
                 // reads the same as no saved locations. Whether a missing file returns null
                 // depends on IsolatedStorageHelper.
-                var retval = IsolatedStorageHelper.GetFromStorage<LocationCollection>(SavedLocPath);
-                return retval;
+                return IsolatedStorageHelper.GetFromStorage<LocationCollection>(SavedLocPath);
             }
             catch
             {
@@ -510,8 +498,7 @@ namespace SELREFEN.Win7.Services.Locations
         {
             try
             {
-                var retval = IsolatedStorageHelper.GetFromStorage<Location>(ViewingLocPath);
-                return retval;
+                return IsolatedStorageHelper.GetFromStorage<Location>(ViewingLocPath);
             }
             catch
             {

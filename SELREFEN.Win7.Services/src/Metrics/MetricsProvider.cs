@@ -27,7 +27,7 @@ namespace SELREFEN.Win7.Services.Metrics
                 var doc = XDocument.Parse(xml);
                 return BuildConfig(doc);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // remove the key from cache, so we can try again later
                 CacheUtil.RemoveKey(id);

@@ -23,13 +23,10 @@ namespace SELREFEN.Win7.Services.Metrics
         /// </remarks>
         public async Task<WxFxModel> GetWxFxValues()
         {
-            var id = LIVE_URL;
             try
             {
-                var json = await DownloadString(new Uri(id)).ConfigureAwait(false);
-                var wxFxModel = ParseJson<WxFxModel>(json);
-
-                return wxFxModel;
+                var json = await DownloadString(new Uri(LIVE_URL)).ConfigureAwait(false);
+                return ParseJson<WxFxModel>(json);
             }
             catch
             {

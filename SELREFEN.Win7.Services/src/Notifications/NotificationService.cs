@@ -115,11 +115,9 @@ namespace SELREFEN.Win7.Services.Notifications
         var obsProvider = new ObservationProvider();
         // The awaits resume on the UI thread, so the icon update and settings save run there, as
         // the other handlers of this service do.
-        var observations = await obsProvider.GetCurrentCondition(msg.CurrentViewLocation, true, AppServices.Settings.LocalSettings.Units);
-        var cur = observations;
+        var cur = await obsProvider.GetCurrentCondition(msg.CurrentViewLocation, true, AppServices.Settings.LocalSettings.Units);
         var severeProvider = new SevereWxProvider();
-        var severeItems = await severeProvider.GetSevereWeather(msg.CurrentViewLocation);
-        var sevItems = severeItems;
+        var sevItems = await severeProvider.GetSevereWeather(msg.CurrentViewLocation);
         // Severity 1 is the most urgent, so the lowest value sets the tint; Min over nullable ints
         // skips nulls and gives null for no alerts or all-null, which falls back to 0 and the
         // default colour.
@@ -190,8 +188,7 @@ namespace SELREFEN.Win7.Services.Notifications
       }
 
       var locationProvider = new ObservationProvider();
-      var observations = await locationProvider.GetRainPhrase(msg.Location);
-      var obs = observations;
+      var obs = await locationProvider.GetRainPhrase(msg.Location);
       if (obs != null && (obs.TypeCode != 0 && !string.IsNullOrEmpty(obs.StandardPhrase)))
       {
         this.DispatchPrecipMsg(msg.Location, rainForecast.IconCode, msg.Location.Name, obs.StandardPhrase, showPopup);
@@ -218,8 +215,7 @@ namespace SELREFEN.Win7.Services.Notifications
         if (AppServices.Settings.LocalSettings.TaskBarLocation.Key == msg.Location.Key)
         {
           var obsProvider = new SevereWxProvider();
-          var observations = await obsProvider.GetSevereWeather(msg.Location);
-          var severe = observations;
+          var severe = await obsProvider.GetSevereWeather(msg.Location);
           int severity = severe.Min(o => o.Severity) ?? 0;
           this.UpdateTaskBar(msg.Obs.Temp, severity, msg.Location);
         }

@@ -21,8 +21,7 @@ namespace SELREFEN.Win7.Services.Offers
                 var offerDefSerializer = new XmlSerializer(typeof(OfferDefinition));
                 using (var offerStream = new StringReader(offerDefinitionString))
                 {
-                    var offerDefinition = (OfferDefinition)offerDefSerializer.Deserialize(offerStream);
-                    return offerDefinition;
+                    return (OfferDefinition)offerDefSerializer.Deserialize(offerStream);
                 }
             }
             catch (Exception ex)
@@ -96,8 +95,7 @@ namespace SELREFEN.Win7.Services.Offers
 
         public async Task<bool> DownloadEvaluatedCobrandOffers(string cobrand)
         {            
-            var offerDefinition = new OfferDefinition();
-            offerDefinition = await EvaluateCobrandOffers(cobrand).ConfigureAwait(false);
+            var offerDefinition = await EvaluateCobrandOffers(cobrand).ConfigureAwait(false);
             DiskStorageHelper.SaveToDisk<OfferDefinition>(offerDefFileName, offerDefinition);
 
             if(offerDefinition.Products != null && offerDefinition.Products.Count > 0)

@@ -570,9 +570,7 @@ namespace SELREFEN.Win7.Services.Themes
             var installedTheme = AppServices.Settings.LocalSettings.BkgThemeType;
 
             // Find the matching theme
-            var theme =
-                AppServices.Settings.ServerSettings.BkgThemes.FirstOrDefault(o => o.Type == installedTheme);
-            return theme;
+            return AppServices.Settings.ServerSettings.BkgThemes.FirstOrDefault(o => o.Type == installedTheme);
         }
         #endregion
     }

@@ -243,8 +243,7 @@ namespace SELREFEN.Win7.Services.Weather
 			{
 				var str = await DownloadString(new Uri(endpoint)).ConfigureAwait(false);
 				var doc = XDocument.Parse(str);
-				var model = BuildNarrativeForecast(doc, location.TZ);
-				return model;
+				return BuildNarrativeForecast(doc, location.TZ);
 			}
 			catch
 			{
@@ -280,8 +279,7 @@ namespace SELREFEN.Win7.Services.Weather
 				var doc = XDocument.Parse(str);
 				// A zero offset leaves narrative dates in GMT, since no location time zone is
 				// known from a key alone.
-				var model = BuildNarrativeForecast(doc, 0);
-				return model;
+				return BuildNarrativeForecast(doc, 0);
 			}
 			catch (Exception)
 			{
@@ -308,8 +306,7 @@ namespace SELREFEN.Win7.Services.Weather
 				NightWx = ParseNightWx(xml),
 				MergedWx = ParseMergedWx(xml),
 			});
-			var result = new DailyForecastCollection(models);
-			return result;
+			return new DailyForecastCollection(models);
 		}
 		/// <summary>
 		/// Parses the day node in XDocument model.
@@ -318,7 +315,7 @@ namespace SELREFEN.Win7.Services.Weather
 		{
 			// Descendants searches the whole forecast subtree and only the first day element is
 			// used; no day element yields a null DayPart.
-			var result = forecast.Descendants("day").Select(day => new DailyForecast.DayPart
+			return forecast.Descendants("day").Select(day => new DailyForecast.DayPart
 			{
 				Humidity = ParseInt(day.Element("humid")),
 				IconCode = ParseInt(day.Element("icon")),
@@ -332,7 +329,6 @@ namespace SELREFEN.Win7.Services.Weather
 					Speed = ParseInt(day.Element("wSpeed")),
 				}
 			}).FirstOrDefault();
-			return result;
 		}
 		/// <summary>
 		/// Parses the night node in XDocument model.
@@ -341,7 +337,7 @@ namespace SELREFEN.Win7.Services.Weather
 		{
 			// Same layout as the day part; only the first night element is read and its absence
 			// gives null.
-			var result = forecast.Descendants("night").Select(day => new DailyForecast.DayPart
+			return forecast.Descendants("night").Select(day => new DailyForecast.DayPart
 			{
 				Humidity = ParseInt(day.Element("humid")),
 				IconCode = ParseInt(day.Element("icon")),
@@ -355,7 +351,6 @@ namespace SELREFEN.Win7.Services.Weather
 					Speed = ParseInt(day.Element("wSpeed")),
 				}
 			}).FirstOrDefault();
-			return result;
 		}
 		/// <summary>
 		/// Parses the day node in XDocument model and, if day has not weather, it parses the night node. This has been made to support the explicit
@@ -367,7 +362,7 @@ namespace SELREFEN.Win7.Services.Weather
 			// is null only when both are missing.
 			var hasDay = forecast.Descendants("day").Any();
 			var d = hasDay ? forecast.Descendants("day") : forecast.Descendants("night");
-			var result = d.Select(day => new DailyForecast.DayPart
+			return d.Select(day => new DailyForecast.DayPart
 			{
 				Humidity = ParseInt(day.Element("humid")),
 				IconCode = ParseInt(day.Element("icon")),
@@ -381,7 +376,6 @@ namespace SELREFEN.Win7.Services.Weather
 					Speed = ParseInt(day.Element("wSpeed")),
 				}
 			}).FirstOrDefault();
-			return result;
 		}
 		/// <summary>
 		/// Helper method that builds a pastDailyCollection given a XDocument model.
@@ -399,8 +393,7 @@ namespace SELREFEN.Win7.Services.Weather
 				SunSet = ParseEpochDateGMTToLocalOffset(xml.Descendants("set").Select(set => set).FirstOrDefault(), offset),
 				WxClass = ParseEnum<WeatherClass>(xml.Element("class")),
 			});
-			var result = new PastDailyCollection(models);
-			return result;
+			return new PastDailyCollection(models);
 		}
 		/// <summary>
 		/// Helper method that builds a DailyClimoCollection given a XDocument model.
@@ -419,8 +412,7 @@ namespace SELREFEN.Win7.Services.Weather
 				RecordHighYear = ParseInt(xml.Element("recordHiYr")),
 				ValidDate = ParseEpochDateGMTToDeviceTime(xml.Element("validDate")),
 			});
-			var result = new DailyClimoCollection(models);
-			return result;
+			return new DailyClimoCollection(models);
 		}
 		/// <summary>
 		/// Helper method that builds a NarrativeForecastCollection given a XDocument model.

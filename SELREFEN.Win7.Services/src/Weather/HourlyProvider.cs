@@ -108,8 +108,7 @@ public async Task<Tuple<HourlyForecastCollection , HourlyForecastByDayCollection
             return hf;
           });
 
-      var collection = new HourlyForecastCollection(hfc);
-      return collection;
+      return new HourlyForecastCollection(hfc);
     }
 
     private static HourlyForecastCollection MergeForecasts(HourlyForecastCollection hiradOnly, IEnumerable<HourlyForecast> nonHiradOnly)

@@ -52,8 +52,7 @@ namespace SELREFEN.Win7.Services.Weather
                 {
                     // DownloadString appears to cache by URL, since failures remove the same URL
                     // string as a cache key.
-                    var result = await this.DownloadString(new Uri(path)).ConfigureAwait(false);
-                    var xml = result;
+                    var xml = await this.DownloadString(new Uri(path)).ConfigureAwait(false);
                     var doc = XDocument.Parse(xml);
                     col.AddRange(this.BuildTileInfos(doc));
                 }
@@ -77,8 +76,7 @@ namespace SELREFEN.Win7.Services.Weather
             var path = new Uri(this.Configuration.TileSeriesListUrl);
             try
             {
-                var result = await this.DownloadString(path).ConfigureAwait(false);
-                var xml = result;
+                var xml = await this.DownloadString(path).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
                 var layers = new MapLayers();
                 layers.Clouds = this.BuildLayer(doc, "clouds");
@@ -126,9 +124,7 @@ namespace SELREFEN.Win7.Services.Weather
             var path = new Uri(this.Configuration.TileSeriesListUrl);
             try
             {
-                var result = await this.DownloadString(path).ConfigureAwait(false);
-
-                var xml = result;
+                var xml = await this.DownloadString(path).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
                 var param = new ImageParameters()
                 {
@@ -138,8 +134,7 @@ namespace SELREFEN.Win7.Services.Weather
                     Zoom = zoom,
                     Type = layer
                 };
-                var collection = this.BuildMapImages(doc, param);
-                return collection;
+                return this.BuildMapImages(doc, param);
             }
             catch
             {
@@ -157,14 +152,13 @@ namespace SELREFEN.Win7.Services.Weather
         {
             // The values fill the placeholders in the order of BingMapImageUrl: latitude,
             // longitude, zoom, the two mapsize values, then the key.
-            var url = string.Format(BingMapImageUrl,
+            return string.Format(BingMapImageUrl,
                 loc.Latitude,
                 loc.Longitude,
                 zoom,
                 height,
                 width,
                 Configuration.BingApiKey);
-            return url;
         }
 
         /// <summary>
@@ -177,7 +171,7 @@ namespace SELREFEN.Win7.Services.Weather
                 type = MapLayerType.Eurorad;
 
             // The layer parameter is the lower-cased enum name of the possibly replaced type.
-            var url = string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=false&baseLogo=false",
+            return string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=false&baseLogo=false",
                 Configuration.MapServerUrl,
                 loc.Latitude,
                 loc.Longitude,
@@ -185,7 +179,6 @@ namespace SELREFEN.Win7.Services.Weather
                 width,
                 zoom,
                 type.ToString().ToLower());
-            return url;
         }
 
         /// <summary>
@@ -384,9 +377,7 @@ namespace SELREFEN.Win7.Services.Weather
             // makes Substring throw. The offset is divided by 1000 in integer arithmetic, so
             // 3600000 adds 3600 seconds and any remainder under 1000 is dropped. The result is
             // converted to the machine's local time.
-            var time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Double.Parse(value.Substring(0, 10)) + (offSet / 1000)).ToLocalTime();
-
-            return time;
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Double.Parse(value.Substring(0, 10)) + (offSet / 1000)).ToLocalTime();
         }
 
         #endregion

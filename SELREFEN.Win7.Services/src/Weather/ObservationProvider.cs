@@ -23,8 +23,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                docString = await DownloadString(new Uri(urlString));
                doc = XDocument.Parse(docString);
-               var sunRiseSetCollection = BuildSunRiseSetCollection(doc, location.TZ);
-               return sunRiseSetCollection;
+               return BuildSunRiseSetCollection(doc, location.TZ);
             }
             catch
             {
@@ -45,8 +44,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                docString = await DownloadString(new Uri(urlString));
                 doc = XDocument.Parse(docString);
-                var sunRiseSet = BuildSunRiseSet(doc, location.TZ);
-                return sunRiseSet;
+                return BuildSunRiseSet(doc, location.TZ);
             }
             catch
             {
@@ -67,8 +65,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                 docString = await DownloadString(new Uri(urlString)).ConfigureAwait(false);
                 doc = XDocument.Parse(docString);
-                var moonPhase = BuildMoonPhase(doc, location.TZ);
-                return moonPhase;
+                return BuildMoonPhase(doc, location.TZ);
             }
             catch
             {
@@ -161,8 +158,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                 docString = await DownloadString(new Uri(urlString)).ConfigureAwait(false);
                 doc = XDocument.Parse(docString);
-                var rain = BuildRain(doc);
-                return rain;
+                return BuildRain(doc);
             }
             catch
             {
@@ -176,20 +172,18 @@ namespace SELREFEN.Win7.Services.Weather
         private Rain BuildRain(XDocument doc)
         {
             // Only the first wwir element is used, and this is null if there is none.
-            var rain = doc.Descendants("wwir").Select(xml => new Rain
+            return doc.Descendants("wwir").Select(xml => new Rain
             {
                 StandardPhrase = ParseString(xml.Element("standardPhrase")),
                 BluntPhrase = ParseString(xml.Element("bluntPhrase")),
                 TypeCode = ParseInt(xml.Element("overallType"))
             }).FirstOrDefault();
-
-            return rain;
         }
 
         private CurrentCondition BuildCurrentCondition(XDocument doc, double offset)
         {
             // Only the first observation element is read.
-            var currentCondition = doc.Descendants("observation").Select(xml => new CurrentCondition
+            return doc.Descendants("observation").Select(xml => new CurrentCondition
             {
                 Key = ParseString(xml.Attribute("key")),
                 LocalTime = DateTime.Now.ToUniversalTime().AddHours(offset),
@@ -220,18 +214,15 @@ namespace SELREFEN.Win7.Services.Weather
                 Text = ParseString(xml.Element("text"))
 
             }).FirstOrDefault();
-            return currentCondition;
         }
 
         private SunRiseSet BuildSunRiseSet(XDocument sunDoc, double offset)
         {
-            var sunRiseSet = sunDoc.Descendants("riseSet").Descendants("sunRiseSet").Select(xml => new SunRiseSet
+            return sunDoc.Descendants("riseSet").Descendants("sunRiseSet").Select(xml => new SunRiseSet
             {
                 Rise = ParseEpochDateGMTToLocalOffset(xml.Element("rise"), offset).Value,
                 Set = ParseEpochDateGMTToLocalOffset(xml.Element("set"), offset).Value
             }).FirstOrDefault();
-
-            return sunRiseSet;
         }
 
         private SunRiseSetCollection BuildSunRiseSetCollection(XDocument sunDoc, double offset)

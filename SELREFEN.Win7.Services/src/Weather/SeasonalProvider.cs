@@ -22,10 +22,8 @@ namespace SELREFEN.Win7.Services.Weather
         // The configured setting is used directly as the download URI. An invalid value throws in
         // the Uri constructor, and its key is then cleared from the cache.
         var xmlCfg = await DownloadString(new Uri(cfg)).ConfigureAwait(false);
-        string uri = xmlCfg;
-        XDocument doc = XDocument.Parse(uri);
-        BeautyTips BeautyTips = BuildBeautyTipsCollection(doc, season);
-        return BeautyTips;
+        XDocument doc = XDocument.Parse(xmlCfg);
+        return BuildBeautyTipsCollection(doc, season);
       }
       catch (Exception)
       {
@@ -79,8 +77,7 @@ namespace SELREFEN.Win7.Services.Weather
 
         XDocument doc = XDocument.Parse(xmlCfg);
 
-        WxIndexCollection indexes = BuildInxdexCollection(doc, location.TZ);
-        return indexes;
+        return BuildInxdexCollection(doc, location.TZ);
       }
       catch (Exception)
       {
@@ -151,8 +148,7 @@ namespace SELREFEN.Win7.Services.Weather
 
         XDocument doc = XDocument.Parse(xmlCfg);
 
-        FluActivityCollection indexes = BuildFluActivityCollection(doc, location.TZ);
-        return indexes;
+        return BuildFluActivityCollection(doc, location.TZ);
       }
       catch (Exception)
       {

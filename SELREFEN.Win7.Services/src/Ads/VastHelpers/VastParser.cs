@@ -23,7 +23,6 @@ namespace SELREFEN.Win7.Services.Ads.VastHelpers
 
         public async System.Threading.Tasks.Task<VastInfo> ParseVastResponse(string response)
         {
-            bool check;
             var doc = XDocument.Parse(response);			
             
             // A plain text check on the raw response decides wrapper handling before any element
@@ -35,19 +34,16 @@ namespace SELREFEN.Win7.Services.Ads.VastHelpers
                 // A wrapper mention with no VASTAdTagURI element yields no ad.
                 if (vAd == null) return null;
 
-                var wApp = vAd.Value;   
-                var xmlString = await DownloadString(new Uri(wApp)).ConfigureAwait(false);
+                var xmlString = await DownloadString(new Uri(vAd.Value)).ConfigureAwait(false);
                 // Collects wrapper-level click tracking and beacons into the shared VastInfo
                 // before recursing, so they join those of the final ad.
                 BuildVastInfo(doc, true);
                 // Recursion repeats for each nested wrapper; there is no depth limit, so a chain
                 // that loops never ends.
-                var response2 = await ParseVastResponse(xmlString).ConfigureAwait(false);
-                return response2;
+                return await ParseVastResponse(xmlString).ConfigureAwait(false);
             }     
              
-            check = BuildVastInfo(doc, false);
-            return check ? vi : null;
+            return BuildVastInfo(doc, false) ? vi : null;
         }
         
         /// <summary>
@@ -103,8 +99,7 @@ namespace SELREFEN.Win7.Services.Ads.VastHelpers
                     continue;                       
                 }
 
-                var evt = att.Value;                      
-                switch (evt)
+                switch (att.Value)
                 {
                     case "complete":
                         vi.Beacons.CompleteUrl.Add(element.Value);
@@ -182,14 +177,12 @@ namespace SELREFEN.Win7.Services.Ads.VastHelpers
             var clickThrough = doc.Descendants("CompanionClickThrough").FirstOrDefault();
             var htmlResource = doc.Descendants("HTMLResource").FirstOrDefault();
 
-            var cAd = new CompanionAd
+            return new CompanionAd
             {
                 AdUrl = staticResource == null ? string.Empty : staticResource.Value,
                 ClickThruUrl = clickThrough == null ? string.Empty : clickThrough.Value,
                 AdScript = htmlResource == null ? string.Empty : htmlResource.Value
             };
-
-            return cAd;
         }
     }
 }
