@@ -30,13 +30,13 @@ namespace SELREFEN.Win7.Services
 
     public class DiskStorageHelper
     {
-        public const string DiskStoragefolder = "DiskStorage";
+        public const string DiskStorageFolder = "DiskStorage";
 
         internal static void SaveToDisk<T>(string fileName, T obj)
         {
             try
             {
-                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
                 if (!Directory.Exists(path))
                     Directory.CreateDirectory(path);
 
@@ -63,7 +63,7 @@ namespace SELREFEN.Win7.Services
 
         internal static T GetFromStorage<T>(string fileName)
         {
-            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder, fileName);
+            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder, fileName);
             if (File.Exists(path))
             {
                 var serializer = new XmlSerializer(typeof(T));
@@ -81,7 +81,7 @@ namespace SELREFEN.Win7.Services
 
         internal static async System.Threading.Tasks.Task<bool> DownloadFileToDisk(string url, string fileName)
         {
-            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
@@ -100,7 +100,7 @@ namespace SELREFEN.Win7.Services
             try
             {
                 filename = filename + ".ttf";
-                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
                 if (Directory.Exists(destinationPath))
                 {
                     path = Path.Combine(path, filename);
@@ -116,7 +116,7 @@ namespace SELREFEN.Win7.Services
 
         internal static void DeleteStorage()
         {
-            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
             if (!Directory.Exists(path))
                 return;
 

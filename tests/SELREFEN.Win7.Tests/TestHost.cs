@@ -203,7 +203,7 @@ namespace SELREFEN.Win7.Tests
         /// </summary>
         public static T Stored<T>(string name)
         {
-            var path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageHelper.DiskStoragefolder, name);
+            var path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageHelper.DiskStorageFolder, name);
             using (var stream = File.OpenRead(path))
                 return (T)new XmlSerializer(typeof(T)).Deserialize(stream);
         }

@@ -151,7 +151,7 @@ namespace SELREFEN.Win7.Tests
                     new DownloadService.DownloadInfo { SourcePath = "", DestinationPath = Path.Combine(Path.GetTempPath(), "none.jpg") },
                     new DownloadService.DownloadInfo { SourcePath = web.Root + "queued.jpg", DestinationPath = target }
                 };
-                var path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageHelper.DiskStoragefolder, "DownloadInfo.json");
+                var path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageHelper.DiskStorageFolder, "DownloadInfo.json");
                 Directory.CreateDirectory(Path.GetDirectoryName(path));
                 using (var stream = File.Create(path))
                     new XmlSerializer(queue.GetType()).Serialize(stream, queue);

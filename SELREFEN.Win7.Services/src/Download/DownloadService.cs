@@ -20,7 +20,7 @@ namespace SELREFEN.Win7.Services.Download
 
         private const int MaxSpeed = 4;
 
-        private Queue<DownloadInfo> fileQue;
+        private Queue<DownloadInfo> fileQueue;
 
         /// <summary>
         /// Count of transfers in flight; raised under the queue's lock as an item is taken and
@@ -33,14 +33,14 @@ namespace SELREFEN.Win7.Services.Download
         public void Start()
         {
             // Retrieve queue from disk
-            fileQue = new Queue<DownloadInfo>();
+            fileQueue = new Queue<DownloadInfo>();
             // Restored items lose their Status callback (it is not serialized), so they run
             // without reporting progress.
-            List<DownloadInfo> dlque = IsolatedStorageHelper.GetFromStorage<List<DownloadInfo>>(DownloadService.QFile);
+            List<DownloadInfo> savedQueue = IsolatedStorageHelper.GetFromStorage<List<DownloadInfo>>(DownloadService.QFile);
 
-            foreach (DownloadInfo info in dlque)
+            foreach (DownloadInfo info in savedQueue)
             {
-                this.fileQue.Enqueue(info);
+                this.fileQueue.Enqueue(info);
             }
             this.StartDownloads();
         }
@@ -61,7 +61,7 @@ namespace SELREFEN.Win7.Services.Download
         {
             int processedCount = 0;
             int downloadedCount = 0;
-            int totalrequestCount = batchFiles.Count;
+            int totalRequestCount = batchFiles.Count;
 
             // Both DownloadFile overloads feed the same callback, so results from other batches
             // are filtered out by BatchId.
@@ -83,9 +83,9 @@ namespace SELREFEN.Win7.Services.Download
 
                     // An empty batch never reaches this check with processedCount equal to zero,
                     // because no callback fires, so completed is never called.
-                    if (totalrequestCount == processed)
+                    if (totalRequestCount == processed)
                     {
-                        if (totalrequestCount == downloadedCount)
+                        if (totalRequestCount == downloadedCount)
                         {
                             completed(new DownloadStatus() { State = DownloadState.FileCompleted });
                         }
@@ -110,9 +110,9 @@ namespace SELREFEN.Win7.Services.Download
             downloadInfo.DestinationPath = destination;
             downloadInfo.BatchId = batchId;
 
-            lock (this.fileQue)
+            lock (this.fileQueue)
             {
-                this.fileQue.Enqueue(downloadInfo);
+                this.fileQueue.Enqueue(downloadInfo);
             }
             await this.StartDownloads().ConfigureAwait(false);
         }
@@ -126,16 +126,16 @@ namespace SELREFEN.Win7.Services.Download
             // Callers and finished transfers on pool threads come here at once, so the check, the
             // dequeue and the slot taken are one step under the queue's lock.
             DownloadInfo dnl;
-            lock (this.fileQue)
+            lock (this.fileQueue)
             {
                 // Guard that limits concurrency; the recursive calls below depend on it to stop.
-                if (this.fileQue.Count == 0 || this.speed >= MaxSpeed)
+                if (this.fileQueue.Count == 0 || this.speed >= MaxSpeed)
                 {
                     return;
                 }
 
                 // Starting download:
-                dnl = this.fileQue.Dequeue();
+                dnl = this.fileQueue.Dequeue();
                 this.speed++;
             }
             if (dnl.Status != null)
@@ -182,7 +182,7 @@ namespace SELREFEN.Win7.Services.Download
                                     this.StartDownloads();
                                 }
 
-                                lock (this.fileQue)
+                                lock (this.fileQueue)
                                 {
                                     // Saves only what is still waiting; in-flight items were
                                     // already dequeued and are not written.
@@ -211,15 +211,15 @@ namespace SELREFEN.Win7.Services.Download
 
         private void PersistQueueToDisk()
         {
-            if (fileQue == null)
+            if (fileQueue == null)
             {
                 return;
             }
 
-            lock (this.fileQue)
+            lock (this.fileQueue)
             {
-                List<DownloadInfo> updatedQue = this.fileQue.ToList();
-                IsolatedStorageHelper.SaveToStorage(DownloadService.QFile, updatedQue);
+                List<DownloadInfo> waitingQueue = this.fileQueue.ToList();
+                IsolatedStorageHelper.SaveToStorage(DownloadService.QFile, waitingQueue);
             }
         }
 

@@ -42,16 +42,16 @@ namespace SELREFEN.Win7.Services.Locations
 
         private const string BingLocationServer = "http://dev.virtualearth.net/REST/v1/Locations?output=xml";
 
-        public async Task<LocationCollection> LocationSearch(string srhValue)
+        public async Task<LocationCollection> LocationSearch(string searchValue)
         {
-            LocationCollection colloc = await Ds2LocationSearch(srhValue).ConfigureAwait(false);
+            LocationCollection colloc = await Ds2LocationSearch(searchValue).ConfigureAwait(false);
 
             // The map geocoder is queried only when the weather data service returns nothing,
             // including when that call failed, since a failure also comes back as an empty
             // collection.
             if (colloc.Count == 0)
             {
-                colloc = await BingLocationSearch(srhValue).ConfigureAwait(false);
+                colloc = await BingLocationSearch(searchValue).ConfigureAwait(false);
             }
 
             return colloc;

@@ -87,7 +87,7 @@ namespace SELREFEN.Win7.Services.Notifications
     }
 
     public NotificationCollection NotificationItems { get; set; }
-    public int CurrentLocSeverCount { get; set; }
+    public int CurrentLocSevereCount { get; set; }
 
     public void Start()
     {

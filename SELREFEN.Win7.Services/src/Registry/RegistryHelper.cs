@@ -4,7 +4,7 @@ namespace SELREFEN.Win7.Services.Registry
 {
     public class RegistryHelper
     {
-        private const string Defaultkey = "(Default)";
+        private const string DefaultKey = "(Default)";
         public void AddToRegistry(string key, string value)
         {
 
@@ -12,7 +12,7 @@ namespace SELREFEN.Win7.Services.Registry
 
         public static string GetFromRegistry(string registryRoot, string subKey, string registryKey)
         {
-            if(Defaultkey == registryKey)
+            if(DefaultKey == registryKey)
             {
                 registryKey = string.Empty;
             }

@@ -59,11 +59,11 @@ namespace SELREFEN.Win7.Services.Settings
                 string testServerSettingsPath = string.Format("{0}?rdm={1}", TestServerSettingsPath, Guid.NewGuid());
                 var str = await this.DownloadString(new Uri(isProdMode ? userServerSettingsPath : testServerSettingsPath)).ConfigureAwait(false);
 
-                var xmlSerilizer = new XmlSerializer(typeof(ServerSettings));
+                var xmlSerializer = new XmlSerializer(typeof(ServerSettings));
                 using (var sr = new StringReader(str))
                 using (var reader = XmlReader.Create(sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null }))
                 {
-                    return (ServerSettings)xmlSerilizer.Deserialize(reader);
+                    return (ServerSettings)xmlSerializer.Deserialize(reader);
                 }
             }
             catch

@@ -142,9 +142,9 @@ namespace SELREFEN.Win7.Services.Weather
 				{
 					// Each year's slice goes through the overload below, which already catches its
 					// own failures and returns an empty collection.
-					var statments = await GetDailyClimo(location, o.Key, o.Value, units).ConfigureAwait(false);
-					if (statments != null)
-						model.AddRange(statments);
+					var yearClimos = await GetDailyClimo(location, o.Key, o.Value, units).ConfigureAwait(false);
+					if (yearClimos != null)
+						model.AddRange(yearClimos);
 				}
 				return model;
 			}

@@ -113,9 +113,9 @@ namespace SELREFEN.Win7.Services.Weather
 
                 currentCondition.SunRiseSet = sunRiseSet;
 
-                var secondayString = await DownloadString(new Uri(secondaryUrlString)).ConfigureAwait(false);
-                var secondayDoc = XDocument.Parse(secondayString);
-                var element = secondayDoc.Descendants("hiradNowcast").Select(xml => new
+                var secondaryString = await DownloadString(new Uri(secondaryUrlString)).ConfigureAwait(false);
+                var secondaryDoc = XDocument.Parse(secondaryString);
+                var element = secondaryDoc.Descendants("hiradNowcast").Select(xml => new
                 {
                     phrase = ParseString(xml.Element("phrase")),
                     snowFall = ParseDouble(xml.Element("snowfall"))

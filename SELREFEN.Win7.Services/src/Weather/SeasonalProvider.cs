@@ -77,7 +77,7 @@ namespace SELREFEN.Win7.Services.Weather
 
         XDocument doc = XDocument.Parse(xmlCfg);
 
-        return BuildInxdexCollection(doc, location.TZ);
+        return BuildIndexCollection(doc, location.TZ);
       }
       catch (Exception)
       {
@@ -91,7 +91,7 @@ namespace SELREFEN.Win7.Services.Weather
     /// <summary>
     /// The offset is the location's TZ value. Each entry's epoch GMT dateTime is shifted by it.
     /// </summary>
-    private WxIndexCollection BuildInxdexCollection(XDocument doc, double offset)
+    private WxIndexCollection BuildIndexCollection(XDocument doc, double offset)
     {
       // Only "day" elements under an indexItem nested inside another indexItem are read. Top-level
       // indexItem children are skipped.
