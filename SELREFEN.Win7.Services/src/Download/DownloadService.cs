@@ -10,7 +10,7 @@ namespace SELREFEN.Win7.Services.Download
 
 
     /// <summary>
-    /// Keeps a queue of downloads with at most MaxSpeed transfers in flight; the queue is saved to
+    /// Keeps a queue of downloads with at most MaxActiveDownloads transfers in flight; the queue is saved to
     /// isolated storage on Stop and after each finished transfer, so pending items survive a
     /// restart.
     /// </summary>
@@ -18,7 +18,7 @@ namespace SELREFEN.Win7.Services.Download
     {
         private const string QFile = "DownloadInfo.json";
 
-        private const int MaxSpeed = 4;
+        private const int MaxActiveDownloads = 4;
 
         private Queue<DownloadInfo> fileQueue;
 
@@ -26,7 +26,7 @@ namespace SELREFEN.Win7.Services.Download
         /// Count of transfers in flight; raised under the queue's lock as an item is taken and
         /// lowered once in every outcome, including a throwing start.
         /// </summary>
-        private int speed;
+        private int activeDownloads;
 
         #region IAppService
 
@@ -119,7 +119,7 @@ namespace SELREFEN.Win7.Services.Download
 
         /// <summary>
         /// Starts one queued item and then calls itself again, so slots keep filling until the
-        /// queue is empty or MaxSpeed transfers are running.
+        /// queue is empty or MaxActiveDownloads transfers are running.
         /// </summary>
         private async Task StartDownloads()
         {
@@ -129,14 +129,14 @@ namespace SELREFEN.Win7.Services.Download
             lock (this.fileQueue)
             {
                 // Guard that limits concurrency; the recursive calls below depend on it to stop.
-                if (this.fileQueue.Count == 0 || this.speed >= MaxSpeed)
+                if (this.fileQueue.Count == 0 || this.activeDownloads >= MaxActiveDownloads)
                 {
                     return;
                 }
 
                 // Starting download:
                 dnl = this.fileQueue.Dequeue();
-                this.speed++;
+                this.activeDownloads++;
             }
             if (dnl.Status != null)
             {
@@ -152,7 +152,7 @@ namespace SELREFEN.Win7.Services.Download
                                 // neither branch runs and the slot is not released here.
                                 if (!completed.Result)
                                 {
-                                    Interlocked.Decrement(ref this.speed);
+                                    Interlocked.Decrement(ref this.activeDownloads);
 
                                     if (dnl.Status != null)
                                     {
@@ -162,7 +162,7 @@ namespace SELREFEN.Win7.Services.Download
                                 }
                                 else
                                 {
-                                    Interlocked.Decrement(ref this.speed);
+                                    Interlocked.Decrement(ref this.activeDownloads);
 
                                     if (dnl.Status != null)
                                     {
@@ -177,7 +177,7 @@ namespace SELREFEN.Win7.Services.Download
 
                                 // Chains the next queued item when this one finishes; the guard in
                                 // StartDownloads decides whether it actually starts.
-                                if (this.speed <= MaxSpeed)
+                                if (this.activeDownloads <= MaxActiveDownloads)
                                 {
                                     this.StartDownloads();
                                 }
@@ -191,7 +191,7 @@ namespace SELREFEN.Win7.Services.Download
                             });
 
                 // Runs only after the awaited transfer and its continuation have finished.
-                if (this.speed <= MaxSpeed)
+                if (this.activeDownloads <= MaxActiveDownloads)
                 {
                     this.StartDownloads();
                 }
@@ -200,7 +200,7 @@ namespace SELREFEN.Win7.Services.Download
             {
                 // Releases the slot taken above when starting or awaiting the transfer throws, and
                 // goes on with the queue as a finished transfer does.
-                Interlocked.Decrement(ref this.speed);
+                Interlocked.Decrement(ref this.activeDownloads);
                 if (dnl.Status != null)
                 {
                     dnl.Status(new DownloadStatus { Info = dnl, State = DownloadState.Error });

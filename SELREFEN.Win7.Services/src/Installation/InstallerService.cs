@@ -212,15 +212,15 @@ namespace SELREFEN.Win7.Services.Installation
             String fileName = p.FirstTimeInstall.LocalFileName;
             if (String.IsNullOrEmpty(fileName))
                 return;
-            String filename = Path.Combine(installPath, fileName);
-            if (!IsInsideFolder(installPath, filename))
+            String filePath = Path.Combine(installPath, fileName);
+            if (!IsInsideFolder(installPath, filePath))
                 return;
             String installCmdLineParams = p.FirstTimeInstall.CmdLineParams;
 
             if (!String.IsNullOrEmpty(installCmdLineParams))
-                Process.Start(filename, installCmdLineParams);
+                Process.Start(filePath, installCmdLineParams);
             else
-                Process.Start(filename);
+                Process.Start(filePath);
 	    }
 
         private static bool IsInsideFolder(string baseFolder, string path)

@@ -187,8 +187,8 @@ namespace SELREFEN.Win7.Services.Notifications
         return;
       }
 
-      var locationProvider = new ObservationProvider();
-      var obs = await locationProvider.GetRainPhrase(msg.Location);
+      var obsProvider = new ObservationProvider();
+      var obs = await obsProvider.GetRainPhrase(msg.Location);
       if (obs != null && (obs.TypeCode != 0 && !string.IsNullOrEmpty(obs.StandardPhrase)))
       {
         this.DispatchPrecipMsg(msg.Location, rainForecast.IconCode, msg.Location.Name, obs.StandardPhrase, showPopup);
@@ -214,8 +214,8 @@ namespace SELREFEN.Win7.Services.Notifications
         // Only updates for the location shown in the tray change the icon.
         if (AppServices.Settings.LocalSettings.TaskBarLocation.Key == msg.Location.Key)
         {
-          var obsProvider = new SevereWxProvider();
-          var severe = await obsProvider.GetSevereWeather(msg.Location);
+          var severeProvider = new SevereWxProvider();
+          var severe = await severeProvider.GetSevereWeather(msg.Location);
           int severity = severe.Min(o => o.Severity) ?? 0;
           this.UpdateTaskBar(msg.Obs.Temp, severity, msg.Location);
         }

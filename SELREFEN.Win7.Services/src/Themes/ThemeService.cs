@@ -29,7 +29,7 @@ namespace SELREFEN.Win7.Services.Themes
 
         /// <summary>
         /// Keys are weather icon codes 0 to 47, and {0} is filled with "Day" or "Night". An
-        /// IconCode outside that range is not looked up (GetNextWeatherImage shows the first image).
+        /// IconCode outside that range is not looked up (ShowNextWeatherImage shows the first image).
         /// </summary>
         private static readonly Dictionary<int,string> iconMapping =
             new Dictionary<int, string>
@@ -180,7 +180,7 @@ namespace SELREFEN.Win7.Services.Themes
         /// </summary>
         private void TimerTick(object sender, EventArgs e)
         {
-            GetNextImage();
+            ShowNextImage();
         }
 
         /// <summary>
@@ -210,7 +210,7 @@ namespace SELREFEN.Win7.Services.Themes
         /// </summary>
         private void OnViewLocChanged(ViewLocationUpdated msg)
         {
-            GetNextImage();
+            ShowNextImage();
         }
 
         private void OnObsUpdated(ObsUpdated msg)
@@ -221,7 +221,7 @@ namespace SELREFEN.Win7.Services.Themes
             {
                 return;
             }
-            GetNextImage();
+            ShowNextImage();
         }
 
         /// <summary>
@@ -229,7 +229,7 @@ namespace SELREFEN.Win7.Services.Themes
         /// </summary>
         private void OnPageChanged(ChangeMainWindow msg)
         {
-            GetNextImage();
+            ShowNextImage();
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace SELREFEN.Win7.Services.Themes
             {
                 return;
             }
-            // The choice is saved first, because GetNextImage reads the theme back from local
+            // The choice is saved first, because ShowNextImage reads the theme back from local
             // settings and would otherwise use the previous one.
             SaveThemeToLocalSettings(theme);
 
@@ -258,28 +258,28 @@ namespace SELREFEN.Win7.Services.Themes
             switch (theme.TriggerType)
             {
                 case ThemeTrigger.LocationChanged:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     break;
 
                 case ThemeTrigger.PageChanged:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ChangeMainWindow>(OnPageChanged);
                     break;
 
                 case ThemeTrigger.Timer:
-                    GetNextImage();
+                    ShowNextImage();
                     timer.Start();
                     break;
 
                 case ThemeTrigger.Weather:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     Messenger.Register<ObsUpdated>(OnObsUpdated);
                     break;
 
                 case ThemeTrigger.All:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     Messenger.Register<ObsUpdated>(OnObsUpdated);
                     Messenger.Register<ChangeMainWindow>(OnPageChanged);
@@ -287,7 +287,7 @@ namespace SELREFEN.Win7.Services.Themes
                     break;
 
                 case ThemeTrigger.InitOnly:
-                    GetNextImage();
+                    ShowNextImage();
                     break;
 
                 // An unknown trigger type leaves no triggers and keeps the current backdrop.
@@ -339,9 +339,9 @@ namespace SELREFEN.Win7.Services.Themes
         }
 
         /// <summary>
-        /// GetNextImage
+        /// ShowNextImage
         /// </summary>
-        private void GetNextImage()
+        private void ShowNextImage()
         {
             BkgImage bkgImage;
 
@@ -358,7 +358,7 @@ namespace SELREFEN.Win7.Services.Themes
             // If weather icon replacement mode.. Do one thing
             if (theme.Type == ThemeType.Weather)
             {
-                GetNextWeatherImage();
+                ShowNextWeatherImage();
                 return;
             }
 
@@ -401,7 +401,7 @@ namespace SELREFEN.Win7.Services.Themes
         /// code the table lacks, the first image is shown as for missing data.
         /// Because of ConfigureAwait(false), the code after the await can run off the UI thread.
         /// </summary>
-        private async void GetNextWeatherImage()
+        private async void ShowNextWeatherImage()
         {
             var loc = AppServices.Locations.CurrentViewLocation;
             var provider = new ObservationProvider();

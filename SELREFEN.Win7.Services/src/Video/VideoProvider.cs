@@ -62,7 +62,7 @@ namespace SELREFEN.Win7.Services.Video
             {
                 var xml = await this.DownloadString(new Uri(NewsUrl)).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
-                var coll = BuildVideoUrl(doc, VideoType.News);
+                var coll = BuildVideoCollection(doc, VideoType.News);
                 // RefreshedOn is local time taken after parsing, so it marks when the list was
                 // built, not when the feed was published.
                 coll.RefreshedOn = DateTime.Now;
@@ -84,7 +84,7 @@ namespace SELREFEN.Win7.Services.Video
             {
                 var xml = await this.DownloadString(new Uri(Top100LocalsUrl)).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
-                var coll = BuildVideoUrl(doc, VideoType.Local);
+                var coll = BuildVideoCollection(doc, VideoType.Local);
                 coll.RefreshedOn = DateTime.Now;
 
                 return coll;
@@ -111,12 +111,12 @@ namespace SELREFEN.Win7.Services.Video
             {
                 var xml = await this.DownloadString(new Uri(RegionalForecastUrl)).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
-                var coll = BuildVideoUrl(doc, VideoType.Regional);
+                var coll = BuildVideoCollection(doc, VideoType.Regional);
                 coll.RefreshedOn = DateTime.Now;
 
                 foreach (var item in coll)
                 {
-                    // The thumbnail swap from 122.jpg to 300.jpg in BuildVideoUrl is undone here,
+                    // The thumbnail swap from 122.jpg to 300.jpg in BuildVideoCollection is undone here,
                     // so the large image slot shows the small thumbnail URL for regional clips.
                     item.Image300x175 = item.Image122x92;
                 }
@@ -146,7 +146,7 @@ namespace SELREFEN.Win7.Services.Video
             {
                 var xml = await this.DownloadString(new Uri(NationalForecastUrl)).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
-                var coll = BuildVideoUrl(doc, VideoType.National);
+                var coll = BuildVideoCollection(doc, VideoType.National);
                 coll.RefreshedOn = DateTime.Now;
 
                 foreach (var item in coll)
@@ -171,7 +171,7 @@ namespace SELREFEN.Win7.Services.Video
             {
                 var xml = await this.DownloadString(new Uri(OnTVUrl)).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
-                var coll = BuildVideoUrl(doc, VideoType.OnTV);
+                var coll = BuildVideoCollection(doc, VideoType.OnTV);
                 coll.RefreshedOn = DateTime.Now;
 
                 return coll;
@@ -241,7 +241,7 @@ namespace SELREFEN.Win7.Services.Video
             return coll;
         }
 
-        private VideoCollection BuildVideoUrl(XDocument doc, VideoType type)
+        private VideoCollection BuildVideoCollection(XDocument doc, VideoType type)
         {
             // The Select runs lazily and is materialised by the collection constructor. A missing
             // element is left to the Parse helpers, and GetVideoUrl gives an empty URL when

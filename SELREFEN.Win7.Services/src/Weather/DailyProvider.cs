@@ -80,18 +80,18 @@ namespace SELREFEN.Win7.Services.Weather
 			{
 				// A forecast day matches every narrative whose date falls on the same calendar
 				// day, with time of day ignored; entries without a date never match.
-				var units = narr.Where(narrs => o.ValidDate != null && narrs.Date != null && o.ValidDate != null && narrs.Date.Value.Date == o.ValidDate.Value.Date);
-				if (units != null)
+				var matches = narr.Where(narrative => o.ValidDate != null && narrative.Date != null && o.ValidDate != null && narrative.Date.Value.Date == o.ValidDate.Value.Date);
+				if (matches != null)
 				{
 					// Matches keep the reply's order, so the first is treated as the day narrative
 					// and the second as the night narrative.
-					var unitsArr = units.ToArray();
-					if (o.DayWx != null && unitsArr.Any())
-						o.DayWx.Narrative = unitsArr[0];
-					if (o.NightWx != null && unitsArr.Any())
-						o.NightWx.Narrative = unitsArr.Count() > 1 ? unitsArr[1] : unitsArr[0];
+					var matchArr = matches.ToArray();
+					if (o.DayWx != null && matchArr.Any())
+						o.DayWx.Narrative = matchArr[0];
+					if (o.NightWx != null && matchArr.Any())
+						o.NightWx.Narrative = matchArr.Count() > 1 ? matchArr[1] : matchArr[0];
 					//MergedWx still merges while DayWx or NightWx is null
-					if (o.MergedWx != null && unitsArr.Any())
+					if (o.MergedWx != null && matchArr.Any())
 						o.MergedWx.Narrative = o.DayWx != null && o.DayWx.Narrative != null ? o.DayWx.Narrative : o.NightWx.Narrative;
 				}
 			}

@@ -37,15 +37,13 @@ namespace SELREFEN.Win7.Services.Weather
         public async Task<TileInfoCollection> GetLandmarks(IEnumerable<string> quadKeys, LocationType locType)
         {
             var col = new List<TileInfo>();
-            string loc;
             // Quadkeys are fetched one after another, so the total time grows with the number of
             // tiles in the window.
-            foreach (var cur in quadKeys)
+            foreach (var quadKey in quadKeys)
             {
-                loc = cur;
                 var path = string.Format(PointsOfInterestUrl,
                     locType.ToString().ToLower(),
-                    loc,
+                    quadKey,
                     this.Configuration.DS2ApiKey
                 );
                 try
@@ -286,15 +284,15 @@ namespace SELREFEN.Win7.Services.Weather
                 // The offset comes from the first "tiles" element and is shared by every layer. It
                 // is scaled down by 1000 in ParseMapDate.
                 string tzOffset = doc.Descendants("tiles").Select(tz => tz).FirstOrDefault().Attribute("offset").Value;
-                int tZOffSet;
-                bool timeZoneOffSet = Int32.TryParse(tzOffset, out tZOffSet);
+                int tzOffsetInt;
+                bool didParseTzOffset = Int32.TryParse(tzOffset, out tzOffsetInt);
 
                 // Series frames are ordered by Effective so playback runs from oldest to newest.
                 var tiles = (from xml in doc.Descendants(standardNode).FirstOrDefault().Descendants("series")
                              select new MapLayerInfo()
                              {
                                  UnixDate = ParseString(xml.Attribute("unixDate")),
-                                 Effective = ParseMapDate(xml.Attribute("unixDate"), timeZoneOffSet ? tZOffSet : 0),
+                                 Effective = ParseMapDate(xml.Attribute("unixDate"), didParseTzOffset ? tzOffsetInt : 0),
                                  IsPast = false,
                                  IsForcastLayer = false,
                                  TileSourceUrl = string.Format(TileServerUrl, standardNode.ToLower(), ParseString(xml.Attribute("unixDate")), "{quadkey}")
@@ -325,8 +323,8 @@ namespace SELREFEN.Win7.Services.Weather
                 bool didParseNativeZoom = Int32.TryParse(nativeZoom, out nativeZoomInt);
 
                 string tzOffset = doc.Descendants("tiles").Select(tz => tz).FirstOrDefault().Attribute("offset").Value;
-                int tZOffSet;
-                bool timeZoneOffSet = Int32.TryParse(tzOffset, out tZOffSet);
+                int tzOffsetInt;
+                bool didParseTzOffset = Int32.TryParse(tzOffset, out tzOffsetInt);
 
                 var series = doc.Descendants(standardNode).Descendants("series");
                 // Each forecast "ff" frame is paired with the unixDate of its parent "series". The
@@ -335,7 +333,7 @@ namespace SELREFEN.Win7.Services.Weather
                              select new MapLayerInfo()
                              {
                                  UnixDate = ParseString(xml.xml.Attribute("unixDate")),
-                                 Effective = ParseMapDate(xml.xml.Attribute("unixDate"), timeZoneOffSet ? tZOffSet : 0),
+                                 Effective = ParseMapDate(xml.xml.Attribute("unixDate"), didParseTzOffset ? tzOffsetInt : 0),
                                  IsPast = false,
                                  IsForcastLayer = true,
                                  TileSourceUrl = string.Format(FutureTileServerUrl, 

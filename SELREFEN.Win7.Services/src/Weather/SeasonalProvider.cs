@@ -95,7 +95,7 @@ namespace SELREFEN.Win7.Services.Weather
     {
       // Only "day" elements under an indexItem nested inside another indexItem are read. Top-level
       // indexItem children are skipped.
-      var forecastNightTimes = doc.Descendants("indexItem").
+      var forecastDayTimes = doc.Descendants("indexItem").
                                Descendants("indexItem").
                                Descendants("day").Select(
                                xml => new WxIndex()
@@ -110,7 +110,7 @@ namespace SELREFEN.Win7.Services.Weather
                                }
                                );
 
-      var forecastDayTimes = doc.Descendants("indexItem").
+      var forecastNightTimes = doc.Descendants("indexItem").
                                Descendants("indexItem").
                                Descendants("night").Select(
                                xml => new WxIndex()
@@ -127,8 +127,8 @@ namespace SELREFEN.Win7.Services.Weather
       WxIndexCollection indexes = new WxIndexCollection();
       // The Select queries are deferred and only run here, inside the caller's try block, so a
       // parse failure in any entry empties the whole result.
-      indexes.AddRange(forecastNightTimes);
       indexes.AddRange(forecastDayTimes);
+      indexes.AddRange(forecastNightTimes);
       // OrderBy is a stable sort, so entries sharing a DateAndTime keep insertion order, with day
       // entries ahead of night entries.
       var ordered = indexes.OrderBy(o => o.DateAndTime);
