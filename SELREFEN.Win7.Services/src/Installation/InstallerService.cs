@@ -208,7 +208,7 @@ namespace SELREFEN.Win7.Services.Installation
 
         private void InstallFTLThirdPartyProduct(Product p)
 	    {
-            String installPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "DiskStorage");
+            String installPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), DiskStorageHelper.DiskStorageFolder);
             String fileName = p.FirstTimeInstall.LocalFileName;
             if (String.IsNullOrEmpty(fileName))
                 return;
