@@ -49,16 +49,16 @@ namespace SELREFEN.Win7.Services.Ads
 
         private async void OnSettingsUpdated(SettingsUpdated msg)
         {
-            var download = new AdsProvider();
+            var provider = new AdsProvider();
             // Each settings message downloads a fresh config and replaces Config whole; with
             // ConfigureAwait(false) the assignment runs off the UI thread.
-            Config = await download.GetAdConfig().ConfigureAwait(false);
+            Config = await provider.GetAdConfig().ConfigureAwait(false);
         }
 
         private async void OnSettingsInit(SettingsInitialized msg)
         {
-            var download = new AdsProvider();
-            Config = await download.GetAdConfig().ConfigureAwait(false);
+            var provider = new AdsProvider();
+            Config = await provider.GetAdConfig().ConfigureAwait(false);
         }
     }
 }

@@ -118,10 +118,10 @@ namespace SELREFEN.Win7.Services.Installation
             var batFiles = new DownloadService.BatchFileCollection();
             
             // Install folder
-            string syncPath = Path.GetDirectoryName(Application.ExecutablePath);
-            if(syncPath == null) return;
+            string installPath = Path.GetDirectoryName(Application.ExecutablePath);
+            if(installPath == null) return;
 
-            string upgradePath = Path.Combine(syncPath, "upgrade");
+            string upgradePath = Path.Combine(installPath, "upgrade");
             var isUpgradeDirectoryExist = Directory.Exists(upgradePath);
             if (!isUpgradeDirectoryExist)
                 Directory.CreateDirectory(upgradePath);

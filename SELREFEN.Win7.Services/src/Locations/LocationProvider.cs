@@ -427,7 +427,7 @@ namespace SELREFEN.Win7.Services.Locations
 
             // Only the first Point, Locality, AdminDistrict and PostalCode found under each
             // Location are used. Coord is null when there is no Point.
-            var cods = from xml in doc.Descendants(loc)
+            var bingLocations = from xml in doc.Descendants(loc)
                        select new BingLocation
                        {
                            Name = ParseString(xml.Element(nam)),
@@ -443,7 +443,7 @@ namespace SELREFEN.Win7.Services.Locations
                        };
             // The query is materialised here, so the XML is read once, before any of the follow-up
             // requests are made.
-            return new BingLocationCollection(cods);
+            return new BingLocationCollection(bingLocations);
         }
 
         //Lookup for ds2 location types

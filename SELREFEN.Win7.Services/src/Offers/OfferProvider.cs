@@ -67,11 +67,11 @@ namespace SELREFEN.Win7.Services.Offers
         {
             var detected = false;
 
-            foreach (var p1 in p.ProducDetections)
+            foreach (var detection in p.ProducDetections)
             {
-                if (p1 != null)
+                if (detection != null)
                 {
-                    detected = IsProductInRegistry(p1);
+                    detected = IsProductInRegistry(detection);
                     if (detected)
                         break;
                 }

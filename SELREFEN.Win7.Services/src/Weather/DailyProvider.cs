@@ -163,10 +163,10 @@ namespace SELREFEN.Win7.Services.Weather
 			// Both bounds are sent as whole seconds since the Unix epoch, taken from the date part
 			// after conversion to universal time, so the local offset shifts the value away from
 			// UTC midnight.
-			var d1 = new TimeSpan(end.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
-			var d2 = new TimeSpan(start.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
+			var endSinceEpoch = new TimeSpan(end.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
+			var startSinceEpoch = new TimeSpan(start.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
 			string endpoint = string.Format("{0}avg/{1}.xml?key={2}&start={3}&end={4}&type=daily",
-				Configuration.DS2ServerAddress, location.Key, Configuration.DS2ApiKey, (int)d2.TotalSeconds, (int)d1.TotalSeconds);
+				Configuration.DS2ServerAddress, location.Key, Configuration.DS2ApiKey, (int)startSinceEpoch.TotalSeconds, (int)endSinceEpoch.TotalSeconds);
 			try
 			{
 				var str = await DownloadString(new Uri(endpoint)).ConfigureAwait(false);
@@ -207,11 +207,11 @@ namespace SELREFEN.Win7.Services.Weather
 				// Dates are added in ascending order, so First and Last give the earliest and
 				// latest day of that year inside the range, e.g. Dec 28 to Dec 31 and then Jan 1
 				// to Jan 3.
-				var d1 = dates.First(o => o.Year == yr);
-				var d2 = dates.Last(o => o.Year == yr);
+				var firstDate = dates.First(o => o.Year == yr);
+				var lastDate = dates.Last(o => o.Year == yr);
 				// Keys are the first date of each distinct year, so they never repeat and Add
 				// cannot throw here.
-				dateDict.Add(d1, d2);
+				dateDict.Add(firstDate, lastDate);
 			}
 			return dateDict;
 		}
