@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Globalization;
 using System.IO;
-using System.Xml.Serialization;
 using System.Runtime.Serialization.Json;
 
 namespace SELREFEN.Win7.Services {
@@ -19,7 +18,7 @@ namespace SELREFEN.Win7.Services {
 
         #region Properties
 
-        protected SELREFEN.Win7.Models.Settings.ServerSettings Configuration { get; set; }
+        protected ServerSettings Configuration { get; set; }
         protected TimeSpan Expiration { get; set; }
 
         #endregion Properties
@@ -45,8 +44,7 @@ namespace SELREFEN.Win7.Services {
             }
             // Yields null when the request fails or times out, since MakeHttpRequest swallows
             // every exception.
-            var json = await MakeHttpRequest(dsUri).ConfigureAwait(false);
-            return json;
+            return await MakeHttpRequest(dsUri).ConfigureAwait(false);
         }
 
         private async Task<string> MakeHttpRequest(Uri dsUri) {
@@ -215,8 +213,7 @@ namespace SELREFEN.Win7.Services {
             }
             int sec;
             if (int.TryParse(epoch, out sec)) {
-                var gmt = new DateTime(1970, 1, 1).AddSeconds(sec);
-                return gmt;
+                return new DateTime(1970, 1, 1).AddSeconds(sec);
             }
             return null;
         }
@@ -232,8 +229,7 @@ namespace SELREFEN.Win7.Services {
                 var gmt = new DateTime(1970, 1, 1).AddSeconds(sec);
                 // Offset is in hours, so -5 with epoch 0 gives 1969-12-31 19:00; fractional
                 // offsets like 5.5 work, and a null offset leaves the GMT time unchanged.
-                var offsetGMT = gmt.AddHours((double)(timeZoneOffsetHours ?? 0.0));
-                return offsetGMT;
+                return gmt.AddHours(timeZoneOffsetHours ?? 0.0);
             }
             return null;
         }
@@ -243,8 +239,7 @@ namespace SELREFEN.Win7.Services {
                 var enumString = GetValue(e);
                 // Matching is case-insensitive; a null, empty or unknown value, or a type that is
                 // not an enum, falls to default(T).
-                var theEnum = Enum.Parse(typeof(T), enumString, true);
-                return (T)theEnum;
+                return (T)Enum.Parse(typeof(T), enumString, true);
             }
             catch {
                 return default(T);
@@ -258,11 +253,11 @@ namespace SELREFEN.Win7.Services {
 
             string value = null;
             if (e is XElement) {
-                value = ((XElement)e).Value as string;
+                value = ((XElement)e).Value;
 
             }
             else if (e is XAttribute) {
-                value = ((XAttribute)e).Value as string;
+                value = ((XAttribute)e).Value;
             }
             else {
                 return null;
@@ -286,12 +281,12 @@ namespace SELREFEN.Win7.Services {
         /// <returns></returns>
         static public async Task<bool> DownloadFile(Uri url , string localPath )
         {
-            using (var httpClient = new System.Net.Http.HttpClient()) {
+            using (var httpClient = new HttpClient()) {
                 try {
                     using (var response = await httpClient.GetAsync(url).ConfigureAwait(false)) {
                         // Anything but 200 counts as failure, including other 2xx codes; a redirect that
                         // is followed and ends in 200 is accepted.
-                        if (response.StatusCode != System.Net.HttpStatusCode.OK) {
+                        if (response.StatusCode != HttpStatusCode.OK) {
                             // the service is not available
                             return false;
                         }
@@ -326,8 +321,7 @@ namespace SELREFEN.Win7.Services {
             byte[] byteArray = Encoding.UTF8.GetBytes(json);
             using (var stream = new MemoryStream(byteArray)) {
                 var serializer = new DataContractJsonSerializer(typeof(T));
-                T result = (T)serializer.ReadObject(stream);
-                return result;
+                return (T)serializer.ReadObject(stream);
             }
         }
 

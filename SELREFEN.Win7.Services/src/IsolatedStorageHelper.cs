@@ -1,5 +1,4 @@
 using System;
-using System.IO.IsolatedStorage;
 using System.Xml.Serialization;
 using System.IO;
 
@@ -31,13 +30,13 @@ namespace SELREFEN.Win7.Services
 
     public class DiskStorageHelper
     {
-        public const string DiskStoragefolder = "DiskStorage";
+        public const string DiskStorageFolder = "DiskStorage";
 
         internal static void SaveToDisk<T>(string fileName, T obj)
         {
             try
             {
-                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
                 if (!Directory.Exists(path))
                     Directory.CreateDirectory(path);
 
@@ -64,7 +63,7 @@ namespace SELREFEN.Win7.Services
 
         internal static T GetFromStorage<T>(string fileName)
         {
-            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder, fileName);
+            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder, fileName);
             if (File.Exists(path))
             {
                 var serializer = new XmlSerializer(typeof(T));
@@ -82,8 +81,7 @@ namespace SELREFEN.Win7.Services
 
         internal static async System.Threading.Tasks.Task<bool> DownloadFileToDisk(string url, string fileName)
         {
-            bool returnValue;
-            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
             if (!Directory.Exists(path))
                 Directory.CreateDirectory(path);
 
@@ -94,8 +92,7 @@ namespace SELREFEN.Win7.Services
                 return false;
             }
 
-            returnValue = await AbstractDataProvider.DownloadFile(new Uri(url), path);
-            return returnValue;
+            return await AbstractDataProvider.DownloadFile(new Uri(url), path);
         }
 
         internal static void MoveFileToDisk(string destinationPath, string filename)
@@ -103,7 +100,7 @@ namespace SELREFEN.Win7.Services
             try
             {
                 filename = filename + ".ttf";
-                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+                string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
                 if (Directory.Exists(destinationPath))
                 {
                     path = Path.Combine(path, filename);
@@ -119,7 +116,7 @@ namespace SELREFEN.Win7.Services
 
         internal static void DeleteStorage()
         {
-            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStoragefolder);
+            string path = Path.Combine(Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath), DiskStorageFolder);
             if (!Directory.Exists(path))
                 return;
 

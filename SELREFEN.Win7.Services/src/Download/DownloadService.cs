@@ -8,10 +8,9 @@ namespace SELREFEN.Win7.Services.Download
     using System.Threading.Tasks;
     using System.Xml.Serialization;
 
-    using SELREFEN.Win7.Services.Messaging;
 
     /// <summary>
-    /// Keeps a queue of downloads with at most MaxSpeed transfers in flight; the queue is saved to
+    /// Keeps a queue of downloads with at most MaxActiveDownloads transfers in flight; the queue is saved to
     /// isolated storage on Stop and after each finished transfer, so pending items survive a
     /// restart.
     /// </summary>
@@ -19,29 +18,29 @@ namespace SELREFEN.Win7.Services.Download
     {
         private const string QFile = "DownloadInfo.json";
 
-        private const int MaxSpeed = 4;
+        private const int MaxActiveDownloads = 4;
 
-        private Queue<DownloadInfo> fileQue;
+        private Queue<DownloadInfo> fileQueue;
 
         /// <summary>
         /// Count of transfers in flight; raised under the queue's lock as an item is taken and
         /// lowered once in every outcome, including a throwing start.
         /// </summary>
-        private int speed;
+        private int activeDownloads;
 
         #region IAppService
 
         public void Start()
         {
             // Retrieve queue from disk
-            fileQue = new Queue<DownloadInfo>();
+            fileQueue = new Queue<DownloadInfo>();
             // Restored items lose their Status callback (it is not serialized), so they run
             // without reporting progress.
-            List<DownloadInfo> dlque = IsolatedStorageHelper.GetFromStorage<List<DownloadInfo>>(DownloadService.QFile);
+            List<DownloadInfo> savedQueue = IsolatedStorageHelper.GetFromStorage<List<DownloadInfo>>(DownloadService.QFile);
 
-            foreach (DownloadInfo info in dlque)
+            foreach (DownloadInfo info in savedQueue)
             {
-                this.fileQue.Enqueue(info);
+                this.fileQueue.Enqueue(info);
             }
             this.StartDownloads();
         }
@@ -62,13 +61,13 @@ namespace SELREFEN.Win7.Services.Download
         {
             int processedCount = 0;
             int downloadedCount = 0;
-            int totalrequestCount = batchFiles.Count;
+            int totalRequestCount = batchFiles.Count;
 
             // Both DownloadFile overloads feed the same callback, so results from other batches
             // are filtered out by BatchId.
             // Results come on pool threads: each counts atomically, and only the one whose count
             // reaches the total calls completed.
-            Action<DownloadService.DownloadStatus> onCompleted = o =>
+            Action<DownloadStatus> onCompleted = o =>
                 {
                     int processed = 0;
                     if (o.State == DownloadState.FileCompleted && o.Info.BatchId == batchId)
@@ -84,9 +83,9 @@ namespace SELREFEN.Win7.Services.Download
 
                     // An empty batch never reaches this check with processedCount equal to zero,
                     // because no callback fires, so completed is never called.
-                    if (totalrequestCount == processed)
+                    if (totalRequestCount == processed)
                     {
-                        if (totalrequestCount == downloadedCount)
+                        if (totalRequestCount == downloadedCount)
                         {
                             completed(new DownloadStatus() { State = DownloadState.FileCompleted });
                         }
@@ -111,33 +110,33 @@ namespace SELREFEN.Win7.Services.Download
             downloadInfo.DestinationPath = destination;
             downloadInfo.BatchId = batchId;
 
-            lock (this.fileQue)
+            lock (this.fileQueue)
             {
-                this.fileQue.Enqueue(downloadInfo);
+                this.fileQueue.Enqueue(downloadInfo);
             }
             await this.StartDownloads().ConfigureAwait(false);
         }
 
         /// <summary>
         /// Starts one queued item and then calls itself again, so slots keep filling until the
-        /// queue is empty or MaxSpeed transfers are running.
+        /// queue is empty or MaxActiveDownloads transfers are running.
         /// </summary>
         private async Task StartDownloads()
         {
             // Callers and finished transfers on pool threads come here at once, so the check, the
             // dequeue and the slot taken are one step under the queue's lock.
             DownloadInfo dnl;
-            lock (this.fileQue)
+            lock (this.fileQueue)
             {
                 // Guard that limits concurrency; the recursive calls below depend on it to stop.
-                if (this.fileQue.Count == 0 || this.speed >= MaxSpeed)
+                if (this.fileQueue.Count == 0 || this.activeDownloads >= MaxActiveDownloads)
                 {
                     return;
                 }
 
                 // Starting download:
-                dnl = this.fileQue.Dequeue();
-                this.speed++;
+                dnl = this.fileQueue.Dequeue();
+                this.activeDownloads++;
             }
             if (dnl.Status != null)
             {
@@ -153,7 +152,7 @@ namespace SELREFEN.Win7.Services.Download
                                 // neither branch runs and the slot is not released here.
                                 if (!completed.Result)
                                 {
-                                    Interlocked.Decrement(ref this.speed);
+                                    Interlocked.Decrement(ref this.activeDownloads);
 
                                     if (dnl.Status != null)
                                     {
@@ -163,7 +162,7 @@ namespace SELREFEN.Win7.Services.Download
                                 }
                                 else
                                 {
-                                    Interlocked.Decrement(ref this.speed);
+                                    Interlocked.Decrement(ref this.activeDownloads);
 
                                     if (dnl.Status != null)
                                     {
@@ -178,12 +177,12 @@ namespace SELREFEN.Win7.Services.Download
 
                                 // Chains the next queued item when this one finishes; the guard in
                                 // StartDownloads decides whether it actually starts.
-                                if (this.speed <= MaxSpeed)
+                                if (this.activeDownloads <= MaxActiveDownloads)
                                 {
                                     this.StartDownloads();
                                 }
 
-                                lock (this.fileQue)
+                                lock (this.fileQueue)
                                 {
                                     // Saves only what is still waiting; in-flight items were
                                     // already dequeued and are not written.
@@ -192,7 +191,7 @@ namespace SELREFEN.Win7.Services.Download
                             });
 
                 // Runs only after the awaited transfer and its continuation have finished.
-                if (this.speed <= MaxSpeed)
+                if (this.activeDownloads <= MaxActiveDownloads)
                 {
                     this.StartDownloads();
                 }
@@ -201,7 +200,7 @@ namespace SELREFEN.Win7.Services.Download
             {
                 // Releases the slot taken above when starting or awaiting the transfer throws, and
                 // goes on with the queue as a finished transfer does.
-                Interlocked.Decrement(ref this.speed);
+                Interlocked.Decrement(ref this.activeDownloads);
                 if (dnl.Status != null)
                 {
                     dnl.Status(new DownloadStatus { Info = dnl, State = DownloadState.Error });
@@ -212,15 +211,15 @@ namespace SELREFEN.Win7.Services.Download
 
         private void PersistQueueToDisk()
         {
-            if (fileQue == null)
+            if (fileQueue == null)
             {
                 return;
             }
 
-            lock (this.fileQue)
+            lock (this.fileQueue)
             {
-                List<DownloadInfo> updatedQue = this.fileQue.ToList();
-                IsolatedStorageHelper.SaveToStorage(DownloadService.QFile, updatedQue);
+                List<DownloadInfo> waitingQueue = this.fileQueue.ToList();
+                IsolatedStorageHelper.SaveToStorage(DownloadService.QFile, waitingQueue);
             }
         }
 

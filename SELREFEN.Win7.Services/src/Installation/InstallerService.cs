@@ -118,10 +118,10 @@ namespace SELREFEN.Win7.Services.Installation
             var batFiles = new DownloadService.BatchFileCollection();
             
             // Install folder
-            string syncPath = Path.GetDirectoryName(Application.ExecutablePath);
-            if(syncPath == null) return;
+            string installPath = Path.GetDirectoryName(Application.ExecutablePath);
+            if(installPath == null) return;
 
-            string upgradePath = Path.Combine(syncPath, "upgrade");
+            string upgradePath = Path.Combine(installPath, "upgrade");
             var isUpgradeDirectoryExist = Directory.Exists(upgradePath);
             if (!isUpgradeDirectoryExist)
                 Directory.CreateDirectory(upgradePath);
@@ -208,19 +208,19 @@ namespace SELREFEN.Win7.Services.Installation
 
         private void InstallFTLThirdPartyProduct(Product p)
 	    {
-            String installPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), "DiskStorage");
+            String installPath = Path.Combine(Path.GetDirectoryName(Application.ExecutablePath), DiskStorageHelper.DiskStorageFolder);
             String fileName = p.FirstTimeInstall.LocalFileName;
             if (String.IsNullOrEmpty(fileName))
                 return;
-            String filename = Path.Combine(installPath, fileName);
-            if (!IsInsideFolder(installPath, filename))
+            String filePath = Path.Combine(installPath, fileName);
+            if (!IsInsideFolder(installPath, filePath))
                 return;
             String installCmdLineParams = p.FirstTimeInstall.CmdLineParams;
 
             if (!String.IsNullOrEmpty(installCmdLineParams))
-                System.Diagnostics.Process.Start(filename, installCmdLineParams);
+                Process.Start(filePath, installCmdLineParams);
             else
-                System.Diagnostics.Process.Start(filename);
+                Process.Start(filePath);
 	    }
 
         private static bool IsInsideFolder(string baseFolder, string path)

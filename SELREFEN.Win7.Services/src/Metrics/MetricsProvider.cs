@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using SELREFEN.Win7.Models.Metrics;
@@ -23,12 +22,12 @@ namespace SELREFEN.Win7.Services.Metrics
 
             try
             {
-                var xml = await DownloadString(new System.Uri(id)).ConfigureAwait(false);
+                var xml = await DownloadString(new Uri(id)).ConfigureAwait(false);
 
                 var doc = XDocument.Parse(xml);
                 return BuildConfig(doc);
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // remove the key from cache, so we can try again later
                 CacheUtil.RemoveKey(id);

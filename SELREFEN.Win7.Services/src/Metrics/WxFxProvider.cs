@@ -1,6 +1,4 @@
 using System;
-using System.Linq;
-using System.Net.Http;
 using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Metrics;
 
@@ -25,13 +23,10 @@ namespace SELREFEN.Win7.Services.Metrics
         /// </remarks>
         public async Task<WxFxModel> GetWxFxValues()
         {
-            var id = LIVE_URL;
             try
             {
-                var json = await DownloadString(new System.Uri(id)).ConfigureAwait(false);
-                var wxFxModel = ParseJson<WxFxModel>(json);
-
-                return wxFxModel;
+                var json = await DownloadString(new Uri(LIVE_URL)).ConfigureAwait(false);
+                return ParseJson<WxFxModel>(json);
             }
             catch
             {

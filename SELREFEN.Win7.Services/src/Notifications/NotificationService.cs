@@ -87,7 +87,7 @@ namespace SELREFEN.Win7.Services.Notifications
     }
 
     public NotificationCollection NotificationItems { get; set; }
-    public int CurrentLocSeverCount { get; set; }
+    public int CurrentLocSevereCount { get; set; }
 
     public void Start()
     {
@@ -115,11 +115,9 @@ namespace SELREFEN.Win7.Services.Notifications
         var obsProvider = new ObservationProvider();
         // The awaits resume on the UI thread, so the icon update and settings save run there, as
         // the other handlers of this service do.
-        var observations = await obsProvider.GetCurrentCondition(msg.CurrentViewLocation, true, AppServices.Settings.LocalSettings.Units);
-        var cur = observations;
+        var cur = await obsProvider.GetCurrentCondition(msg.CurrentViewLocation, true, AppServices.Settings.LocalSettings.Units);
         var severeProvider = new SevereWxProvider();
-        var severeItems = await severeProvider.GetSevereWeather(msg.CurrentViewLocation);
-        var sevItems = severeItems;
+        var sevItems = await severeProvider.GetSevereWeather(msg.CurrentViewLocation);
         // Severity 1 is the most urgent, so the lowest value sets the tint; Min over nullable ints
         // skips nulls and gives null for no alerts or all-null, which falls back to 0 and the
         // default colour.
@@ -189,9 +187,8 @@ namespace SELREFEN.Win7.Services.Notifications
         return;
       }
 
-      var locationProvider = new ObservationProvider();
-      var observations = await locationProvider.GetRainPhrase(msg.Location);
-      var obs = observations;
+      var obsProvider = new ObservationProvider();
+      var obs = await obsProvider.GetRainPhrase(msg.Location);
       if (obs != null && (obs.TypeCode != 0 && !string.IsNullOrEmpty(obs.StandardPhrase)))
       {
         this.DispatchPrecipMsg(msg.Location, rainForecast.IconCode, msg.Location.Name, obs.StandardPhrase, showPopup);
@@ -217,9 +214,8 @@ namespace SELREFEN.Win7.Services.Notifications
         // Only updates for the location shown in the tray change the icon.
         if (AppServices.Settings.LocalSettings.TaskBarLocation.Key == msg.Location.Key)
         {
-          var obsProvider = new SevereWxProvider();
-          var observations = await obsProvider.GetSevereWeather(msg.Location);
-          var severe = observations;
+          var severeProvider = new SevereWxProvider();
+          var severe = await severeProvider.GetSevereWeather(msg.Location);
           int severity = severe.Min(o => o.Severity) ?? 0;
           this.UpdateTaskBar(msg.Obs.Temp, severity, msg.Location);
         }

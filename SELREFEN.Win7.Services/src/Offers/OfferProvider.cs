@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using SELREFEN.Win7.Models.Offers;
 using System.IO;
 using System.Xml.Serialization;
@@ -22,8 +21,7 @@ namespace SELREFEN.Win7.Services.Offers
                 var offerDefSerializer = new XmlSerializer(typeof(OfferDefinition));
                 using (var offerStream = new StringReader(offerDefinitionString))
                 {
-                    var offerDefinition = (OfferDefinition)offerDefSerializer.Deserialize(offerStream);
-                    return offerDefinition;
+                    return (OfferDefinition)offerDefSerializer.Deserialize(offerStream);
                 }
             }
             catch (Exception ex)
@@ -69,11 +67,11 @@ namespace SELREFEN.Win7.Services.Offers
         {
             var detected = false;
 
-            foreach (var p1 in p.ProducDetections)
+            foreach (var detection in p.ProducDetections)
             {
-                if (p1 != null)
+                if (detection != null)
                 {
-                    detected = IsProductInRegistry(p1);
+                    detected = IsProductInRegistry(detection);
                     if (detected)
                         break;
                 }
@@ -97,8 +95,7 @@ namespace SELREFEN.Win7.Services.Offers
 
         public async Task<bool> DownloadEvaluatedCobrandOffers(string cobrand)
         {            
-            var offerDefinition = new OfferDefinition();
-            offerDefinition = await EvaluateCobrandOffers(cobrand).ConfigureAwait(false);
+            var offerDefinition = await EvaluateCobrandOffers(cobrand).ConfigureAwait(false);
             DiskStorageHelper.SaveToDisk<OfferDefinition>(offerDefFileName, offerDefinition);
 
             if(offerDefinition.Products != null && offerDefinition.Products.Count > 0)

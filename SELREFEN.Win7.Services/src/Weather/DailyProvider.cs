@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Models.Location;
 using System.Globalization;
-using System.Windows;
 
 namespace SELREFEN.Win7.Services.Weather
 {
@@ -81,18 +80,18 @@ namespace SELREFEN.Win7.Services.Weather
 			{
 				// A forecast day matches every narrative whose date falls on the same calendar
 				// day, with time of day ignored; entries without a date never match.
-				var units = narr.Where(narrs => o.ValidDate != null && narrs.Date != null && o.ValidDate != null && narrs.Date.Value.Date == o.ValidDate.Value.Date);
-				if (units != null)
+				var matches = narr.Where(narrative => o.ValidDate != null && narrative.Date != null && o.ValidDate != null && narrative.Date.Value.Date == o.ValidDate.Value.Date);
+				if (matches != null)
 				{
 					// Matches keep the reply's order, so the first is treated as the day narrative
 					// and the second as the night narrative.
-					var unitsArr = units.ToArray();
-					if (o.DayWx != null && unitsArr.Any())
-						o.DayWx.Narrative = unitsArr[0];
-					if (o.NightWx != null && unitsArr.Any())
-						o.NightWx.Narrative = unitsArr.Count() > 1 ? unitsArr[1] : unitsArr[0];
+					var matchArr = matches.ToArray();
+					if (o.DayWx != null && matchArr.Any())
+						o.DayWx.Narrative = matchArr[0];
+					if (o.NightWx != null && matchArr.Any())
+						o.NightWx.Narrative = matchArr.Count() > 1 ? matchArr[1] : matchArr[0];
 					//MergedWx still merges while DayWx or NightWx is null
-					if (o.MergedWx != null && unitsArr.Any())
+					if (o.MergedWx != null && matchArr.Any())
 						o.MergedWx.Narrative = o.DayWx != null && o.DayWx.Narrative != null ? o.DayWx.Narrative : o.NightWx.Narrative;
 				}
 			}
@@ -143,9 +142,9 @@ namespace SELREFEN.Win7.Services.Weather
 				{
 					// Each year's slice goes through the overload below, which already catches its
 					// own failures and returns an empty collection.
-					var statments = await GetDailyClimo(location, o.Key, o.Value, units).ConfigureAwait(false);
-					if (statments != null)
-						model.AddRange(statments);
+					var yearClimos = await GetDailyClimo(location, o.Key, o.Value, units).ConfigureAwait(false);
+					if (yearClimos != null)
+						model.AddRange(yearClimos);
 				}
 				return model;
 			}
@@ -164,10 +163,10 @@ namespace SELREFEN.Win7.Services.Weather
 			// Both bounds are sent as whole seconds since the Unix epoch, taken from the date part
 			// after conversion to universal time, so the local offset shifts the value away from
 			// UTC midnight.
-			var d1 = new TimeSpan(end.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
-			var d2 = new TimeSpan(start.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
+			var endSinceEpoch = new TimeSpan(end.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
+			var startSinceEpoch = new TimeSpan(start.Date.ToUniversalTime().Ticks - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).Ticks);
 			string endpoint = string.Format("{0}avg/{1}.xml?key={2}&start={3}&end={4}&type=daily",
-				Configuration.DS2ServerAddress, location.Key, Configuration.DS2ApiKey, (int)d2.TotalSeconds, (int)d1.TotalSeconds);
+				Configuration.DS2ServerAddress, location.Key, Configuration.DS2ApiKey, (int)startSinceEpoch.TotalSeconds, (int)endSinceEpoch.TotalSeconds);
 			try
 			{
 				var str = await DownloadString(new Uri(endpoint)).ConfigureAwait(false);
@@ -208,11 +207,11 @@ namespace SELREFEN.Win7.Services.Weather
 				// Dates are added in ascending order, so First and Last give the earliest and
 				// latest day of that year inside the range, e.g. Dec 28 to Dec 31 and then Jan 1
 				// to Jan 3.
-				var d1 = dates.First(o => o.Year == yr);
-				var d2 = dates.Last(o => o.Year == yr);
+				var firstDate = dates.First(o => o.Year == yr);
+				var lastDate = dates.Last(o => o.Year == yr);
 				// Keys are the first date of each distinct year, so they never repeat and Add
 				// cannot throw here.
-				dateDict.Add(d1, d2);
+				dateDict.Add(firstDate, lastDate);
 			}
 			return dateDict;
 		}
@@ -244,8 +243,7 @@ namespace SELREFEN.Win7.Services.Weather
 			{
 				var str = await DownloadString(new Uri(endpoint)).ConfigureAwait(false);
 				var doc = XDocument.Parse(str);
-				var model = BuildNarrativeForecast(doc, location.TZ);
-				return model;
+				return BuildNarrativeForecast(doc, location.TZ);
 			}
 			catch
 			{
@@ -281,8 +279,7 @@ namespace SELREFEN.Win7.Services.Weather
 				var doc = XDocument.Parse(str);
 				// A zero offset leaves narrative dates in GMT, since no location time zone is
 				// known from a key alone.
-				var model = BuildNarrativeForecast(doc, 0);
-				return model;
+				return BuildNarrativeForecast(doc, 0);
 			}
 			catch (Exception)
 			{
@@ -309,8 +306,7 @@ namespace SELREFEN.Win7.Services.Weather
 				NightWx = ParseNightWx(xml),
 				MergedWx = ParseMergedWx(xml),
 			});
-			var result = new DailyForecastCollection(models);
-			return result;
+			return new DailyForecastCollection(models);
 		}
 		/// <summary>
 		/// Parses the day node in XDocument model.
@@ -319,7 +315,7 @@ namespace SELREFEN.Win7.Services.Weather
 		{
 			// Descendants searches the whole forecast subtree and only the first day element is
 			// used; no day element yields a null DayPart.
-			var result = forecast.Descendants("day").Select(day => new DailyForecast.DayPart
+			return forecast.Descendants("day").Select(day => new DailyForecast.DayPart
 			{
 				Humidity = ParseInt(day.Element("humid")),
 				IconCode = ParseInt(day.Element("icon")),
@@ -333,7 +329,6 @@ namespace SELREFEN.Win7.Services.Weather
 					Speed = ParseInt(day.Element("wSpeed")),
 				}
 			}).FirstOrDefault();
-			return result;
 		}
 		/// <summary>
 		/// Parses the night node in XDocument model.
@@ -342,7 +337,7 @@ namespace SELREFEN.Win7.Services.Weather
 		{
 			// Same layout as the day part; only the first night element is read and its absence
 			// gives null.
-			var result = forecast.Descendants("night").Select(day => new DailyForecast.DayPart
+			return forecast.Descendants("night").Select(day => new DailyForecast.DayPart
 			{
 				Humidity = ParseInt(day.Element("humid")),
 				IconCode = ParseInt(day.Element("icon")),
@@ -356,7 +351,6 @@ namespace SELREFEN.Win7.Services.Weather
 					Speed = ParseInt(day.Element("wSpeed")),
 				}
 			}).FirstOrDefault();
-			return result;
 		}
 		/// <summary>
 		/// Parses the day node in XDocument model and, if day has not weather, it parses the night node. This has been made to support the explicit
@@ -368,7 +362,7 @@ namespace SELREFEN.Win7.Services.Weather
 			// is null only when both are missing.
 			var hasDay = forecast.Descendants("day").Any();
 			var d = hasDay ? forecast.Descendants("day") : forecast.Descendants("night");
-			var result = d.Select(day => new DailyForecast.DayPart
+			return d.Select(day => new DailyForecast.DayPart
 			{
 				Humidity = ParseInt(day.Element("humid")),
 				IconCode = ParseInt(day.Element("icon")),
@@ -382,7 +376,6 @@ namespace SELREFEN.Win7.Services.Weather
 					Speed = ParseInt(day.Element("wSpeed")),
 				}
 			}).FirstOrDefault();
-			return result;
 		}
 		/// <summary>
 		/// Helper method that builds a pastDailyCollection given a XDocument model.
@@ -400,8 +393,7 @@ namespace SELREFEN.Win7.Services.Weather
 				SunSet = ParseEpochDateGMTToLocalOffset(xml.Descendants("set").Select(set => set).FirstOrDefault(), offset),
 				WxClass = ParseEnum<WeatherClass>(xml.Element("class")),
 			});
-			var result = new PastDailyCollection(models);
-			return result;
+			return new PastDailyCollection(models);
 		}
 		/// <summary>
 		/// Helper method that builds a DailyClimoCollection given a XDocument model.
@@ -420,8 +412,7 @@ namespace SELREFEN.Win7.Services.Weather
 				RecordHighYear = ParseInt(xml.Element("recordHiYr")),
 				ValidDate = ParseEpochDateGMTToDeviceTime(xml.Element("validDate")),
 			});
-			var result = new DailyClimoCollection(models);
-			return result;
+			return new DailyClimoCollection(models);
 		}
 		/// <summary>
 		/// Helper method that builds a NarrativeForecastCollection given a XDocument model.

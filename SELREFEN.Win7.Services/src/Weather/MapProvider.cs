@@ -37,23 +37,20 @@ namespace SELREFEN.Win7.Services.Weather
         public async Task<TileInfoCollection> GetLandmarks(IEnumerable<string> quadKeys, LocationType locType)
         {
             var col = new List<TileInfo>();
-            string loc;
             // Quadkeys are fetched one after another, so the total time grows with the number of
             // tiles in the window.
-            foreach (var cur in quadKeys)
+            foreach (var quadKey in quadKeys)
             {
-                loc = cur;
                 var path = string.Format(PointsOfInterestUrl,
                     locType.ToString().ToLower(),
-                    loc,
+                    quadKey,
                     this.Configuration.DS2ApiKey
                 );
                 try
                 {
                     // DownloadString appears to cache by URL, since failures remove the same URL
                     // string as a cache key.
-                    var result = await this.DownloadString(new Uri(path)).ConfigureAwait(false);
-                    var xml = result;
+                    var xml = await this.DownloadString(new Uri(path)).ConfigureAwait(false);
                     var doc = XDocument.Parse(xml);
                     col.AddRange(this.BuildTileInfos(doc));
                 }
@@ -77,8 +74,7 @@ namespace SELREFEN.Win7.Services.Weather
             var path = new Uri(this.Configuration.TileSeriesListUrl);
             try
             {
-                var result = await this.DownloadString(path).ConfigureAwait(false);
-                var xml = result;
+                var xml = await this.DownloadString(path).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
                 var layers = new MapLayers();
                 layers.Clouds = this.BuildLayer(doc, "clouds");
@@ -126,9 +122,7 @@ namespace SELREFEN.Win7.Services.Weather
             var path = new Uri(this.Configuration.TileSeriesListUrl);
             try
             {
-                var result = await this.DownloadString(path).ConfigureAwait(false);
-
-                var xml = result;
+                var xml = await this.DownloadString(path).ConfigureAwait(false);
                 var doc = XDocument.Parse(xml);
                 var param = new ImageParameters()
                 {
@@ -138,8 +132,7 @@ namespace SELREFEN.Win7.Services.Weather
                     Zoom = zoom,
                     Type = layer
                 };
-                var collection = this.BuildMapImages(doc, param);
-                return collection;
+                return this.BuildMapImages(doc, param);
             }
             catch
             {
@@ -157,14 +150,13 @@ namespace SELREFEN.Win7.Services.Weather
         {
             // The values fill the placeholders in the order of BingMapImageUrl: latitude,
             // longitude, zoom, the two mapsize values, then the key.
-            var url = string.Format(BingMapImageUrl,
+            return string.Format(BingMapImageUrl,
                 loc.Latitude,
                 loc.Longitude,
                 zoom,
                 height,
                 width,
                 Configuration.BingApiKey);
-            return url;
         }
 
         /// <summary>
@@ -177,7 +169,7 @@ namespace SELREFEN.Win7.Services.Weather
                 type = MapLayerType.Eurorad;
 
             // The layer parameter is the lower-cased enum name of the possibly replaced type.
-            var url = string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=false&baseLogo=false",
+            return string.Format("{0}?lat={1}&lng={2}&h={3}&w={4}&zoom={5}&layers={6}&ts=false&logo=false&baseLogo=false",
                 Configuration.MapServerUrl,
                 loc.Latitude,
                 loc.Longitude,
@@ -185,7 +177,6 @@ namespace SELREFEN.Win7.Services.Weather
                 width,
                 zoom,
                 type.ToString().ToLower());
-            return url;
         }
 
         /// <summary>
@@ -293,15 +284,15 @@ namespace SELREFEN.Win7.Services.Weather
                 // The offset comes from the first "tiles" element and is shared by every layer. It
                 // is scaled down by 1000 in ParseMapDate.
                 string tzOffset = doc.Descendants("tiles").Select(tz => tz).FirstOrDefault().Attribute("offset").Value;
-                int tZOffSet;
-                bool timeZoneOffSet = Int32.TryParse(tzOffset, out tZOffSet);
+                int tzOffsetInt;
+                bool didParseTzOffset = Int32.TryParse(tzOffset, out tzOffsetInt);
 
                 // Series frames are ordered by Effective so playback runs from oldest to newest.
                 var tiles = (from xml in doc.Descendants(standardNode).FirstOrDefault().Descendants("series")
                              select new MapLayerInfo()
                              {
                                  UnixDate = ParseString(xml.Attribute("unixDate")),
-                                 Effective = ParseMapDate(xml.Attribute("unixDate"), timeZoneOffSet ? tZOffSet : 0),
+                                 Effective = ParseMapDate(xml.Attribute("unixDate"), didParseTzOffset ? tzOffsetInt : 0),
                                  IsPast = false,
                                  IsForecastLayer = false,
                                  TileSourceUrl = string.Format(TileServerUrl, standardNode.ToLower(), ParseString(xml.Attribute("unixDate")), "{quadkey}")
@@ -332,8 +323,8 @@ namespace SELREFEN.Win7.Services.Weather
                 bool didParseNativeZoom = Int32.TryParse(nativeZoom, out nativeZoomInt);
 
                 string tzOffset = doc.Descendants("tiles").Select(tz => tz).FirstOrDefault().Attribute("offset").Value;
-                int tZOffSet;
-                bool timeZoneOffSet = Int32.TryParse(tzOffset, out tZOffSet);
+                int tzOffsetInt;
+                bool didParseTzOffset = Int32.TryParse(tzOffset, out tzOffsetInt);
 
                 var series = doc.Descendants(standardNode).Descendants("series");
                 // Each forecast "ff" frame is paired with the unixDate of its parent "series". The
@@ -342,7 +333,7 @@ namespace SELREFEN.Win7.Services.Weather
                              select new MapLayerInfo()
                              {
                                  UnixDate = ParseString(xml.xml.Attribute("unixDate")),
-                                 Effective = ParseMapDate(xml.xml.Attribute("unixDate"), timeZoneOffSet ? tZOffSet : 0),
+                                 Effective = ParseMapDate(xml.xml.Attribute("unixDate"), didParseTzOffset ? tzOffsetInt : 0),
                                  IsPast = false,
                                  IsForecastLayer = true,
                                  TileSourceUrl = string.Format(FutureTileServerUrl, 
@@ -384,9 +375,7 @@ namespace SELREFEN.Win7.Services.Weather
             // makes Substring throw. The offset is divided by 1000 in integer arithmetic, so
             // 3600000 adds 3600 seconds and any remainder under 1000 is dropped. The result is
             // converted to the machine's local time.
-            var time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Double.Parse(value.Substring(0, 10)) + (offSet / 1000)).ToLocalTime();
-
-            return time;
+            return new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(Double.Parse(value.Substring(0, 10)) + (offSet / 1000)).ToLocalTime();
         }
 
         #endregion

@@ -1,10 +1,8 @@
 using System;
 using System.Linq;
-using System.Net.Http;
 using System.Xml.Linq;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Weather;
-using System.Device.Location;
 using System.Globalization;
 using System.Threading.Tasks;
 
@@ -25,8 +23,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                docString = await DownloadString(new Uri(urlString));
                doc = XDocument.Parse(docString);
-               var sunRiseSetCollection = BuildSunRiseSetCollection(doc, location.TZ);
-               return sunRiseSetCollection;
+               return BuildSunRiseSetCollection(doc, location.TZ);
             }
             catch
             {
@@ -47,8 +44,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                docString = await DownloadString(new Uri(urlString));
                 doc = XDocument.Parse(docString);
-                var sunRiseSet = BuildSunRiseSet(doc, location.TZ);
-                return sunRiseSet;
+                return BuildSunRiseSet(doc, location.TZ);
             }
             catch
             {
@@ -69,8 +65,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                 docString = await DownloadString(new Uri(urlString)).ConfigureAwait(false);
                 doc = XDocument.Parse(docString);
-                var moonPhase = BuildMoonPhase(doc, location.TZ);
-                return moonPhase;
+                return BuildMoonPhase(doc, location.TZ);
             }
             catch
             {
@@ -118,9 +113,9 @@ namespace SELREFEN.Win7.Services.Weather
 
                 currentCondition.SunRiseSet = sunRiseSet;
 
-                var secondayString = await DownloadString(new Uri(secondaryUrlString)).ConfigureAwait(false);
-                var secondayDoc = XDocument.Parse(secondayString);
-                var element = secondayDoc.Descendants("hiradNowcast").Select(xml => new
+                var secondaryString = await DownloadString(new Uri(secondaryUrlString)).ConfigureAwait(false);
+                var secondaryDoc = XDocument.Parse(secondaryString);
+                var element = secondaryDoc.Descendants("hiradNowcast").Select(xml => new
                 {
                     phrase = ParseString(xml.Element("phrase")),
                     snowFall = ParseDouble(xml.Element("snowfall"))
@@ -163,8 +158,7 @@ namespace SELREFEN.Win7.Services.Weather
             {
                 docString = await DownloadString(new Uri(urlString)).ConfigureAwait(false);
                 doc = XDocument.Parse(docString);
-                var rain = BuildRain(doc);
-                return rain;
+                return BuildRain(doc);
             }
             catch
             {
@@ -178,20 +172,18 @@ namespace SELREFEN.Win7.Services.Weather
         private Rain BuildRain(XDocument doc)
         {
             // Only the first wwir element is used, and this is null if there is none.
-            var rain = doc.Descendants("wwir").Select(xml => new Rain
+            return doc.Descendants("wwir").Select(xml => new Rain
             {
                 StandardPhrase = ParseString(xml.Element("standardPhrase")),
                 BluntPhrase = ParseString(xml.Element("bluntPhrase")),
                 TypeCode = ParseInt(xml.Element("overallType"))
             }).FirstOrDefault();
-
-            return rain;
         }
 
         private CurrentCondition BuildCurrentCondition(XDocument doc, double offset)
         {
             // Only the first observation element is read.
-            var currentCondition = doc.Descendants("observation").Select(xml => new CurrentCondition
+            return doc.Descendants("observation").Select(xml => new CurrentCondition
             {
                 Key = ParseString(xml.Attribute("key")),
                 LocalTime = DateTime.Now.ToUniversalTime().AddHours(offset),
@@ -222,18 +214,15 @@ namespace SELREFEN.Win7.Services.Weather
                 Text = ParseString(xml.Element("text"))
 
             }).FirstOrDefault();
-            return currentCondition;
         }
 
         private SunRiseSet BuildSunRiseSet(XDocument sunDoc, double offset)
         {
-            var sunRiseSet = sunDoc.Descendants("riseSet").Descendants("sunRiseSet").Select(xml => new SunRiseSet
+            return sunDoc.Descendants("riseSet").Descendants("sunRiseSet").Select(xml => new SunRiseSet
             {
                 Rise = ParseEpochDateGMTToLocalOffset(xml.Element("rise"), offset).Value,
                 Set = ParseEpochDateGMTToLocalOffset(xml.Element("set"), offset).Value
             }).FirstOrDefault();
-
-            return sunRiseSet;
         }
 
         private SunRiseSetCollection BuildSunRiseSetCollection(XDocument sunDoc, double offset)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Xml.Linq;
@@ -23,10 +22,8 @@ namespace SELREFEN.Win7.Services.Weather
         // The configured setting is used directly as the download URI. An invalid value throws in
         // the Uri constructor, and its key is then cleared from the cache.
         var xmlCfg = await DownloadString(new Uri(cfg)).ConfigureAwait(false);
-        string uri = xmlCfg;
-        XDocument doc = XDocument.Parse(uri);
-        BeautyTips BeautyTips = BuildBeautyTipsCollection(doc, season);
-        return BeautyTips;
+        XDocument doc = XDocument.Parse(xmlCfg);
+        return BuildBeautyTipsCollection(doc, season);
       }
       catch (Exception)
       {
@@ -80,8 +77,7 @@ namespace SELREFEN.Win7.Services.Weather
 
         XDocument doc = XDocument.Parse(xmlCfg);
 
-        WxIndexCollection indexes = BuildInxdexCollection(doc, location.TZ);
-        return indexes;
+        return BuildIndexCollection(doc, location.TZ);
       }
       catch (Exception)
       {
@@ -95,11 +91,11 @@ namespace SELREFEN.Win7.Services.Weather
     /// <summary>
     /// The offset is the location's TZ value. Each entry's epoch GMT dateTime is shifted by it.
     /// </summary>
-    private WxIndexCollection BuildInxdexCollection(XDocument doc, double offset)
+    private WxIndexCollection BuildIndexCollection(XDocument doc, double offset)
     {
       // Only "day" elements under an indexItem nested inside another indexItem are read. Top-level
       // indexItem children are skipped.
-      var forecastNightTimes = doc.Descendants("indexItem").
+      var forecastDayTimes = doc.Descendants("indexItem").
                                Descendants("indexItem").
                                Descendants("day").Select(
                                xml => new WxIndex()
@@ -114,7 +110,7 @@ namespace SELREFEN.Win7.Services.Weather
                                }
                                );
 
-      var forecastDayTimes = doc.Descendants("indexItem").
+      var forecastNightTimes = doc.Descendants("indexItem").
                                Descendants("indexItem").
                                Descendants("night").Select(
                                xml => new WxIndex()
@@ -131,8 +127,8 @@ namespace SELREFEN.Win7.Services.Weather
       WxIndexCollection indexes = new WxIndexCollection();
       // The Select queries are deferred and only run here, inside the caller's try block, so a
       // parse failure in any entry empties the whole result.
-      indexes.AddRange(forecastNightTimes);
       indexes.AddRange(forecastDayTimes);
+      indexes.AddRange(forecastNightTimes);
       // OrderBy is a stable sort, so entries sharing a DateAndTime keep insertion order, with day
       // entries ahead of night entries.
       var ordered = indexes.OrderBy(o => o.DateAndTime);
@@ -152,8 +148,7 @@ namespace SELREFEN.Win7.Services.Weather
 
         XDocument doc = XDocument.Parse(xmlCfg);
 
-        FluActivityCollection indexes = BuildFluActivityCollection(doc, location.TZ);
-        return indexes;
+        return BuildFluActivityCollection(doc, location.TZ);
       }
       catch (Exception)
       {

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows;
-using System.Threading.Tasks;
 using System.Windows.Threading;
 using SELREFEN.Win7.Models.Backgrounds;
 using SELREFEN.Win7.Models.Messages;
@@ -13,7 +11,7 @@ using SELREFEN.Win7.Services.Download;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Services.Weather;
 
-namespace SELREFEN.Win7.Services.ThemeService
+namespace SELREFEN.Win7.Services.Themes
 {
     /// <summary>
     /// ThemeService 
@@ -31,7 +29,7 @@ namespace SELREFEN.Win7.Services.ThemeService
 
         /// <summary>
         /// Keys are weather icon codes 0 to 47, and {0} is filled with "Day" or "Night". An
-        /// IconCode outside that range is not looked up (GetNextWeatherImage shows the first image).
+        /// IconCode outside that range is not looked up (ShowNextWeatherImage shows the first image).
         /// </summary>
         private static readonly Dictionary<int,string> iconMapping =
             new Dictionary<int, string>
@@ -182,7 +180,7 @@ namespace SELREFEN.Win7.Services.ThemeService
         /// </summary>
         private void TimerTick(object sender, EventArgs e)
         {
-            GetNextImage();
+            ShowNextImage();
         }
 
         /// <summary>
@@ -212,7 +210,7 @@ namespace SELREFEN.Win7.Services.ThemeService
         /// </summary>
         private void OnViewLocChanged(ViewLocationUpdated msg)
         {
-            GetNextImage();
+            ShowNextImage();
         }
 
         private void OnObsUpdated(ObsUpdated msg)
@@ -223,7 +221,7 @@ namespace SELREFEN.Win7.Services.ThemeService
             {
                 return;
             }
-            GetNextImage();
+            ShowNextImage();
         }
 
         /// <summary>
@@ -231,7 +229,7 @@ namespace SELREFEN.Win7.Services.ThemeService
         /// </summary>
         private void OnPageChanged(ChangeMainWindow msg)
         {
-            GetNextImage();
+            ShowNextImage();
         }
 
         /// <summary>
@@ -243,7 +241,7 @@ namespace SELREFEN.Win7.Services.ThemeService
             {
                 return;
             }
-            // The choice is saved first, because GetNextImage reads the theme back from local
+            // The choice is saved first, because ShowNextImage reads the theme back from local
             // settings and would otherwise use the previous one.
             SaveThemeToLocalSettings(theme);
 
@@ -260,28 +258,28 @@ namespace SELREFEN.Win7.Services.ThemeService
             switch (theme.TriggerType)
             {
                 case ThemeTrigger.LocationChanged:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     break;
 
                 case ThemeTrigger.PageChanged:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ChangeMainWindow>(OnPageChanged);
                     break;
 
                 case ThemeTrigger.Timer:
-                    GetNextImage();
+                    ShowNextImage();
                     timer.Start();
                     break;
 
                 case ThemeTrigger.Weather:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     Messenger.Register<ObsUpdated>(OnObsUpdated);
                     break;
 
                 case ThemeTrigger.All:
-                    GetNextImage();
+                    ShowNextImage();
                     Messenger.Register<ViewLocationUpdated>(OnViewLocChanged);
                     Messenger.Register<ObsUpdated>(OnObsUpdated);
                     Messenger.Register<ChangeMainWindow>(OnPageChanged);
@@ -289,7 +287,7 @@ namespace SELREFEN.Win7.Services.ThemeService
                     break;
 
                 case ThemeTrigger.InitOnly:
-                    GetNextImage();
+                    ShowNextImage();
                     break;
 
                 // An unknown trigger type leaves no triggers and keeps the current backdrop.
@@ -341,9 +339,9 @@ namespace SELREFEN.Win7.Services.ThemeService
         }
 
         /// <summary>
-        /// GetNextImage
+        /// ShowNextImage
         /// </summary>
-        private void GetNextImage()
+        private void ShowNextImage()
         {
             BkgImage bkgImage;
 
@@ -360,7 +358,7 @@ namespace SELREFEN.Win7.Services.ThemeService
             // If weather icon replacement mode.. Do one thing
             if (theme.Type == ThemeType.Weather)
             {
-                GetNextWeatherImage();
+                ShowNextWeatherImage();
                 return;
             }
 
@@ -403,7 +401,7 @@ namespace SELREFEN.Win7.Services.ThemeService
         /// code the table lacks, the first image is shown as for missing data.
         /// Because of ConfigureAwait(false), the code after the await can run off the UI thread.
         /// </summary>
-        private async void GetNextWeatherImage()
+        private async void ShowNextWeatherImage()
         {
             var loc = AppServices.Locations.CurrentViewLocation;
             var provider = new ObservationProvider();
@@ -572,9 +570,7 @@ namespace SELREFEN.Win7.Services.ThemeService
             var installedTheme = AppServices.Settings.LocalSettings.BkgThemeType;
 
             // Find the matching theme
-            var theme =
-                AppServices.Settings.ServerSettings.BkgThemes.FirstOrDefault(o => o.Type == installedTheme);
-            return theme;
+            return AppServices.Settings.ServerSettings.BkgThemes.FirstOrDefault(o => o.Type == installedTheme);
         }
         #endregion
     }
