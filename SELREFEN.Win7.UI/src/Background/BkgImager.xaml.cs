@@ -6,7 +6,7 @@ using SELREFEN.Win7.Models.Messages;
 using static SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Services.Messaging;
 
-namespace SELREFEN.Win7.UI.Controls.Backgound
+namespace SELREFEN.Win7.UI.Controls.Background
 {
     public partial class BkgImager
     {
