@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using SELREFEN.Win7.Models.Messages;
 using static SELREFEN.Win7.Services.AppServices;

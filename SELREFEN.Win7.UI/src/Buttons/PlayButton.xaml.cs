@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 
 namespace SELREFEN.Win7.UI.Controls.Buttons
 {

@@ -1,11 +1,6 @@
 using System.Windows;
-using System.Windows.Controls;
-using SELREFEN.Win7.Models.Location;
-using SELREFEN.Win7.Services;
-using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Behaviors;
 using SELREFEN.Win7.UI.Controls.Locations;
 namespace SELREFEN.Win7.UI.Controls.Header
 {

@@ -1,13 +1,8 @@
-using System;
 using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.Services.Metrics;
 using SELREFEN.Win7.Services.Weather;
-using SELREFEN.Win7.UI.Controls;
-using SELREFEN.Win7.UI.Controls.Hourly;
-using SELREFEN.Win7.UI.Controls.Maps;
 
 namespace SELREFEN.Win7.UI.Controls.Header
 {

@@ -1,12 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
-using SELREFEN.Win7.Models.Location;
-using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Services;
-using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.Services.Metrics;
-using SELREFEN.Win7.Services.Weather;
-using SELREFEN.Win7.UI.Controls.Buttons;
 
 namespace SELREFEN.Win7.UI.Controls.Hourly
 {

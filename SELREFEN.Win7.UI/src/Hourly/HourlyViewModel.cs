@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -7,9 +6,7 @@ using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.Services.Metrics;
 using SELREFEN.Win7.Services.Weather;
-using SELREFEN.Win7.UI.Controls;
 
 namespace SELREFEN.Win7.UI.Controls.Hourly
 {

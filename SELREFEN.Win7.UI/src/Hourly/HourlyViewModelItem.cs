@@ -1,6 +1,4 @@
 using SELREFEN.Win7.Services;
-using SELREFEN.Win7.Services.Metrics;
-using SELREFEN.Win7.Services.Weather;
 
 namespace SELREFEN.Win7.UI.Controls.Hourly
 {

@@ -1,15 +1,7 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using SELREFEN.Win7.Models.Backgrounds;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Models.Offers;
-using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Controls.LaunchWizard.EULA;
-using SELREFEN.Win7.UI.Controls.LaunchWizard.Summary;
-using SELREFEN.Win7.UI.Controls.LaunchWizard.ThirdPartyOffers;
-using SELREFEN.Win7.UI.Controls.LaunchWizard.UserProfile;
 
 namespace SELREFEN.Win7.UI.Controls.LaunchWizard
 {

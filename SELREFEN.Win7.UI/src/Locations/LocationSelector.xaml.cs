@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using Textbox = System.Windows.Controls.TextBox;
 
 namespace SELREFEN.Win7.UI.Controls.Locations
 {

@@ -1,5 +1,3 @@
-using System.Windows.Controls;
-
 namespace SELREFEN.Win7.UI.Controls.Locations
 {
     public partial class SearchLocItem

@@ -1,15 +1,12 @@
 using Microsoft.Maps.MapControl.WPF;
 
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
-using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
-using SELREFEN.Win7.Models;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Maps;
 using SELREFEN.Win7.Services.Messaging;

@@ -1,10 +1,8 @@
-using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Models.Notifications;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Windows;
 
@@ -6,7 +5,6 @@ using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Models.Notifications;
-using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;
 

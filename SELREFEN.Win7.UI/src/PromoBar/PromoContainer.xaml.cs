@@ -1,9 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
-using System.Windows.Controls;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Models.Promos;
 using SELREFEN.Win7.Services.Messaging;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar

@@ -1,10 +1,7 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu;
-using SELREFEN.Win7.UI.Controls.Seasonal.Pollen;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal
 {

@@ -1,12 +1,8 @@
 using System;
-using System.Windows;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu;
-using SELREFEN.Win7.UI.Controls.Seasonal.Pollen;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal
 {

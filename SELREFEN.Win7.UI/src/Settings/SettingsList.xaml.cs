@@ -1,20 +1,15 @@
 #region Using Directives
 
-using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using System.Diagnostics;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Models.Messages;
-using System.Windows.Controls.Primitives;
-using SELREFEN.Win7.Services;
 using SELREFEN.Win7.UI.Controls.Buttons;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Models.Metrics;
-using System.Runtime.Remoting.Messaging;
 
 #endregion
 

@@ -1,6 +1,5 @@
 namespace SELREFEN.Win7.UI.Controls.Video
 {
-    using System;
     using SELREFEN.Win7.Models.Messages;
     using SELREFEN.Win7.Models.Metrics;
     using SELREFEN.Win7.Models.Video;

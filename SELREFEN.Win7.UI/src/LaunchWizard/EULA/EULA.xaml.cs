@@ -1,6 +1,3 @@
-using System;
-using System.Windows.Controls;
-using System.Windows.Threading;
 using SELREFEN.Win7.Services.Settings;
 
 namespace SELREFEN.Win7.UI.Controls.LaunchWizard.EULA

@@ -2,9 +2,6 @@ using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.Services.Metrics;
-using SELREFEN.Win7.Services.Settings;
-using SELREFEN.Win7.UI.Controls;
 
 namespace SELREFEN.Win7.UI.Controls.LaunchWizard.EULA
 {

@@ -1,11 +1,9 @@
 using System.Diagnostics;
-using System.Windows;
 using System.Windows.Navigation;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Offers;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Helpers;
 
 namespace SELREFEN.Win7.UI.Controls.LaunchWizard.ThirdPartyOffers
 {

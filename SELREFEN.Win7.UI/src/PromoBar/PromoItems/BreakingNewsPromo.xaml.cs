@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using SELREFEN.Win7.Models.Promos;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
 {

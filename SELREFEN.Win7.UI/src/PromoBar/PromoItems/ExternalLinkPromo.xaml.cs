@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
-using SELREFEN.Win7.Models.Promos;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
 {

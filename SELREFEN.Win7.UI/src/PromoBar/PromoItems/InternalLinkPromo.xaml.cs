@@ -1,16 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Models.Promos;
-using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.UI.Controls.Daily;
 using SELREFEN.Win7.UI.Controls.Hourly;
-using SELREFEN.Win7.UI.Controls.Maps;
 using SELREFEN.Win7.UI.Controls.Buttons;
 using SELREFEN.Win7.UI.Controls.Now;
 using SELREFEN.Win7.UI.Controls.Seasonal;
-using SELREFEN.Win7.UI.Controls.Video;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
 {

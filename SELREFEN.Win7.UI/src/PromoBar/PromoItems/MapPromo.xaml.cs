@@ -1,8 +1,5 @@
 using System;
-using System.Linq;
-using System.Net.Cache;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using SELREFEN.Win7.Models.Location;

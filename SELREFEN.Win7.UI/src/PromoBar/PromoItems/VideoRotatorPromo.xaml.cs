@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using SELREFEN.Win7.Models.Promos;
 using System.Windows;
 using SELREFEN.Win7.Services.Video;
 using SELREFEN.Win7.Models.Messages;

@@ -1,11 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media.Animation;
-using SELREFEN.Win7.Models;
-using SELREFEN.Win7.Services;
-using SELREFEN.Win7.Models.Weather;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {

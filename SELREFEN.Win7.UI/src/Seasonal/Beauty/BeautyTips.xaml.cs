@@ -1,13 +1,5 @@
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {
-    using System.Windows;
-    using System.Windows.Controls;
-    using System.Windows.Media.Animation;
-
-    using SELREFEN.Win7.Models;
-    using SELREFEN.Win7.Models.Weather;
-    using SELREFEN.Win7.Services;
-
     /// <summary>
     /// Interaction logic for BeautyTips.xaml
     /// </summary>

@@ -1,7 +1,5 @@
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {
-    using System;
-    using SELREFEN.Win7.Models.Weather;
     using SELREFEN.Win7.Services;
     using SELREFEN.Win7.Services.Weather;
 

@@ -2,9 +2,6 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {
     using System;
     using System.Linq;
-    using System.Windows;
-    using System.Windows.Controls;
-    using SELREFEN.Win7.Models;
     using SELREFEN.Win7.Models.Location;
     using SELREFEN.Win7.Models.Weather;
     using SELREFEN.Win7.Services;

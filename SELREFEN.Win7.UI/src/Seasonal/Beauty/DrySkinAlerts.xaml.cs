@@ -1,4 +1,3 @@
-using System.CodeDom.Compiler;
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {
     public partial class DrySkinAlerts : BaseUserControl

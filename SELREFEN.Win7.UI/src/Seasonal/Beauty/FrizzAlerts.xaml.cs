@@ -1,7 +1,3 @@
-using System.CodeDom.Compiler;
-using System.Windows;
-using System.Windows.Controls;
-
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {
     /// <summary>

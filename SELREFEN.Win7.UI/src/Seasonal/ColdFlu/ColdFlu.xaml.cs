@@ -1,9 +1,6 @@
 using System.Windows;
-using System.Windows.Controls;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Models.Metrics;
-using SELREFEN.Win7.UI.Controls;
-using System.CodeDom.Compiler;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
 {

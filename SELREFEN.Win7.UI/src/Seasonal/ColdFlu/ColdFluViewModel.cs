@@ -3,7 +3,6 @@ using System.Linq;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Weather;
-using SELREFEN.Win7;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Models.Messages;

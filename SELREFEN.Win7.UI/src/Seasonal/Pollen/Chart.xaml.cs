@@ -1,6 +1,5 @@
 using System.Windows;
 using SELREFEN.Win7.Models.Weather;
-using System;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
 {

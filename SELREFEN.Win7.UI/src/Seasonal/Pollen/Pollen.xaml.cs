@@ -1,7 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
-using SELREFEN.Win7.Models.Weather;
-using SELREFEN.Win7.Services;
 
 namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
 {

@@ -1,7 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-using SELREFEN.Win7.UI.Controls.Browser;
-
 namespace SELREFEN.Win7.UI.Controls.Settings.About
 {
     public partial class About : BaseUserControl

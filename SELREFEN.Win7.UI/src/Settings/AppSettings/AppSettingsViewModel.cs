@@ -1,9 +1,6 @@
 #region Using Directives
 
-using System;
-using SELREFEN.Win7.Models;
 using SELREFEN.Win7.Models.Metrics;
-using SELREFEN.Win7.Services;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Services.Installation;
 

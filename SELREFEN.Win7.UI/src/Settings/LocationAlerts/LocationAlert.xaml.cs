@@ -1,6 +1,3 @@
-using System.Windows;
-using System.Windows.Controls;
-
 namespace SELREFEN.Win7.UI.Controls.Settings.LocationAlerts
 {
     /// <summary>

@@ -1,12 +1,3 @@
-#region Using Directives
-
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media.Animation;
-using SELREFEN.Win7.UI;
-
-#endregion
-
 namespace SELREFEN.Win7.UI.Controls.Settings.LocationAlerts
 {
     /// <summary>

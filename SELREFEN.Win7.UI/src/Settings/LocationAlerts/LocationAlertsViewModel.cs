@@ -1,11 +1,9 @@
 #region Using Directives
 
-using System;
 using System.Linq;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Models.Location;
-using System.Windows;
 
 #endregion
 

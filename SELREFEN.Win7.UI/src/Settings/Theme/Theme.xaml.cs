@@ -1,14 +1,9 @@
-using System;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Services;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Controls.Settings.LocationAlerts;
 using SELREFEN.Win7.UI.Helpers;
 
 namespace SELREFEN.Win7.UI.Controls.Settings.Theme

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using SELREFEN.Win7.Models.Backgrounds;
 using AppServices = SELREFEN.Win7.Services.AppServices;
