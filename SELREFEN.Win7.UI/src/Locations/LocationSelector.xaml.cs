@@ -49,7 +49,7 @@ namespace SELREFEN.Win7.UI.Controls.Locations
         /// <summary>
         /// Stops the timer before one search so it does not repeat until the text changes again.
         /// </summary>
-        private async void TimerTick(object sender, System.EventArgs e)
+        private async void TimerTick(object sender, EventArgs e)
         {
             var vm = ViewModel as LocationSelectorViewModel;
             if (vm == null) return;

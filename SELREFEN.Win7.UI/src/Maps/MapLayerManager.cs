@@ -61,12 +61,12 @@ namespace SELREFEN.Win7.UI.Controls.Maps
         {
             this.mapSurface.MouseDoubleClick -= this.MapSurfaceDoubleClicked;
 
-            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapLayersUpdated>(OnMapLayersUpdated);
-            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapAnimationStart>(OnMapAnimationStart);
-            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapAnimationStop>(OnMapAnimationStop);
+            Messenger.UnRegister<MapLayersUpdated>(OnMapLayersUpdated);
+            Messenger.UnRegister<MapAnimationStart>(OnMapAnimationStart);
+            Messenger.UnRegister<MapAnimationStop>(OnMapAnimationStop);
         }
 
-        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        public event PropertyChangedEventHandler PropertyChanged;
         
         private void MapSurfaceDoubleClicked(object sender, MouseButtonEventArgs e)
         {
@@ -142,12 +142,12 @@ namespace SELREFEN.Win7.UI.Controls.Maps
 
 
             //register here; a second load (see ChangeMapLayer) replaces the first one's handlers
-            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapLayersUpdated>(OnMapLayersUpdated);
-            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapAnimationStart>(OnMapAnimationStart);
-            SELREFEN.Win7.Services.Messaging.Messenger.UnRegister<SELREFEN.Win7.Models.Messages.MapAnimationStop>(OnMapAnimationStop);
-            SELREFEN.Win7.Services.Messaging.Messenger.Register<SELREFEN.Win7.Models.Messages.MapLayersUpdated>(OnMapLayersUpdated);
-            SELREFEN.Win7.Services.Messaging.Messenger.Register<SELREFEN.Win7.Models.Messages.MapAnimationStart>(OnMapAnimationStart);
-            SELREFEN.Win7.Services.Messaging.Messenger.Register<SELREFEN.Win7.Models.Messages.MapAnimationStop>(OnMapAnimationStop);
+            Messenger.UnRegister<MapLayersUpdated>(OnMapLayersUpdated);
+            Messenger.UnRegister<MapAnimationStart>(OnMapAnimationStart);
+            Messenger.UnRegister<MapAnimationStop>(OnMapAnimationStop);
+            Messenger.Register<MapLayersUpdated>(OnMapLayersUpdated);
+            Messenger.Register<MapAnimationStart>(OnMapAnimationStart);
+            Messenger.Register<MapAnimationStop>(OnMapAnimationStop);
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace SELREFEN.Win7.UI.Controls.Maps
             MapAnimationInfo x = new MapAnimationInfo();
             x.Info = layer;
             // Listeners learn of the frame before its tiles start loading.
-            SELREFEN.Win7.Services.Messaging.Messenger.Send<SELREFEN.Win7.Models.Messages.MapAnimationInfo>(x);
+            Messenger.Send<MapAnimationInfo>(x);
             this.firstLayer.TileSource = new TileSource(layer.TileSourceUrl);
 
             this.firstLayer.Opacity = TransparencyValue;

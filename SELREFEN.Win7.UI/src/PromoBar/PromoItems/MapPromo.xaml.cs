@@ -97,7 +97,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
             this.MapImage.Source = new BitmapImage(new Uri(imgURL), new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore));
             // The caption records when this image was requested, shown in h:mm tt form, e.g.
             // "updated 3:05 PM".
-            this.Time = string.Format("updated {0}", System.DateTime.Now.ToString("h:mm tt"));
+            this.Time = string.Format("updated {0}", DateTime.Now.ToString("h:mm tt"));
         }
 
         /// <summary>

@@ -230,7 +230,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
 
         private void ShowNav(object navigation)
         {
-            Services.AppServices.Metrics.SendBeacon(Models.Metrics.BeaconType.PollenDateChange);
+            AppServices.Metrics.SendBeacon(BeaconType.PollenDateChange);
             // The match ignores case through ToUpper, and unrecognised values change nothing
             // beyond the beacon. A null parameter throws on ToString.
             switch (navigation.ToString().ToUpper())

@@ -87,11 +87,11 @@ namespace SELREFEN.Win7.UI.Controls.Settings.AppSettings
         {
             base.Load();
 
-            IsStartupAppOn = SELREFEN.Win7.Services.AppServices.Settings.LocalSettings.IsStartupApp;
-            isStartupAppOff = !SELREFEN.Win7.Services.AppServices.Settings.LocalSettings.IsStartupApp;
-            IsStartMinimizedOn = !SELREFEN.Win7.Services.AppServices.Settings.LocalSettings.ShowWindowOnStartUp;
+            IsStartupAppOn = AppServices.Settings.LocalSettings.IsStartupApp;
+            isStartupAppOff = !AppServices.Settings.LocalSettings.IsStartupApp;
+            IsStartMinimizedOn = !AppServices.Settings.LocalSettings.ShowWindowOnStartUp;
 
-            IsStartMinimizedOff = SELREFEN.Win7.Services.AppServices.Settings.LocalSettings.ShowWindowOnStartUp;
+            IsStartMinimizedOff = AppServices.Settings.LocalSettings.ShowWindowOnStartUp;
         }
 
         /// <summary>

@@ -6,7 +6,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.Theme
 {
     public class ThemeViewModel : BaseViewModel
     {
-        private SELREFEN.Win7.Models.Backgrounds.BkgTheme selectedTheme;
+        private BkgTheme selectedTheme;
 
         /// <summary>
         /// The selection is the server theme whose Type equals the stored BkgThemeType. With no
