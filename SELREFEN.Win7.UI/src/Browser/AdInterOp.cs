@@ -78,7 +78,7 @@ namespace SELREFEN.Win7.UI.Controls.Browser
 
             var animWidth = new DoubleAnimation();
             animWidth.From = container.Width;
-            animWidth.To = (double)w;
+            animWidth.To = w;
             animWidth.Duration = TimeSpan.FromMilliseconds(ms);
 
             // Width and height are separate animations with the same duration, so they finish
@@ -88,7 +88,7 @@ namespace SELREFEN.Win7.UI.Controls.Browser
 
             var animHeight = new DoubleAnimation();
             animHeight.From = container.Height;
-            animHeight.To = (double)h;
+            animHeight.To = h;
             animHeight.Duration = TimeSpan.FromMilliseconds(ms);
 
             container.BeginAnimation(FrameworkElement.HeightProperty, animHeight); //height animation begin

@@ -211,7 +211,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 
         private void Navigate(string click)
         {
-            switch (click.ToString().ToUpper())
+            switch (click.ToUpper())
             {
                 case "LEFT":
                     {

@@ -359,7 +359,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         private void Navigate(string click)
         {
             // Matching is case-insensitive, and other strings do nothing.
-            switch (click.ToString().ToUpper())
+            switch (click.ToUpper())
             {
                 case "LEFT":
                     this.LeftNavClick();

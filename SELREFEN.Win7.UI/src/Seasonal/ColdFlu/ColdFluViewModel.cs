@@ -236,7 +236,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         void Navigate(string click)
         {
             // The match ignores case. Any value other than UP or DOWN is ignored.
-            switch (click.ToString().ToUpper())
+            switch (click.ToUpper())
             {
                 case "UP":
                     UpNavClick();

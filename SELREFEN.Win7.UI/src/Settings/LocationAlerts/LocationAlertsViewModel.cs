@@ -87,7 +87,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.LocationAlerts
             // Names are compared without case, so every saved entry with a matching FormattedName
             // is switched, duplicates included. ToList is needed because ForEach exists on List,
             // not on IEnumerable.
-            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToString().ToLower()).ToList().ForEach(i => i.IsActiveAlert = true);
+            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToLower()).ToList().ForEach(i => i.IsActiveAlert = true);
 
             AppServices.Settings.SaveLocalSettings();
             // Reassigning raises SavedAlertLocations changed so the view rereads the flags.
@@ -98,7 +98,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.LocationAlerts
         {
             Location loc = (Location)locName;
 
-            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToString().ToLower()).ToList().ForEach(i => i.IsActiveAlert = false);
+            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToLower()).ToList().ForEach(i => i.IsActiveAlert = false);
 
             AppServices.Settings.SaveLocalSettings();
             SavedAlertLocations = AppServices.Settings.LocalSettings.AlertLocations;
