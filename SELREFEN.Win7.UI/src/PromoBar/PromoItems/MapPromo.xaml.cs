@@ -91,7 +91,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         {
             var map = new MapProvider();
             // Requests a 130 by 215 image at zoom 7 for the given location.
-            var imgURL = map.GetMapServerImage(loc, 130, 215, 7, (MapLayerType)5);
+            var imgURL = map.GetMapServerImage(loc, 130, 215, 7, MapLayerType.Radar);
             // NoCacheNoStore makes every Init fetch a fresh image instead of reusing an earlier
             // one.
             this.MapImage.Source = new BitmapImage(new Uri(imgURL), new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore));

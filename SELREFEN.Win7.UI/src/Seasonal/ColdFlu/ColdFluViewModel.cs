@@ -255,10 +255,9 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         {
             int startIndex = 0;
             int endIndex = 0;
-            // The literal 4 must match maxDisplayCount, or the pages and page count disagree. Page
-            // 3 reads indexes 8 to 11.
-            startIndex = (index - 1) * 4;
-            endIndex = index * 4;
+            // Page 3 reads indexes 8 to 11.
+            startIndex = (index - 1) * maxDisplayCount;
+            endIndex = index * maxDisplayCount;
             FluActivityCollection fluActivityDisplay = new FluActivityCollection();
             for (int i = startIndex; i < endIndex; i++)
             {
