@@ -186,7 +186,7 @@ namespace SELREFEN.Win7.Tests
                 // The rest of the load, and what it throws, runs on the UI thread before the second.
                 TestHost.OnUi(() => { });
                 TestHost.OnUi(() => { });
-                Assert.Equal(start == 0 ? "Day 0" : null, vm.CurrentForeCast == null ? null : vm.CurrentForeCast.Phrase);
+                Assert.Equal(start == 0 ? "Day 0" : null, vm.CurrentForecast == null ? null : vm.CurrentForecast.Phrase);
             }
         }
     }

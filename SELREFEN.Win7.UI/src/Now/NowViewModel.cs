@@ -36,7 +36,7 @@ namespace SELREFEN.Win7.UI.Controls.Now
         private string uv;
         private string visibility;
         private string wind;
-        private double windangle;
+        private double windAngle;
         private bool wxNotifications;
         private string wxPhrase;
         #endregion
@@ -104,8 +104,8 @@ namespace SELREFEN.Win7.UI.Controls.Now
 
         public double WindAngle
         {
-            get { return windangle; }
-            set { windangle = value; RaisePropertyChanged("WindAngle"); }
+            get { return windAngle; }
+            set { windAngle = value; RaisePropertyChanged("WindAngle"); }
         }
 
         public string Humidity

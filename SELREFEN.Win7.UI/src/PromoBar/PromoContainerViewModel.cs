@@ -66,18 +66,18 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar
             var promoList = AppServices.Settings.ServerSettings.PromoList;
             BreakingNews = promoList.BreakingNews;
             // A MaxDisplayCount of 0 means no limit was set, so 3 is used.
-            int maxDispay = promoList.MaxDisplayCount == 0 ? 3 : promoList.MaxDisplayCount;
+            int maxDisplay = promoList.MaxDisplayCount == 0 ? 3 : promoList.MaxDisplayCount;
             // Live breaking news takes two of the slots. The default 3 leaves 1 promo. A limit of
             // 1 or 2 goes to zero or below, and Take then yields no promos.
             if (BreakingNews != null && BreakingNews.Expiration > DateTime.Now)
-                maxDispay -= 2;
+                maxDisplay -= 2;
             ShowBreakingNews = (BreakingNews != null && BreakingNews.Expiration > DateTime.Now) ? Visibility.Visible : Visibility.Collapsed;
             // Expired breaking news is cleared so the bindings never show it.
             if (ShowBreakingNews == Visibility.Collapsed)
                 BreakingNews = null;
             // Compared by date only, so a promo must expire tomorrow or later. One expiring today
             // is already dropped.
-            var activePromos = promoList.Promos.Where(o => o.Expiration.Date > DateTime.Now.Date).Take(maxDispay);
+            var activePromos = promoList.Promos.Where(o => o.Expiration.Date > DateTime.Now.Date).Take(maxDisplay);
             // The bound collection is refilled rather than replaced, because ActivePromos raises
             // no change notification.
             this.ActivePromos.Clear();

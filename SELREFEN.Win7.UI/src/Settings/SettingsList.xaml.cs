@@ -162,7 +162,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings
         private void Init()
         {
             Celsius.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.Metric;
-            Farenheit.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.English;
+            Fahrenheit.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.English;
         }
 
         private void CelsiusClick(object sender, RoutedEventArgs e)
@@ -170,7 +170,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings
             //Reset View
             Celsius.IsChecked = true;
             // Both toggles are set explicitly so the pair stays exclusive.
-            Farenheit.IsChecked = false;
+            Fahrenheit.IsChecked = false;
 
             // The unit is stored and saved before UnitSystemUpdated is sent, so listeners that
             // read the settings see Metric.
@@ -182,11 +182,11 @@ namespace SELREFEN.Win7.UI.Controls.Settings
             AppServices.Metrics.SendBeacon(BeaconType.UnitsConversion, new Dictionary<string, string>{{"UnitSelected", "Celcius"}});
         }
 
-        private void FarenheitClick(object sender, RoutedEventArgs e)
+        private void FahrenheitClick(object sender, RoutedEventArgs e)
         {
             //Reset View
             Celsius.IsChecked = false;
-            Farenheit.IsChecked = true;
+            Fahrenheit.IsChecked = true;
 
             // Saved before the message for the same reason as in CelsiusClick.
             AppServices.Settings.LocalSettings.Units = UnitSystem.English;

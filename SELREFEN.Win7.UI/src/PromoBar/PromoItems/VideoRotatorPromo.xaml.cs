@@ -29,7 +29,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         /// Index into TopNews of the shown video. It wraps to 0 past the last one, so with three
         /// videos it steps 0, 1, 2, 0.
         /// </summary>
-        private int currentItm;
+        private int currentItem;
 
         public VideoRotatorPromo()
         {
@@ -51,13 +51,13 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
 
         private void TimerTicked(object sender, EventArgs e)
         {
-            this.currentItm++;
-            if (this.currentItm > (this.TopNews.Count - 1))
+            this.currentItem++;
+            if (this.currentItem > (this.TopNews.Count - 1))
             {
-                this.currentItm = 0;
+                this.currentItem = 0;
             }
 
-            this.SetNextPromo(this.TopNews[this.currentItm]);
+            this.SetNextPromo(this.TopNews[this.currentItem]);
         }
 
         private void VideoRotatorPromoUnloaded(object sender, RoutedEventArgs e)

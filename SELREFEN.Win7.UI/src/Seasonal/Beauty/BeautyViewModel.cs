@@ -37,7 +37,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 
         private bool isEnableRightNav;
 
-        private DailyForecast.DayPart currentForeCast;
+        private DailyForecast.DayPart currentForecast;
 
         private string today;
         #endregion Fields
@@ -102,17 +102,17 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         /// </summary>
         public DailyForecastCollection DailyForecastColl { get; set; }
 
-        public DailyForecast.DayPart CurrentForeCast
+        public DailyForecast.DayPart CurrentForecast
         {
             get
             {
-                return this.currentForeCast;
+                return this.currentForecast;
             }
 
             set
             {
-                this.currentForeCast = value;
-                this.RaisePropertyChanged("CurrentForeCast");
+                this.currentForecast = value;
+                this.RaisePropertyChanged("CurrentForecast");
             }
         }
 
@@ -265,8 +265,8 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 
                 this.IsEnableRightNav = this.IsEnableNav(this.CurrentIndex, false);
 
-                // Only Init sets CurrentForeCast. Stepping with Navigate updates the selection
-                // flags but leaves CurrentForeCast as it was.
+                // Only Init sets CurrentForecast. Stepping with Navigate updates the selection
+                // flags but leaves CurrentForecast as it was.
                 this.ShowTemperatureInformation(this.CurrentIndex);
         }
 
@@ -383,7 +383,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         }
 
         /// <summary>
-        /// Maps the index to Day1, Day2 or Day3. Indexes outside 1 to 3 leave CurrentForeCast
+        /// Maps the index to Day1, Day2 or Day3. Indexes outside 1 to 3 leave CurrentForecast
         /// unchanged.
         /// </summary>
         private void ShowTemperatureInformation(int currentIndex)
@@ -408,7 +408,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         {
             // Picks the entry whose ValidDate falls on the local current date, whichever Day is
             // passed. The Day only decides between that entry's day and night parts. With no such
-            // entry, CurrentForeCast stays as it was.
+            // entry, CurrentForecast stays as it was.
             var today = DailyForecastColl.FirstOrDefault(o => o.ValidDate.Value.Date == DateTime.Now.Date);                   
             if (today == null)
                 return;
@@ -416,11 +416,11 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
                 // Day gives DayWx, and any other DayPart gives NightWx.
                 if (day.DayPart == DayPart.Day)
                 {
-                    CurrentForeCast = today.DayWx;
+                    CurrentForecast = today.DayWx;
                 }
                 else
                 {
-                    CurrentForeCast = today.NightWx;
+                    CurrentForecast = today.NightWx;
                 }
         }
 

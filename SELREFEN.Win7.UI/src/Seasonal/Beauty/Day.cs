@@ -18,7 +18,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         /// <summary>
         /// Gets or sets display text of the day
         /// </summary>
-        public string Displaytext { get; set; }
+        public string DisplayText { get; set; }
 
         /// <summary>
         /// Gets or sets daypart
