@@ -54,7 +54,7 @@ namespace SELREFEN.Win7.UI.Controls.Locations
             var vm = ViewModel as LocationSelectorViewModel;
             if (vm == null) return;
             // A matching text stops the timer without running a search.
-            if (IsChangeProdMode(SearchBox.Text))
+            if (TryChangeProdMode(SearchBox.Text))
             {
                 timer.Stop();
                 return;
@@ -92,7 +92,7 @@ namespace SELREFEN.Win7.UI.Controls.Locations
             e.Handled = true;
         }
 
-        private bool IsChangeProdMode(string searchText)
+        private bool TryChangeProdMode(string searchText)
         {
             if (searchText.ToLower() != "foobar678!!") return false;
             AppServices.Settings.RefreshServerSettings(!AppServices.Settings.LocalSettings.IsProductionMode);

@@ -238,10 +238,10 @@ namespace SELREFEN.Win7.UI.Controls.Locations
         /// <summary>
         /// Ignores anything that is not a Location.
         /// </summary>
-        private void AddLocation(object sender)
+        private void AddLocation(object item)
         {
             //Add location
-            var location=sender as Location;
+            var location=item as Location;
             if (location == null) return;
             AppServices.Locations.AddLocation(location);
 

@@ -319,12 +319,12 @@ namespace SELREFEN.Win7.UI.Controls.Now
         {
             // Only the first rain notification for the viewed place is shown.
             var rain = AppServices.Notifications.NotificationItems.Where(o => o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key && o.Type == NotificationType.Precip);
-            var temp = rain.FirstOrDefault();
+            var firstRain = rain.FirstOrDefault();
 
-            if (temp != null)
+            if (firstRain != null)
             {
                 ShowRainPhrase = System.Windows.Visibility.Visible;
-                Rain = temp.Text;
+                Rain = firstRain.Text;
             }
             else
                 ShowRainPhrase = System.Windows.Visibility.Collapsed;

@@ -39,13 +39,13 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar
 
         private void BreakingNewsClicked(object sender, RoutedEventArgs e)
         {
-            var bn = this.DataContext as PromoContainerViewModel;
-            if (bn == null)
+            var vm = this.DataContext as PromoContainerViewModel;
+            if (vm == null)
                 return;
             Uri target;
             // The URL comes from the view model's BreakingNews. Only absolute http or https URLs
             // are opened.
-            if (!Uri.TryCreate(bn.BreakingNews.NavigateToUrl, UriKind.Absolute, out target)
+            if (!Uri.TryCreate(vm.BreakingNews.NavigateToUrl, UriKind.Absolute, out target)
                 || (target.Scheme != Uri.UriSchemeHttp && target.Scheme != Uri.UriSchemeHttps))
                 return;
             Process.Start("iexplore.exe", target.AbsoluteUri);

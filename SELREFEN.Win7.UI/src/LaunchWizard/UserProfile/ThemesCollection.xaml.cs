@@ -22,8 +22,8 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.UserProfile
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            var themes = DataContext as BkgTheme;
-            var bmpImg = new BitmapImage(new System.Uri(themes.Images[0].Url,System.UriKind.RelativeOrAbsolute));
+            var theme = DataContext as BkgTheme;
+            var bmpImg = new BitmapImage(new System.Uri(theme.Images[0].Url,System.UriKind.RelativeOrAbsolute));
             Theme.Source = bmpImg;
         }
     }

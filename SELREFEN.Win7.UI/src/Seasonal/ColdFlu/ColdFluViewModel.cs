@@ -20,7 +20,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         /// <summary>
         /// Starts empty so paging code never sees null before the first fetch completes.
         /// </summary>
-        private FluActivityCollection FluActivityCollection;
+        private FluActivityCollection fluActivities;
         private const int maxDisplayCount = 4;
         string fluReportText;
         public string FluReportText
@@ -63,7 +63,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
 
         public ColdFluViewModel()
         {
-            this.FluActivityCollection = new FluActivityCollection();
+            this.fluActivities = new FluActivityCollection();
         }
         #endregion
 
@@ -199,9 +199,9 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
                 return;
             // This keeps reports from the last year, counted back from local now. Every report
             // must carry a DateAndTime, because .Value is read.
-            this.FluActivityCollection = new FluActivityCollection(fluActivityData.Where(o => o.DateAndTime.Value >= DateTime.Now.AddYears(-1)));
+            this.fluActivities = new FluActivityCollection(fluActivityData.Where(o => o.DateAndTime.Value >= DateTime.Now.AddYears(-1)));
 
-            maxCount = this.FluActivityCollection.Count;
+            maxCount = this.fluActivities.Count;
             if (maxCount > 0)
             {
                 currentIndex++;
@@ -264,7 +264,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
                 // The last page may be short. With 9 reports, page 3 holds only index 8.
                 if (i < maxCount)
                 {
-                    fluActivityDisplay.Add(FluActivityCollection[i]);
+                    fluActivityDisplay.Add(fluActivities[i]);
                 }
             }
             return fluActivityDisplay;

@@ -78,11 +78,11 @@ namespace SELREFEN.Win7.UI.Controls.Settings.LocationAlerts
 
         // Private Methods (2) 
 
-        private void WeatherAlertOn(object locName)
+        private void WeatherAlertOn(object location)
         {
             // The command parameter must be a Location; any other type throws
             // InvalidCastException.
-            Location loc = (Location)locName;
+            Location loc = (Location)location;
 
             // Names are compared without case, so every saved entry with a matching FormattedName
             // is switched, duplicates included. ToList is needed because ForEach exists on List,
@@ -94,9 +94,9 @@ namespace SELREFEN.Win7.UI.Controls.Settings.LocationAlerts
             SavedAlertLocations = AppServices.Settings.LocalSettings.AlertLocations;
         }
 
-        private void WeatherAlertOff(object locName)
+        private void WeatherAlertOff(object location)
         {
-            Location loc = (Location)locName;
+            Location loc = (Location)location;
 
             AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToLower()).ToList().ForEach(i => i.IsActiveAlert = false);
 
