@@ -47,13 +47,13 @@ namespace SELREFEN.Win7.UI.Controls.Background
             if (lastImgUpdate.AddSeconds(1) > DateTime.Now) return;
             lastImgUpdate = DateTime.Now;
 
-            var b = new BitmapImage(new Uri(url, UriKind.RelativeOrAbsolute));
+            var bitmap = new BitmapImage(new Uri(url, UriKind.RelativeOrAbsolute));
             // Load into the hidden image, flip the flag, then fade it in; after the flip the flag
             // names the image being shown.
             var img = imgCtr1Active ? Img2 : Img1;
             imgCtr1Active = !imgCtr1Active;
             
-            img.Source = b;
+            img.Source = bitmap;
 
             if (imgCtr1Active)
                 ShowImg1.Storyboard.Begin(this);

@@ -109,32 +109,32 @@ namespace SELREFEN.Win7.UI.Controls.Daily
 			PageTwoItems.Clear();
 			var cnt = 0;
 
-			foreach (var daily_day in daily.Take(10))
+			foreach (var day in daily.Take(10))
 			{
 				// Climo, sun and moon entries are matched by month and day only. A day with no
 				// ValidDate never matches, so its item gets nulls.
-				DailyClimo day_climo_avg = null;
+				DailyClimo dayClimo = null;
 				if (climo != null)
-					day_climo_avg = climo.FirstOrDefault(o => daily_day.ValidDate != null && o.ValidDate != null && o.ValidDate.Value.Month == daily_day.ValidDate.Value.Month && o.ValidDate.Value.Day == daily_day.ValidDate.Value.Day);
+					dayClimo = climo.FirstOrDefault(o => day.ValidDate != null && o.ValidDate != null && o.ValidDate.Value.Month == day.ValidDate.Value.Month && o.ValidDate.Value.Day == day.ValidDate.Value.Day);
 
-				SunRiseSet sun_day_avg = null;
+				SunRiseSet daySun = null;
 				if (sun != null)
-					sun_day_avg = sun.FirstOrDefault(o => daily_day.ValidDate != null && o.Rise != null && o.Rise.Value.Month == daily_day.ValidDate.Value.Month && o.Rise.Value.Day == daily_day.ValidDate.Value.Day);
+					daySun = sun.FirstOrDefault(o => day.ValidDate != null && o.Rise != null && o.Rise.Value.Month == day.ValidDate.Value.Month && o.Rise.Value.Day == day.ValidDate.Value.Day);
 
-				MoonPhase moon_day_avg = null;
+				MoonPhase dayMoon = null;
 				if (moon != null)
-					moon_day_avg = moon.FirstOrDefault(o => daily_day.ValidDate != null && o.Rise != null && o.Rise.Value.Month == daily_day.ValidDate.Value.Month && o.Rise.Value.Day == daily_day.ValidDate.Value.Day);
+					dayMoon = moon.FirstOrDefault(o => day.ValidDate != null && o.Rise != null && o.Rise.Value.Month == day.ValidDate.Value.Month && o.Rise.Value.Day == day.ValidDate.Value.Day);
 
-				var day_vm = new DailyViewModelItem(daily_day, day_climo_avg, sun_day_avg, moon_day_avg) { Position = cnt };
+				var dayItem = new DailyViewModelItem(day, dayClimo, daySun, dayMoon) { Position = cnt };
 
-				if (daily_day.ValidDate != null && daily_day.ValidDate.Value.Date == DateTime.Now.Date)			
-					day_vm.Title = "Today";				
+				if (day.ValidDate != null && day.ValidDate.Value.Date == DateTime.Now.Date)			
+					dayItem.Title = "Today";				
 
 				// Positions 0 to 4 go on page one and 5 to 9 on page two.
 				if (cnt <= 4)
-					PageOneItems.Add(day_vm);
+					PageOneItems.Add(dayItem);
 				else
-					PageTwoItems.Add(day_vm);
+					PageTwoItems.Add(dayItem);
 
 				cnt++;	
 			}
@@ -199,9 +199,9 @@ namespace SELREFEN.Win7.UI.Controls.Daily
 				Phrase = d.Phrase;
 				Precip = string.Format("{0}%", d.Pop);
 
-				var unit_short = AppServices.Settings.LocalSettings.Units == UnitSystem.English ? "mph" : "kmh";
+				var unitShort = AppServices.Settings.LocalSettings.Units == UnitSystem.English ? "mph" : "kmh";
 				// For example "NW 12 mph".
-				WindSpeed = string.Format("{0} {1} {2}", d.Wind.DirectionString, d.Wind.Speed, unit_short);
+				WindSpeed = string.Format("{0} {1} {2}", d.Wind.DirectionString, d.Wind.Speed, unitShort);
 
 				Humidity = d.Humidity == null ? "n/a" : string.Format("{0}%", d.Humidity.Value);
 

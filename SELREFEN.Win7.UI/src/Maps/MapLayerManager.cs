@@ -310,10 +310,10 @@ namespace SELREFEN.Win7.UI.Controls.Maps
                     return;
             }
 
-            MapAnimationInfo x = new MapAnimationInfo();
-            x.Info = layer;
+            MapAnimationInfo animationInfo = new MapAnimationInfo();
+            animationInfo.Info = layer;
             // Listeners learn of the frame before its tiles start loading.
-            Messenger.Send<MapAnimationInfo>(x);
+            Messenger.Send<MapAnimationInfo>(animationInfo);
             this.firstLayer.TileSource = new TileSource(layer.TileSourceUrl);
 
             this.firstLayer.Opacity = TransparencyValue;

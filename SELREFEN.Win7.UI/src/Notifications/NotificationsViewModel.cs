@@ -20,7 +20,7 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
         private NotificationCollection alerts;
         private SolidColorBrush bkgColor;
         private int count;
-        private Visibility isvisible;
+        private Visibility isAlertVisible;
         private string title;
         private Notification topSevere;
 
@@ -49,8 +49,8 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
 
         public Visibility IsAlertVisible
         {
-            get { return isvisible; }
-            set { isvisible = value; RaisePropertyChanged("IsAlertVisible"); }
+            get { return isAlertVisible; }
+            set { isAlertVisible = value; RaisePropertyChanged("IsAlertVisible"); }
         }
 
         public NotificationCollection Alerts
@@ -117,15 +117,15 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
             if (Count == 0)
                 return;
 
-            // A lower Severity is more severe. Alerts of severity 3 and 1 give topsort 1 and a
+            // A lower Severity is more severe. Alerts of severity 3 and 1 give topSeverity 1 and a
             // crimson banner. Min would throw on an empty sequence, but the Count check above
             // rules that out.
-            int topsort = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Severe ||
+            int topSeverity = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Severe ||
                                                                                   o.Type == NotificationType.NonSevere) &&
                                                                                   o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key)
                                                                                   .Min(o => o.Severity);
 
-            BkgColor = GetIconColor(topsort);
+            BkgColor = GetIconColor(topSeverity);
 
             // TopSevere and Alerts use the same ascending order, so TopSevere is the first entry
             // in Alerts. Alerts with equal severity keep their source order.
@@ -134,12 +134,12 @@ namespace SELREFEN.Win7.UI.Controls.Notifications
                                                                                 o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key)
                                                                                 .OrderBy(o => o.Severity).FirstOrDefault();
 
-            var tem = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Severe ||
+            var sortedAlerts = AppServices.Notifications.NotificationItems.Where(o => (o.Type == NotificationType.Severe ||
                                                                               o.Type == NotificationType.NonSevere) &&
                                                                               o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key).OrderBy(x => x.Severity);
 
 
-            Alerts = new NotificationCollection(tem);
+            Alerts = new NotificationCollection(sortedAlerts);
 
             // Exactly one alert shows its own description. Two or more show the fixed text.
             if (AppServices.Notifications.NotificationItems.Count(o => (o.Type == NotificationType.Severe ||

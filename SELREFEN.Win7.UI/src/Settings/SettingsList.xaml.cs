@@ -42,12 +42,12 @@ namespace SELREFEN.Win7.UI.Controls.Settings
             Init();
         }
 
-        public SettingsList(ContentControl pc, TextBlock pt, SilverButton pb)
+        public SettingsList(ContentControl container, TextBlock title, SilverButton backButton)
             : this()
         {
-            settingsContainer = pc;
-            settingsTitle = pt;
-            settingsBackButton = pb;
+            settingsContainer = container;
+            settingsTitle = title;
+            settingsBackButton = backButton;
         }
 
         #endregion Constructors 

@@ -256,18 +256,18 @@ namespace SELREFEN.Win7.UI.Controls.Video
                 case VideoType.Forecast:
                     VideoCollection forecast = new VideoCollection();
 
-                    VideoCollection new1 = await prov.GetRegionalForecast(AppServices.Locations.CurrentViewLocation);
+                    VideoCollection regional = await prov.GetRegionalForecast(AppServices.Locations.CurrentViewLocation);
 
-                    Video f1 = await prov.GetLocalForecast(AppServices.Locations.CurrentViewLocation);
+                    Video local = await prov.GetLocalForecast(AppServices.Locations.CurrentViewLocation);
 
-                    VideoCollection new2 = await prov.GetNationalVideos();
+                    VideoCollection national = await prov.GetNationalVideos();
 
                     // Forecast list order: the local clip first, when the location's market has
                     // one, then regional, then national clips.
-                    if (f1 != null)
-                        forecast.Add(f1);
-                    forecast.AddRange(new1);
-                    forecast.AddRange(new2 ?? new VideoCollection());
+                    if (local != null)
+                        forecast.Add(local);
+                    forecast.AddRange(regional);
+                    forecast.AddRange(national ?? new VideoCollection());
 
                     this.VideoList = forecast;
                     break;

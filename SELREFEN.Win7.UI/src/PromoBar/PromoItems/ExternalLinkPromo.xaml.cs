@@ -19,11 +19,11 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         {
             // Only absolute http or https URLs are handed to the browser process. Anything else is
             // ignored.
-            var q = this.DataContext as SELREFEN.Win7.Models.Promos.ExternalLinkPromo;
-            if (q == null)
+            var promo = this.DataContext as SELREFEN.Win7.Models.Promos.ExternalLinkPromo;
+            if (promo == null)
                 return;
             Uri target;
-            if (!Uri.TryCreate(q.NavigateToUrl, UriKind.Absolute, out target)
+            if (!Uri.TryCreate(promo.NavigateToUrl, UriKind.Absolute, out target)
                 || (target.Scheme != Uri.UriSchemeHttp && target.Scheme != Uri.UriSchemeHttps))
                 return;
             Process.Start("iexplore.exe", target.AbsoluteUri);

@@ -26,12 +26,12 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         /// </summary>
         private void PromoClicked(object sender, RoutedEventArgs e)
         {
-            var q = this.DataContext as SELREFEN.Win7.Models.Promos.InternalLinkPromo;
-            if (q == null)
+            var promo = this.DataContext as SELREFEN.Win7.Models.Promos.InternalLinkPromo;
+            if (promo == null)
                 return;
             // A TabToOpen matching no case changes no view, but the banner ad refresh below is
             // still sent.
-            switch (q.TabToOpen)
+            switch (promo.TabToOpen)
             {
                 case Models.Promos.InternalLinks.Daily:
                     Messenger.Send<ChangeMainWindow>(new ChangeMainWindow()

@@ -23,17 +23,17 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         {
             // Set up once on Loaded from the bound promo. If AutoPlay is off, only the still image
             // is shown and the video never loads.
-            var q = this.DataContext as SELREFEN.Win7.Models.Promos.VideoPromo;
-            if (q == null)
+            var promo = this.DataContext as SELREFEN.Win7.Models.Promos.VideoPromo;
+            if (promo == null)
                 return;
-            if (!q.AutoPlay)
+            if (!promo.AutoPlay)
             {
                 this.VidPlayer.Visibility = Visibility.Collapsed;
                 this.VidImage.Visibility = Visibility.Visible;
                 return;
             }
             
-            this.VidPlayer.Source = new Uri(q.VideoUrl);
+            this.VidPlayer.Source = new Uri(promo.VideoUrl);
             this.VidPlayer.Play();
         }
 

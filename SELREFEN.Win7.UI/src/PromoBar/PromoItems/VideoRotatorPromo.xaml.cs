@@ -79,10 +79,10 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                 
                 // get news videos
                 var videoProvider = new VideoProvider();
-                VideoCollection nw = await videoProvider.GetNewsVideos();
-                if (nw != null)
+                VideoCollection newsVideos = await videoProvider.GetNewsVideos();
+                if (newsVideos != null)
                 {
-                    IEnumerable<Models.Video.Video> videos = nw.Take(model.VideoCount);
+                    IEnumerable<Models.Video.Video> videos = newsVideos.Take(model.VideoCount);
                     foreach (Models.Video.Video v in videos)
                     {
                         this.TopNews.Add(v);

@@ -53,14 +53,14 @@ namespace SELREFEN.Win7.UI.Controls.Settings.Theme
             if(lv == null)
                 return;
             
-            ScrollViewer SV = VisualTree.GetVisualChild<ScrollViewer>(lv);
+            ScrollViewer scrollViewer = VisualTree.GetVisualChild<ScrollViewer>(lv);
             
             // A positive Delta scrolls up one line per event. Marking the event handled stops the
             // ListView from also scrolling by its own amount.
             if(e.Delta > 0)
-                SV.LineUp();
+                scrollViewer.LineUp();
             else
-                SV.LineDown();
+                scrollViewer.LineDown();
             
             e.Handled = true;
         }
