@@ -23,8 +23,7 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.UserProfile
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
             var theme = DataContext as BkgTheme;
-            var bmpImg = new BitmapImage(new System.Uri(theme.Images[0].Url,System.UriKind.RelativeOrAbsolute));
-            Theme.Source = bmpImg;
+            Theme.Source = new BitmapImage(new System.Uri(theme.Images[0].Url,System.UriKind.RelativeOrAbsolute));
         }
     }
 }

@@ -25,9 +25,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.Theme
         {
             BkgTheme theme = this.DataContext as BkgTheme;
 
-            BitmapImage bi = new BitmapImage(new Uri(theme.Images[0].Url, UriKind.RelativeOrAbsolute));
-
-            Theme.Source = bi;
+            Theme.Source = new BitmapImage(new Uri(theme.Images[0].Url, UriKind.RelativeOrAbsolute));
             
         }
     }
