@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
-using Textbox = System.Windows.Controls.TextBox;
 
 namespace SELREFEN.Win7.UI.Controls.Locations
 {
@@ -50,12 +49,12 @@ namespace SELREFEN.Win7.UI.Controls.Locations
         /// <summary>
         /// Stops the timer before one search so it does not repeat until the text changes again.
         /// </summary>
-        private async void TimerTick(object sender, System.EventArgs e)
+        private async void TimerTick(object sender, EventArgs e)
         {
             var vm = ViewModel as LocationSelectorViewModel;
             if (vm == null) return;
             // A matching text stops the timer without running a search.
-            if (IsChangeProdMode(SearchBox.Text))
+            if (TryChangeProdMode(SearchBox.Text))
             {
                 timer.Stop();
                 return;
@@ -93,7 +92,7 @@ namespace SELREFEN.Win7.UI.Controls.Locations
             e.Handled = true;
         }
 
-        private bool IsChangeProdMode(string searchText)
+        private bool TryChangeProdMode(string searchText)
         {
             if (searchText.ToLower() != "foobar678!!") return false;
             AppServices.Settings.RefreshServerSettings(!AppServices.Settings.LocalSettings.IsProductionMode);

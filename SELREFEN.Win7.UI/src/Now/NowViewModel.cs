@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using System.Windows;
 
@@ -6,7 +5,6 @@ using SELREFEN.Win7.Models.Location;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Models.Notifications;
-using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
@@ -38,7 +36,7 @@ namespace SELREFEN.Win7.UI.Controls.Now
         private string uv;
         private string visibility;
         private string wind;
-        private double windangle;
+        private double windAngle;
         private bool wxNotifications;
         private string wxPhrase;
         #endregion
@@ -106,8 +104,8 @@ namespace SELREFEN.Win7.UI.Controls.Now
 
         public double WindAngle
         {
-            get { return windangle; }
-            set { windangle = value; RaisePropertyChanged("WindAngle"); }
+            get { return windAngle; }
+            set { windAngle = value; RaisePropertyChanged("WindAngle"); }
         }
 
         public string Humidity
@@ -321,12 +319,12 @@ namespace SELREFEN.Win7.UI.Controls.Now
         {
             // Only the first rain notification for the viewed place is shown.
             var rain = AppServices.Notifications.NotificationItems.Where(o => o.Loc.Key == AppServices.Locations.CurrentViewLocation.Key && o.Type == NotificationType.Precip);
-            var temp = rain.FirstOrDefault();
+            var firstRain = rain.FirstOrDefault();
 
-            if (temp != null)
+            if (firstRain != null)
             {
                 ShowRainPhrase = System.Windows.Visibility.Visible;
-                Rain = temp.Text;
+                Rain = firstRain.Text;
             }
             else
                 ShowRainPhrase = System.Windows.Visibility.Collapsed;

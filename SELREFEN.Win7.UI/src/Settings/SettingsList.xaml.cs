@@ -1,20 +1,15 @@
 #region Using Directives
 
-using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using System.Diagnostics;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Models.Messages;
-using System.Windows.Controls.Primitives;
-using SELREFEN.Win7.Services;
 using SELREFEN.Win7.UI.Controls.Buttons;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Models.Metrics;
-using System.Runtime.Remoting.Messaging;
 
 #endregion
 
@@ -47,12 +42,12 @@ namespace SELREFEN.Win7.UI.Controls.Settings
             Init();
         }
 
-        public SettingsList(ContentControl pc, TextBlock pt, SilverButton pb)
+        public SettingsList(ContentControl container, TextBlock title, SilverButton backButton)
             : this()
         {
-            settingsContainer = pc;
-            settingsTitle = pt;
-            settingsBackButton = pb;
+            settingsContainer = container;
+            settingsTitle = title;
+            settingsBackButton = backButton;
         }
 
         #endregion Constructors 
@@ -167,7 +162,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings
         private void Init()
         {
             Celsius.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.Metric;
-            Farenheit.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.English;
+            Fahrenheit.IsChecked = AppServices.Settings.LocalSettings.Units == UnitSystem.English;
         }
 
         private void CelsiusClick(object sender, RoutedEventArgs e)
@@ -175,7 +170,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings
             //Reset View
             Celsius.IsChecked = true;
             // Both toggles are set explicitly so the pair stays exclusive.
-            Farenheit.IsChecked = false;
+            Fahrenheit.IsChecked = false;
 
             // The unit is stored and saved before UnitSystemUpdated is sent, so listeners that
             // read the settings see Metric.
@@ -187,11 +182,11 @@ namespace SELREFEN.Win7.UI.Controls.Settings
             AppServices.Metrics.SendBeacon(BeaconType.UnitsConversion, new Dictionary<string, string>{{"UnitSelected", "Celcius"}});
         }
 
-        private void FarenheitClick(object sender, RoutedEventArgs e)
+        private void FahrenheitClick(object sender, RoutedEventArgs e)
         {
             //Reset View
             Celsius.IsChecked = false;
-            Farenheit.IsChecked = true;
+            Fahrenheit.IsChecked = true;
 
             // Saved before the message for the same reason as in CelsiusClick.
             AppServices.Settings.LocalSettings.Units = UnitSystem.English;

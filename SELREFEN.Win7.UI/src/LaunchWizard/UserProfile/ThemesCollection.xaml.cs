@@ -1,5 +1,4 @@
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using SELREFEN.Win7.Models.Backgrounds;
 
@@ -23,9 +22,8 @@ namespace SELREFEN.Win7.UI.Controls.LaunchWizard.UserProfile
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            var themes = DataContext as BkgTheme;
-            var bmpImg = new BitmapImage(new System.Uri(themes.Images[0].Url,System.UriKind.RelativeOrAbsolute));
-            Theme.Source = bmpImg;
+            var theme = DataContext as BkgTheme;
+            Theme.Source = new BitmapImage(new System.Uri(theme.Images[0].Url,System.UriKind.RelativeOrAbsolute));
         }
     }
 }

@@ -1,16 +1,12 @@
 using System.Windows;
 using System.Windows.Controls;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Models.Promos;
-using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.UI.Controls.Daily;
 using SELREFEN.Win7.UI.Controls.Hourly;
-using SELREFEN.Win7.UI.Controls.Maps;
 using SELREFEN.Win7.UI.Controls.Buttons;
 using SELREFEN.Win7.UI.Controls.Now;
 using SELREFEN.Win7.UI.Controls.Seasonal;
-using SELREFEN.Win7.UI.Controls.Video;
 
 namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
 {
@@ -30,12 +26,12 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         /// </summary>
         private void PromoClicked(object sender, RoutedEventArgs e)
         {
-            var q = this.DataContext as SELREFEN.Win7.Models.Promos.InternalLinkPromo;
-            if (q == null)
+            var promo = this.DataContext as SELREFEN.Win7.Models.Promos.InternalLinkPromo;
+            if (promo == null)
                 return;
             // A TabToOpen matching no case changes no view, but the banner ad refresh below is
             // still sent.
-            switch (q.TabToOpen)
+            switch (promo.TabToOpen)
             {
                 case Models.Promos.InternalLinks.Daily:
                     Messenger.Send<ChangeMainWindow>(new ChangeMainWindow()

@@ -1,8 +1,5 @@
 using System;
-using System.Linq;
-using System.Net.Cache;
 using System.Windows;
-using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using SELREFEN.Win7.Models.Location;
@@ -94,13 +91,13 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         {
             var map = new MapProvider();
             // Requests a 130 by 215 image at zoom 7 for the given location.
-            var imgURL = map.GetMapServerImage(loc, 130, 215, 7, (MapLayerType)5);
+            var imgURL = map.GetMapServerImage(loc, 130, 215, 7, MapLayerType.Radar);
             // NoCacheNoStore makes every Init fetch a fresh image instead of reusing an earlier
             // one.
             this.MapImage.Source = new BitmapImage(new Uri(imgURL), new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore));
             // The caption records when this image was requested, shown in h:mm tt form, e.g.
             // "updated 3:05 PM".
-            this.Time = string.Format("updated {0}", System.DateTime.Now.ToString("h:mm tt"));
+            this.Time = string.Format("updated {0}", DateTime.Now.ToString("h:mm tt"));
         }
 
         /// <summary>

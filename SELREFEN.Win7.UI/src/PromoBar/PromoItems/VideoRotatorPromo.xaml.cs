@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Windows.Controls;
 using System.Windows.Media.Imaging;
-using SELREFEN.Win7.Models.Promos;
 using System.Windows;
 using SELREFEN.Win7.Services.Video;
 using SELREFEN.Win7.Models.Messages;
@@ -31,7 +29,7 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
         /// Index into TopNews of the shown video. It wraps to 0 past the last one, so with three
         /// videos it steps 0, 1, 2, 0.
         /// </summary>
-        private int currentItm;
+        private int currentItem;
 
         public VideoRotatorPromo()
         {
@@ -53,13 +51,13 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
 
         private void TimerTicked(object sender, EventArgs e)
         {
-            this.currentItm++;
-            if (this.currentItm > (this.TopNews.Count - 1))
+            this.currentItem++;
+            if (this.currentItem > (this.TopNews.Count - 1))
             {
-                this.currentItm = 0;
+                this.currentItem = 0;
             }
 
-            this.SetNextPromo(this.TopNews[this.currentItm]);
+            this.SetNextPromo(this.TopNews[this.currentItem]);
         }
 
         private void VideoRotatorPromoUnloaded(object sender, RoutedEventArgs e)
@@ -81,10 +79,10 @@ namespace SELREFEN.Win7.UI.Controls.PromoBar.PromoItems
                 
                 // get news videos
                 var videoProvider = new VideoProvider();
-                VideoCollection nw = await videoProvider.GetNewsVideos();
-                if (nw != null)
+                VideoCollection newsVideos = await videoProvider.GetNewsVideos();
+                if (newsVideos != null)
                 {
-                    IEnumerable<Models.Video.Video> videos = nw.Take(model.VideoCount);
+                    IEnumerable<Models.Video.Video> videos = newsVideos.Take(model.VideoCount);
                     foreach (Models.Video.Video v in videos)
                     {
                         this.TopNews.Add(v);

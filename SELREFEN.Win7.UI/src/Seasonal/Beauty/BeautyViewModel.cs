@@ -2,9 +2,6 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 {
     using System;
     using System.Linq;
-    using System.Windows;
-    using System.Windows.Controls;
-    using SELREFEN.Win7.Models;
     using SELREFEN.Win7.Models.Location;
     using SELREFEN.Win7.Models.Weather;
     using SELREFEN.Win7.Services;
@@ -40,7 +37,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 
         private bool isEnableRightNav;
 
-        private DailyForecast.DayPart currentForeCast;
+        private DailyForecast.DayPart currentForecast;
 
         private string today;
         #endregion Fields
@@ -105,17 +102,17 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         /// </summary>
         public DailyForecastCollection DailyForecastColl { get; set; }
 
-        public DailyForecast.DayPart CurrentForeCast
+        public DailyForecast.DayPart CurrentForecast
         {
             get
             {
-                return this.currentForeCast;
+                return this.currentForecast;
             }
 
             set
             {
-                this.currentForeCast = value;
-                this.RaisePropertyChanged("CurrentForeCast");
+                this.currentForecast = value;
+                this.RaisePropertyChanged("CurrentForecast");
             }
         }
 
@@ -268,8 +265,8 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
 
                 this.IsEnableRightNav = this.IsEnableNav(this.CurrentIndex, false);
 
-                // Only Init sets CurrentForeCast. Stepping with Navigate updates the selection
-                // flags but leaves CurrentForeCast as it was.
+                // Only Init sets CurrentForecast. Stepping with Navigate updates the selection
+                // flags but leaves CurrentForecast as it was.
                 this.ShowTemperatureInformation(this.CurrentIndex);
         }
 
@@ -362,7 +359,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         private void Navigate(string click)
         {
             // Matching is case-insensitive, and other strings do nothing.
-            switch (click.ToString().ToUpper())
+            switch (click.ToUpper())
             {
                 case "LEFT":
                     this.LeftNavClick();
@@ -386,7 +383,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         }
 
         /// <summary>
-        /// Maps the index to Day1, Day2 or Day3. Indexes outside 1 to 3 leave CurrentForeCast
+        /// Maps the index to Day1, Day2 or Day3. Indexes outside 1 to 3 leave CurrentForecast
         /// unchanged.
         /// </summary>
         private void ShowTemperatureInformation(int currentIndex)
@@ -411,7 +408,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
         {
             // Picks the entry whose ValidDate falls on the local current date, whichever Day is
             // passed. The Day only decides between that entry's day and night parts. With no such
-            // entry, CurrentForeCast stays as it was.
+            // entry, CurrentForecast stays as it was.
             var today = DailyForecastColl.FirstOrDefault(o => o.ValidDate.Value.Date == DateTime.Now.Date);                   
             if (today == null)
                 return;
@@ -419,11 +416,11 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Beauty
                 // Day gives DayWx, and any other DayPart gives NightWx.
                 if (day.DayPart == DayPart.Day)
                 {
-                    CurrentForeCast = today.DayWx;
+                    CurrentForecast = today.DayWx;
                 }
                 else
                 {
-                    CurrentForeCast = today.NightWx;
+                    CurrentForecast = today.NightWx;
                 }
         }
 

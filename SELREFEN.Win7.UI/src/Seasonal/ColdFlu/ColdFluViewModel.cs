@@ -3,7 +3,6 @@ using System.Linq;
 using SELREFEN.Win7.Models.Weather;
 using SELREFEN.Win7.Services;
 using SELREFEN.Win7.Services.Weather;
-using SELREFEN.Win7;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Services.Messaging;
 using SELREFEN.Win7.Models.Messages;
@@ -21,7 +20,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         /// <summary>
         /// Starts empty so paging code never sees null before the first fetch completes.
         /// </summary>
-        private FluActivityCollection FluActivityCollection;
+        private FluActivityCollection fluActivities;
         private const int maxDisplayCount = 4;
         string fluReportText;
         public string FluReportText
@@ -64,7 +63,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
 
         public ColdFluViewModel()
         {
-            this.FluActivityCollection = new FluActivityCollection();
+            this.fluActivities = new FluActivityCollection();
         }
         #endregion
 
@@ -200,9 +199,9 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
                 return;
             // This keeps reports from the last year, counted back from local now. Every report
             // must carry a DateAndTime, because .Value is read.
-            this.FluActivityCollection = new FluActivityCollection(fluActivityData.Where(o => o.DateAndTime.Value >= DateTime.Now.AddYears(-1)));
+            this.fluActivities = new FluActivityCollection(fluActivityData.Where(o => o.DateAndTime.Value >= DateTime.Now.AddYears(-1)));
 
-            maxCount = this.FluActivityCollection.Count;
+            maxCount = this.fluActivities.Count;
             if (maxCount > 0)
             {
                 currentIndex++;
@@ -237,7 +236,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         void Navigate(string click)
         {
             // The match ignores case. Any value other than UP or DOWN is ignored.
-            switch (click.ToString().ToUpper())
+            switch (click.ToUpper())
             {
                 case "UP":
                     UpNavClick();
@@ -256,17 +255,16 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.ColdFlu
         {
             int startIndex = 0;
             int endIndex = 0;
-            // The literal 4 must match maxDisplayCount, or the pages and page count disagree. Page
-            // 3 reads indexes 8 to 11.
-            startIndex = (index - 1) * 4;
-            endIndex = index * 4;
+            // Page 3 reads indexes 8 to 11.
+            startIndex = (index - 1) * maxDisplayCount;
+            endIndex = index * maxDisplayCount;
             FluActivityCollection fluActivityDisplay = new FluActivityCollection();
             for (int i = startIndex; i < endIndex; i++)
             {
                 // The last page may be short. With 9 reports, page 3 holds only index 8.
                 if (i < maxCount)
                 {
-                    fluActivityDisplay.Add(FluActivityCollection[i]);
+                    fluActivityDisplay.Add(fluActivities[i]);
                 }
             }
             return fluActivityDisplay;

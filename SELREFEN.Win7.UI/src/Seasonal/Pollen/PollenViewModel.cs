@@ -1,9 +1,4 @@
 using System;
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Input;
-using Microsoft.Win32;
-using SELREFEN.Win7.Models;
 using SELREFEN.Win7.Models.Messages;
 using SELREFEN.Win7.Models.Metrics;
 using SELREFEN.Win7.Models.Weather;
@@ -235,7 +230,7 @@ namespace SELREFEN.Win7.UI.Controls.Seasonal.Pollen
 
         private void ShowNav(object navigation)
         {
-            Services.AppServices.Metrics.SendBeacon(Models.Metrics.BeaconType.PollenDateChange);
+            AppServices.Metrics.SendBeacon(BeaconType.PollenDateChange);
             // The match ignores case through ToUpper, and unrecognised values change nothing
             // beyond the beacon. A null parameter throws on ToString.
             switch (navigation.ToString().ToUpper())

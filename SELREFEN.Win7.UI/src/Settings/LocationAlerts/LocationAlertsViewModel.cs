@@ -1,11 +1,9 @@
 #region Using Directives
 
-using System;
 using System.Linq;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Models.Settings;
 using SELREFEN.Win7.Models.Location;
-using System.Windows;
 
 #endregion
 
@@ -80,27 +78,27 @@ namespace SELREFEN.Win7.UI.Controls.Settings.LocationAlerts
 
         // Private Methods (2) 
 
-        private void WeatherAlertOn(object locName)
+        private void WeatherAlertOn(object location)
         {
             // The command parameter must be a Location; any other type throws
             // InvalidCastException.
-            Location loc = (Location)locName;
+            Location loc = (Location)location;
 
             // Names are compared without case, so every saved entry with a matching FormattedName
             // is switched, duplicates included. ToList is needed because ForEach exists on List,
             // not on IEnumerable.
-            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToString().ToLower()).ToList().ForEach(i => i.IsActiveAlert = true);
+            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToLower()).ToList().ForEach(i => i.IsActiveAlert = true);
 
             AppServices.Settings.SaveLocalSettings();
             // Reassigning raises SavedAlertLocations changed so the view rereads the flags.
             SavedAlertLocations = AppServices.Settings.LocalSettings.AlertLocations;
         }
 
-        private void WeatherAlertOff(object locName)
+        private void WeatherAlertOff(object location)
         {
-            Location loc = (Location)locName;
+            Location loc = (Location)location;
 
-            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToString().ToLower()).ToList().ForEach(i => i.IsActiveAlert = false);
+            AppServices.Settings.LocalSettings.AlertLocations.Where(i => i.Location.FormattedName.ToLower() == loc.FormattedName.ToLower()).ToList().ForEach(i => i.IsActiveAlert = false);
 
             AppServices.Settings.SaveLocalSettings();
             SavedAlertLocations = AppServices.Settings.LocalSettings.AlertLocations;

@@ -1,14 +1,9 @@
-using System;
 using System.Collections.Generic;
-using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media.Animation;
 using SELREFEN.Win7.Models.Messages;
-using SELREFEN.Win7.Services;
 using AppServices = SELREFEN.Win7.Services.AppServices;
 using SELREFEN.Win7.Services.Messaging;
-using SELREFEN.Win7.UI.Controls.Settings.LocationAlerts;
 using SELREFEN.Win7.UI.Helpers;
 
 namespace SELREFEN.Win7.UI.Controls.Settings.Theme
@@ -58,14 +53,14 @@ namespace SELREFEN.Win7.UI.Controls.Settings.Theme
             if(lv == null)
                 return;
             
-            ScrollViewer SV = VisualTree.GetVisualChild<ScrollViewer>(lv);
+            ScrollViewer scrollViewer = VisualTree.GetVisualChild<ScrollViewer>(lv);
             
             // A positive Delta scrolls up one line per event. Marking the event handled stops the
             // ListView from also scrolling by its own amount.
             if(e.Delta > 0)
-                SV.LineUp();
+                scrollViewer.LineUp();
             else
-                SV.LineDown();
+                scrollViewer.LineDown();
             
             e.Handled = true;
         }

@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using SELREFEN.Win7.Models.Backgrounds;
 using AppServices = SELREFEN.Win7.Services.AppServices;
@@ -7,7 +6,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.Theme
 {
     public class ThemeViewModel : BaseViewModel
     {
-        private SELREFEN.Win7.Models.Backgrounds.BkgTheme selectedTheme;
+        private BkgTheme selectedTheme;
 
         /// <summary>
         /// The selection is the server theme whose Type equals the stored BkgThemeType. With no

@@ -1,7 +1,5 @@
 using System;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using SELREFEN.Win7.Models.Backgrounds;
 
@@ -27,9 +25,7 @@ namespace SELREFEN.Win7.UI.Controls.Settings.Theme
         {
             BkgTheme theme = this.DataContext as BkgTheme;
 
-            BitmapImage bi = new BitmapImage(new Uri(theme.Images[0].Url, UriKind.RelativeOrAbsolute));
-
-            Theme.Source = bi;
+            Theme.Source = new BitmapImage(new Uri(theme.Images[0].Url, UriKind.RelativeOrAbsolute));
             
         }
     }
